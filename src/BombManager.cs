@@ -1,5 +1,4 @@
 using System;
-using UTJ;
 using UnityEngine;
 using UnityEngine.UI;
 

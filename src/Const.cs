@@ -109,6 +109,14 @@ public static class Const {
 	public static readonly string ReleasedVersionTag = "ReleasedVersion"; // リリースバージョン
 	public static readonly string NCMBDataObjectIdTag = "NCMBDataObjectId"; // NCMB用データオブジェクトID保持タグ
 
+	public static readonly string PresentDialog = "PresentDialog"; // プレゼントダイアログのシーン名
+	public static readonly string RankingDialog = "RankingDialog"; // ランキングダイアログのシーン名
+	public static readonly string RegularlyBonusConfirmDialog = "RegularlyBonusConfirmDialog"; // 定期ボーナス確認ダイアログのシーン名
+	public static readonly string ReincarnationAccessoryDescriptionDialog = "ReincarnationAccessoryDescriptionDialog"; // 転生アクセサリー説明ダイアログのシーン名
+	public static readonly string ReincarnationAccessoryDetailsDialog = "ReincarnationAccessoryDetailsDialog"; // 転生アクセサリー詳細ダイアログのシーン名
+	public static readonly string ReincarnationAccessoryTradeDialog = "ReincarnationAccessoryTradeDialog"; // 転生アクセサリー交換ダイアログのシーン名
+	public static readonly string ReincarnationConfirmDialog = "ReincarnationConfirmDialog"; // 転生確認ダイアログのシーン名
+
 	public static readonly string CutInDataSheet = "CutInData"; // カットインシート名
 	public static readonly string CharacterDataSheet = "CharacterData"; // キャラクターデータシート名
 	public static readonly string CostumeDataSheet = "CostumeData"; // コスチュームデータシート名

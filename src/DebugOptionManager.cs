@@ -1,5 +1,3 @@
-using DG.Tweening;
-using PlayfabUtility;
 using UnityEngine;
 using UnityEngine.UI;
 

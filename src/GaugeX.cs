@@ -1,5 +1,4 @@
 using UnityEngine;
-using UTJ;
 
 /// <summary>
 /// Scales a bar's width to a fraction, where 1 is the width the bar had the first time Initialize

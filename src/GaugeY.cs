@@ -1,5 +1,4 @@
 using UnityEngine;
-using UTJ;
 
 /// <summary>
 /// Scales a bar's height to a fraction of the height it had in Awake.

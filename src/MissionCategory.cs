@@ -22,7 +22,10 @@ public enum MissionCategory
 	ArmorsmithLevelUp = 19,
 	CheckCostumeBook =20,
 	CheckReincarnationEquipmentBook = 21,
-	ReincarnationEquipmentGachaPlayCount = 22
+	ReincarnationEquipmentGachaPlayCount = 22,
+	DestroyEnemy = 23,
+	DestroyBoss = 24,
+	Reincarnation = 25
 }
 
 /// <summary>

@@ -66,7 +66,7 @@ public class NCMBRequestManager : SingletonMonoBehaviour<NCMBRequestManager>
 			{
 				// The caller gets the ObjectId to overwrite this record later, and the code to
 				// show the player.
-				callback(NCMBRequestResult.Succeeded, saveData.ObjectId, pass);
+				callback(NCMBRequestResult.Success, saveData.ObjectId, pass);
 			}
 		});
 	}
@@ -98,7 +98,7 @@ public class NCMBRequestManager : SingletonMonoBehaviour<NCMBRequestManager>
 			}
 			else
 			{
-				callback(NCMBRequestResult.Succeeded, pass);
+				callback(NCMBRequestResult.Success, pass);
 			}
 		});
 	}
@@ -151,7 +151,7 @@ public class NCMBRequestManager : SingletonMonoBehaviour<NCMBRequestManager>
 					var saveData = objList[0];
 					// The ObjectId is passed back so the caller can report completion with
 					// NCMBDataComplete.
-					callback(NCMBRequestResult.Succeeded, saveData[NCMB_STORE_KEY_PLAY_DATA].ToString(), saveData.ObjectId);
+					callback(NCMBRequestResult.Success, saveData[NCMB_STORE_KEY_PLAY_DATA].ToString(), saveData.ObjectId);
 				}
 			}
 		});
@@ -177,7 +177,7 @@ public class NCMBRequestManager : SingletonMonoBehaviour<NCMBRequestManager>
 			}
 			else
 			{
-				callback(NCMBRequestResult.Succeeded);
+				callback(NCMBRequestResult.Success);
 			}
 		});
 	}

@@ -87,7 +87,7 @@ public class PointManager : SingletonMonoBehaviour<PointManager>
     /// </summary>
     public void SubPoint(InfiniteFloat point)
     {
-        ownPoint += point;
+        ownPoint -= point;
         foreach (TextWithCountUpInfiniteFloatLocalize pointText in pointTextArray)
         {
             // Hidden texts are set straight away, since a count-up animation on an inactive object

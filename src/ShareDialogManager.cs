@@ -38,7 +38,7 @@ public class ShareDialogManager : DialogManagerParent {
             // A failed or cancelled share keeps the dialog open and records nothing.
             if(result) {
                 SingletonMonoBehaviour<StatisticsManager>.Instance.AddStatistics(StatisticsCategory.Share);
-                if(SingletonMonoBehaviour<LanguageManager>.Instance.GetDeviceLanguageDataType() == LanguageDataType.JA) {
+                if(SingletonMonoBehaviour<LanguageManager>.Instance.GetDeviceLanguageDataType() == LanguageDataType.JP) {
                     AnalyticsManager.Share("twitter");
                 } else {
                     AnalyticsManager.Share("facebook");
@@ -49,7 +49,7 @@ public class ShareDialogManager : DialogManagerParent {
 
         // Devices set to Japanese share to Twitter and all others to Facebook; the analytics label
         // inside the callback repeats this same language test.
-        if(SingletonMonoBehaviour<LanguageManager>.Instance.GetDeviceLanguageDataType() == LanguageDataType.JA) {
+        if(SingletonMonoBehaviour<LanguageManager>.Instance.GetDeviceLanguageDataType() == LanguageDataType.JP) {
             SingletonMonoBehaviour<ShareManager>.Instance.ShareTwitter(Const.ShareText(), SingletonMonoBehaviour<ScreenShotManager>.Instance.GetTexture(), onShareFinished);
         } else {
             SingletonMonoBehaviour<ShareManager>.Instance.ShareFacebook(Const.ShareText(), SingletonMonoBehaviour<ScreenShotManager>.Instance.GetTexture(), onShareFinished);

@@ -1,9 +1,6 @@
-using Beltelio;
-using Security;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using WebSocketSharp;
 
 /// <summary>
 /// Drives the stage loop: regular enemies add to phaseCounter until it reaches Const.PhaseCount,
@@ -811,7 +808,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager> {
 		}
 		else {
 			foreach (var enemyCountText in this.enemyCountTextArray) {
-				enemyCountText.CountUpAnimation(this.enemyCountTextFormat, (float)phase / (float)Const.PhaseCount);
+				enemyCountText.CountUpAnimation(this.enemyCountTextFormat, (float)phase / (float)Const.PhaseCount, 0.3f);
 			}
 		}
 	}

@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -18,7 +19,7 @@ public class VipDialogManager : DialogManagerParent
     {
         int totalPrice = 0;
 
-        if (GameDataManager.GameData.statisticsDictionary.ContainsKey((int)StatisticsKind.TotalImmediatelySelfMoneyUseCount))
+        if (GameDataManager.GameData.statisticsDictionary.ContainsKey((int)StatisticsCategory.Ad))
         {
             totalPrice = SingletonMonoBehaviour<StatisticsManager>.Instance.GetStatisticsInt(StatisticsCategory.Ad);
         }

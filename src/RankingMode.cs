@@ -1,0 +1,7 @@
+/// <summary>
+/// ランキングの種類
+/// </summary>
+public enum RankingMode
+{
+	Stage
+}

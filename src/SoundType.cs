@@ -1,0 +1,9 @@
+/// <summary>
+/// 音量設定の種類
+/// </summary>
+public enum SoundType
+{
+	BGM,
+	SE,
+	Voice,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// アップグレードノードの種類
+/// </summary>
+public enum UpgradeCategory
+{
+	Companion,
+	ReincarnationAccessory,
+}

@@ -1,0 +1,12 @@
+// Unity の Component の代役.
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		public GameObject gameObject { get; internal set; }
+		public Transform transform => gameObject.transform;
+		public override string name { get => gameObject.name; set => gameObject.name = value; }
+
+		public T GetComponent<T>() => gameObject.GetComponent<T>();
+	}
+}

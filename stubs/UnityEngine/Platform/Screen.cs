@@ -1,0 +1,28 @@
+// Unity の Screen の代役. 縦長 1080x1920 の端末として決まった値を返す. SetResolution は width/height を変える.
+namespace UnityEngine
+{
+	public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+
+	public struct Resolution
+	{
+		public int width, height;
+	}
+
+	public static class Screen
+	{
+		public static int width { get; private set; } = 1080;
+		public static int height { get; private set; } = 1920;
+		public static Resolution currentResolution => new Resolution { width = 1080, height = 1920 };
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+		public static bool autorotateToPortrait { get; set; } = true;
+		public static bool autorotateToPortraitUpsideDown { get; set; } = true;
+		public static bool autorotateToLandscapeLeft { get; set; } = true;
+		public static bool autorotateToLandscapeRight { get; set; } = true;
+
+		public static void SetResolution(int width, int height, bool fullscreen)
+		{
+			Screen.width = width;
+			Screen.height = height;
+		}
+	}
+}
