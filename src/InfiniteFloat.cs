@@ -215,6 +215,12 @@ public struct InfiniteFloat
 		return isInt ? Math.Floor(value).ToString("0", CultureInfo.InvariantCulture) : value.ToString("0.##", CultureInfo.InvariantCulture);
 	}
 
+	// 桁をずらした誤差 (45.5999...) で表示の桁が減らないように切り捨てる
+	static double FloorDisplay(double value)
+	{
+		return Math.Floor(value * (1 + 1e-12));
+	}
+
 	string ToUnitString(bool isInt)
 	{
 		if (value < 0) return "-" + new InfiniteFloat(-value, index).ToUnitString(isInt);
@@ -224,7 +230,7 @@ public struct InfiniteFloat
 		// 有効数字 3 桁で切り捨て (1.23K, 12.3K, 123K)
 		var m = Scaled(k * 3);
 		var p = Math.Pow(10, 2 - digit % 3);
-		return (Math.Floor(m * p) / p).ToString("0.##", CultureInfo.InvariantCulture) + UnitName(k);
+		return (FloorDisplay(m * p) / p).ToString("0.##", CultureInfo.InvariantCulture) + UnitName(k);
 	}
 
 	static string UnitName(long k)
@@ -244,7 +250,7 @@ public struct InfiniteFloat
 		var top = unit.Length - 1;
 		if (k > top) return new InfiniteFloat(value, index - top * 4).ToChineseString(unit, true) + unit[top];
 		// 上の 2 つの位だけ (1億2345万)
-		var upper = Math.Floor(Scaled((k - 1) * 4));
+		var upper = FloorDisplay(Scaled((k - 1) * 4));
 		var high = Math.Floor(upper / 10000);
 		var low = upper - high * 10000;
 		var text = high.ToString("0", CultureInfo.InvariantCulture) + unit[k];

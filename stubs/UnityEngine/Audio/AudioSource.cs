@@ -5,7 +5,7 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f, pitch = 1f;
-		public bool loop, mute;
+		public bool loop;
 		bool playing, paused;
 
 		public bool isPlaying => playing && !paused && loop && clip != null;

@@ -13,10 +13,9 @@ namespace UnityEngine
 		}
 	}
 
-	[Serializable]
 	public class AnimationCurve
 	{
-		public Keyframe[] keys;
+		readonly Keyframe[] keys;
 
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time)); }
 

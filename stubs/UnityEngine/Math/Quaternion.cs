@@ -43,7 +43,5 @@ namespace UnityEngine
 			var p = q * new Quaternion(v.x, v.y, v.z, 0f) * Inverse(q);
 			return new Vector3(p.x, p.y, p.z);
 		}
-
-		public override string ToString() => $"({x:F1}, {y:F1}, {z:F1}, {w:F1})";
 	}
 }

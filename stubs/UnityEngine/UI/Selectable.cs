@@ -41,13 +41,13 @@ namespace UnityEngine.UI
 
 		float m_Value;
 
-		public float minValue, maxValue = 1f;
+		public float maxValue = 1f;
 		public SliderEvent onValueChanged = new SliderEvent();
 
 		public float value
 		{
 			get => m_Value;
-			set { var v = Mathf.Clamp(value, minValue, maxValue); if (m_Value == v) return; m_Value = v; onValueChanged.Invoke(v); }
+			set { var v = Mathf.Clamp(value, 0f, maxValue); if (m_Value == v) return; m_Value = v; onValueChanged.Invoke(v); }
 		}
 	}
 }
