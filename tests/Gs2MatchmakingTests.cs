@@ -8,11 +8,7 @@ using Gs2.Matchmaking;
 using Xunit;
 
 // Gs2 のマッチメイキング (RoomClient, PasscodeClient) を Gs2 の代役のサーバーに対して動かす.
-// サーバーのファイルは UNITY_PLAYERPREFS_PATH のフォルダにあるので, それを変える他のテストと並行させない
-[CollectionDefinition("Gs2", DisableParallelization = true)]
-public class Gs2Collection { }
 
-[Collection("Gs2")]
 public class Gs2MatchmakingTests
 {
 	class Handler : IMatchmakingHandler
@@ -32,8 +28,7 @@ public class Gs2MatchmakingTests
 
 	public Gs2MatchmakingTests()
 	{
-		var dir = Directory.CreateTempSubdirectory().FullName;
-		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(dir, "PlayerPrefs.json"));
+		TestGame.NewRun();
 		client = new Gs2.Client(profile);
 	}
 

@@ -8,11 +8,6 @@ public class RandomChooseTests
 		public string name;
 	}
 
-	public RandomChooseTests()
-	{
-		System.Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", System.IO.Path.GetTempFileName());
-	}
-
 	[Fact]
 	public void WeightedChoiceHonoursRatios()
 	{

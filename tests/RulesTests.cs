@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using UnityEngine;
 using Xunit;
 
 public class TutorialOrderTests
@@ -25,5 +28,18 @@ public class TutorialOrderTests
 		Assert.True(TutorialType.CostumeGachaGachaButton.IsCostumeGacha());
 		Assert.True(TutorialType.ReincarnationAccessoryGachaGachaButton.IsReincarnationAccessoryGacha());
 		Assert.False(TutorialType.EndCostumeGacha.IsCostumeGacha());
+	}
+}
+
+public class PointRulesTests
+{
+	[Fact]
+	public void SubPointLowersThePoints()
+	{
+		TestGame.NewRun();
+		var pointManager = new GameObject("PointManager").AddComponent<PointManager>();
+		pointManager.ChangePoint(InfiniteFloat.CreateInstance(100f));
+		pointManager.SubPoint(InfiniteFloat.CreateInstance(30f));
+		Assert.Equal(70f, pointManager.OwnPoint.ToFloat(), 3);
 	}
 }

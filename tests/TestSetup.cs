@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// PlayerPrefs の保存先 (環境変数) とエンジンの代役は静的なので, テストは順に走らせる.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// テストごとの新しい起動: 空の一時フォルダのセーブ, 代役エンジンの初期化, 前の起動のメモリ上の状態の消去.
+/// </summary>
+static class TestGame
+{
+	public static string NewRun()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "tapgame-tests", Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(dir, "PlayerPrefs.json"));
+		Restart();
+		return dir;
+	}
+
+	/// <summary>同じセーブのままアプリを起動し直す.</summary>
+	public static void Restart()
+	{
+		Host.Reset();
+		typeof(GameDataManager).GetField("gameData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		((Dictionary<string, object>)typeof(LocalCacheManager).GetField("cache", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+		DialogManager.ResetAll();
+	}
+}
