@@ -48,6 +48,9 @@ public class Player : SingletonMonoBehaviour<Player>
 	// スキルボタン (id 1:レーザー 2:マシンガン 3:パワーアップ 4:クリティカル 5:ポイントアップ 6:カッター)
 	[SerializeField] private Skill[] skillArray;
 
+	private static readonly int AldafenExplanationTextFormatId = 10001;
+	private static readonly int AldafenUpgradeTextFormatId = 10002;
+
 	private InfiniteFloat power = InfiniteFloat.Zero;
 	private bool isDead;
 	private bool isRetreating;
@@ -83,6 +86,8 @@ public class Player : SingletonMonoBehaviour<Player>
 		upgradeAldafen.StatusType = StatusType.Int;
 		upgradeAldafen.HidePlus();
 		upgradeAldafen.SetUpgradeNode(aldafenNodeArray);
+		// コンパニオンと同じ書式
+		upgradeAldafen.InitializeText(string.Empty, SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(AldafenExplanationTextFormatId), SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(AldafenUpgradeTextFormatId));
 		upgradeAldafen.Initialize(0, gameData.aldafenLevel, GameLogic.PlayerAttack, GameLogic.PlayerAttackCost, (isInitialize, fromLevel, level, status) =>
 		{
 			power = status;

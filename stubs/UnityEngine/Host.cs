@@ -28,13 +28,18 @@ namespace UnityEngine
 		public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 		public static string DataPath => Path.GetDirectoryName(PlayerPrefs.FilePath);
 
-		// Application.Quit が立てる. 立った時に OnApplicationQuit を送る
+		// Application.Quit が立てる. 立った時に OnApplicationQuit を送り, Unity の終了と同じくシーンのもの, 次に DontDestroyOnLoad のものを破棄する
 		public static bool QuitRequested
 		{
 			get => quit;
 			internal set
 			{
-				if (value && !quit) { quit = true; SendAll("OnApplicationQuit"); }
+				if (value && !quit)
+				{
+					quit = true;
+					SendAll("OnApplicationQuit");
+					foreach (var r in roots.OrderBy(r => r.scene == DontDestroyScene).ToArray()) DestroyNow(r);
+				}
 				quit = value;
 			}
 		}

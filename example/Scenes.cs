@@ -1,0 +1,217 @@
+// ビルドのシーン一覧 (Unity のシーンファイルの代役): シーン名 -> ルートのコンポーネントと, 代役の汎用の埋め込みでは出せない値だけ.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Scenes
+{
+	public static void Register()
+	{
+		// InitializeUnitySettings が起動時に作り, シーンをまたいで残す物
+		Host.RegisterPrefab("DontDestroyObject", go => Add(go, typeof(SoundManager), typeof(LanguageManager), typeof(BackButtonManager), typeof(FadeManager),
+			typeof(SpreadsheetDataManager), typeof(LocalNotificationManager), typeof(AdManager), typeof(AdbrixManager), typeof(FirebaseManager),
+			typeof(Gs2RequestManager), typeof(NCMBRequestManager), typeof(TimeValidator), typeof(ShareManager), typeof(ScreenShotManager)));
+
+		Host.RegisterScene("Story", root => root.AddComponent<StoryManager>());
+		Host.RegisterScene("Title", root => { root.AddComponent<TitleManager>(); Child(root, "Main Camera").AddComponent<Camera>(); });
+		Host.RegisterScene("Main", Main);
+		Host.RegisterScene("CutIn", root =>
+		{
+			// セリフの窓は横画面用と縦画面用. 横画面なので縦画面用 (1) は無効な親の下にあり, 文字は窓の中
+			var cutIn = root.AddComponent<CutInManager>();
+			var windows = Kids<Animator>(root, "SerifWindow", 2, typeof(AnimationEventReceiver));
+			var portrait = Child(root, "Portrait");
+			portrait.SetActive(false);
+			windows[1].transform.SetParent(portrait.transform, false);
+			Set(cutIn, "serifWindowAnimatorArray", windows);
+			Set(cutIn, "serifTextArray", windows.Select(w => Child(w.gameObject, "SerifText").AddComponent<TextWithCaptionSpeed>()).ToArray());
+		});
+		Host.RegisterScene("DailyBonusDialog", root =>
+		{
+			// 1 レベル 14 日
+			foreach (var list in (DailyBonusNodeList[])Get(root.AddComponent<DailyBonusDialogManager>(), "nodeListArray"))
+				Set(list, "nodeList", Kids<DailyBonusNode>(root, "DailyBonusNode", 14));
+		});
+		Host.RegisterScene("CostumeGachaDialog", root =>
+		{
+			// レアリティは 1 レイアウト 3 つ
+			var gacha = root.AddComponent<CostumeGachaDialogManager>();
+			Set(gacha, "recomendHeadgearRarityArray", Kids(root, "HeadgearRarity", 6));
+			Set(gacha, "recomendRarityArray", Kids(root, "Rarity", 6));
+		});
+		Host.RegisterScene("CostumeGachaResult", root =>
+		{
+			var result = root.AddComponent<CostumeGachaResultManager>();
+			Set(result, "rarityArray", Kids(root, "Rarity", 6));
+			Set(result, "voiceListRare", Voices("costume_rare"));
+			Set(result, "voiceList", Voices("costume"));
+		});
+		Host.RegisterScene("SettingsDialog", root => Set(root.AddComponent<SettingsManager>(), "voiceList", Voices("settings")));
+		Host.RegisterScene("FailedDialog", root => Set(root.AddComponent<FailedDialogManager>(), "voiceList", Voices("failed")));
+		// VIP レベルごとのアイコン
+		Host.RegisterScene("VipDialog", root => Set(root.AddComponent<VipDialogManager>(), "iconSpriteArray", Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>("VipIcons/vip_" + i)).ToArray()));
+		Host.RegisterScene("EvolutionScene", root =>
+		{
+			var evolution = root.AddComponent<EvolutionSceneManager>();
+			Set(evolution, "voiceListEvolutionCompanion", new[] { "evolution_companion" });
+			Set(evolution, "voiceListEvolutionAldafen", new[] { "evolution_aldafen" });
+		});
+		Host.RegisterScene("Shop", root =>
+		{
+			root.AddComponent<ShopManager>();
+			Set(root.AddComponent<Purchaser>(), "voiceList", Voices("purchase"));
+			root.AddComponent<PurchaseInformation>();
+		});
+		foreach (var (name, type) in new[]
+		{
+			("AchievementDialog", typeof(AchievementDialogManager)), ("ApplicationExitConfirmDialog", typeof(ApplicationExitConfirmDialogManager)),
+			("ComebackBonusConfirmDialog", typeof(ComebackBonusConfirmDialogManager)), ("CompanionDetailsDialog", typeof(CompanionDetailsDialogManager)),
+			("CreditDialog", typeof(CreditDialogManager)), ("DetonatingTagConfirmDialog", typeof(DetonatingTagConfirmDialogManager)),
+			("InheritanceDialog", typeof(InheritanceDialogManager)), ("MissionDialog", typeof(MissionDialogManager)), ("NewArea", typeof(NewAreaManager)),
+			("PlayerDetailsDialog", typeof(PlayerDetailsDialogManager)), ("ReviewRequestDialog", typeof(ReviewRequestDialogManager)),
+			("ShareDialog", typeof(ShareDialogManager)), ("StageLimitDialog", typeof(StageLimitDialogManager)), ("StatisticsDialog", typeof(StatisticsDialogManager)),
+			("VersionUpDialog", typeof(VersionUpDialogManager)), ("WebViewDialog", typeof(WebViewDialogManager)),
+			(Const.PresentDialog, typeof(PresentDialogManager)), (Const.RankingDialog, typeof(RankingDialogManager)),
+			(Const.RegularlyBonusConfirmDialog, typeof(RegularlyBonusConfirmDialogManager)),
+			(Const.ReincarnationAccessoryDescriptionDialog, typeof(ReincarnationAccessoryDescriptionDialogManager)),
+			(Const.ReincarnationAccessoryDetailsDialog, typeof(ReincarnationAccessoryDetailsDialogManager)),
+			(Const.ReincarnationAccessoryTradeDialog, typeof(ReincarnationAccessoryTradeDialogManager)),
+			(Const.ReincarnationConfirmDialog, typeof(ReincarnationConfirmDialogManager)),
+		})
+			Host.RegisterScene(name, root => root.AddComponent(type));
+	}
+
+	// メインシーン: GameManager をルートに (シーンを閉じるときに最初に OnDestroy で保存する), 各マネージャーはその子
+	static void Main(GameObject root)
+	{
+		var game = root.AddComponent<GameManager>();
+		Set(game, "voiceListRegularlyBonus", Voices("bonus"));
+		var camera = Child(root, "Main Camera");
+		Set(Add(camera, typeof(Camera), typeof(MainCameraManager), typeof(CameraMover))[1], "_camera", camera.GetComponent<Camera>());
+		foreach (var type in new[]
+		{
+			typeof(StageManager), typeof(EnemyManager), typeof(MenuManager), typeof(PointManager), typeof(ReincarnationPointManager), typeof(CompanionManager),
+			typeof(ReincarnationAccessoryManager), typeof(CostumeManager), typeof(CostumeTicketManager), typeof(SpecialItemManager), typeof(BombManager),
+			typeof(TutorialManager), typeof(StatisticsManager), typeof(AchievementManager), typeof(MissionManager), typeof(BonusPresentManager),
+			typeof(StatusManager), typeof(TelopManager), typeof(BackgroundManager), typeof(CanvasManager), typeof(PointEffectManager),
+			typeof(DamageEffectManager), typeof(HitEffectManager), typeof(BulletManager), typeof(EnhancementManager), typeof(GameMoneyManager),
+			typeof(TimeManager), typeof(UICameraManager),
+		})
+			Child(root, type.Name).AddComponent(type);
+
+		// プレイヤーと, GameManager と共有するアップグレードとスキル (id 1:レーザー 2:マシンガン 3:パワーアップ 4:クリティカル 5:ポイントアップ 6:カッター)
+		var player = Child(root, "Player").AddComponent<Player>();
+		var aldafen = Child(player.gameObject, "Aldafen").AddComponent<Aldafen>();
+		Set(aldafen, "prefabNameArray", Enum.GetNames(typeof(AldafenState)).Skip(1).Select(s => "aldafen_" + s.ToLower()).ToArray());
+		Set(player, "aldafenTransform", aldafen.transform);
+		var upgradeAldafen = Child(root, "UpgradeAldafen").AddComponent<Upgrade>();
+		var skillUpgrades = Kids<UpgradeSkill>(root, "UpgradeSkill", 6);
+		var skills = Kids<Skill>(root, "Skill", 6);
+		for (var i = 0; i < skills.Length; i++) Set(skills[i], "id", i + 1);
+		foreach (Component owner in new Component[] { game, player })
+		{
+			Set(owner, "upgradeAldafen", upgradeAldafen);
+			var names = new[] { "upgradeLaser", "upgradeMachineGun", "upgradePowerUp", "upgradeCritical", "upgradePointUp", "upgradeCutter" };
+			for (var i = 0; i < names.Length; i++) Set(owner, names[i], skillUpgrades[i]);
+			Set(owner, "skillArray", skills);
+		}
+		// 弾のプレハブ
+		foreach (var name in new[] { "bulletPrefab", "criticalBulletPrefab", "laserBulletPrefab", "machineGunBulletPrefab", "cutterBulletPrefab" })
+			Set(player, name, Prefab<Bullet>("Bullets/" + name, typeof(Rigidbody2D), typeof(Collider2D), typeof(Animator)));
+
+		// チュートリアルのガイドは TutorialType の値で引く
+		var tutorial = Of<TutorialManager>(root);
+		var steps = (int)TutorialType.EndReincarnationAccessoryGacha + 1;
+		Set(tutorial, "guidLandscapeArray", Kids<RectTransform>(tutorial.gameObject, "GuidLandscape", steps));
+		Set(tutorial, "guidPortraitArray", Kids<RectTransform>(tutorial.gameObject, "GuidPortrait", steps));
+
+		// 育成メニューのタブは 5 つ (0:アルダフェン 2:転生アクセサリー 4:コスチューム)
+		var menu = Of<MenuManager>(root);
+		Set(menu, "landscapeTabButtonArray", Kids<UnityEngine.UI.Button>(menu.gameObject, "LandscapeTab", 5));
+		Set(menu, "landscapeUpgradePanelArray", Kids<RectTransform>(menu.gameObject, "LandscapePanel", 5));
+		Set(menu, "portraitTabButtonArray", Kids<UnityEngine.UI.Button>(menu.gameObject, "PortraitTab", 5));
+		Set(menu, "portraitUpgradePanelAnimatorArray", Kids<Animator>(menu.gameObject, "PortraitPanel", 5));
+
+		// 空は 4 枚重ね
+		var background = Of<BackgroundManager>(root);
+		Set(background, "skyFadeArray", Kids<CustomFadeMaterial>(background.gameObject, "Sky", 4));
+
+		// コンパニオンの立ち位置と, ノードの置き場 (パネルの子 id 番目が空き)
+		var companions = Sheet<CompanionData>(Const.CompanionDataSheet).Count;
+		var companionManager = Of<CompanionManager>(root);
+		Kids(((Transform)Get(companionManager, "companionPositionsTransform")).gameObject, "Position", companions);
+		foreach (Transform panel in (Transform[])Get(Get(companionManager, "upgradeNodeCreator"), "companionParentArray"))
+			Kids(panel.gameObject, "Placeholder", companions + 1);
+		Set(companionManager, "iconSpriteArray", Enumerable.Range(1, companions).Select(i => Resources.Load<Sprite>("CompanionIcons/companion_" + i)).ToArray());
+
+		var stage = Of<StageManager>(root);
+		Set(stage, "voiceListRevenge", Voices("revenge"));
+		// 親ごと表示を切り替えるボタンと文字は, それぞれパネルの中にある
+		InPanels(game, "comebackBonusButtonArray");
+		InPanels(stage, "reincarnationButtonArray");
+		InPanels(stage, "enemyCountTextArray");
+
+		// 敵とコンパニオンのプレハブは Animator を持つ
+		foreach (var d in Sheet<EnemyData>(Const.EnemyDataSheet)) Prefab<Enemy>("Enemies/" + d.prefabName, typeof(Animator));
+		foreach (var d in Sheet<BossData>(Const.BossDataSheet)) Prefab<Boss>("Bosses/" + d.prefabName, typeof(Animator));
+		foreach (var d in Sheet<SubEnemyData>(Const.SubEnemyDataSheet)) Prefab<SubEnemy>("SubEnemies/" + d.prefabName, typeof(Animator));
+		foreach (var d in Sheet<CompanionEvolutionData>(Const.CompanionEvolutionDataSheet)) Prefab<Companion>("Companions/" + d.prefabName, typeof(Animator));
+	}
+
+	static List<T> Sheet<T>(string sheet) => SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<T>(sheet);
+
+	static T Of<T>(GameObject root) where T : Component => root.GetComponentsInChildren<T>(true)[0];
+
+	static string[] Voices(string name) => new[] { "Sounds/VOICE/" + name };
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	static Component[] Add(GameObject go, params Type[] types) => types.Select(go.AddComponent).ToArray();
+
+	static GameObject[] Kids(GameObject parent, string name, int count) => Enumerable.Range(0, count).Select(i => Child(parent, $"{name}{i}")).ToArray();
+
+	// 子を count 個作り, with と T を付ける
+	static T[] Kids<T>(GameObject parent, string name, int count, params Type[] with) where T : Component =>
+		Kids(parent, name, count).Select(go => { Add(go, with); return go.AddComponent<T>(); }).ToArray();
+
+	// Resources のプレハブ (シーンに入らない). with と T を持つ
+	static T Prefab<T>(string path, params Type[] with) where T : Component
+	{
+		Host.RegisterPrefab(path, go => Add(go, with.Append(typeof(T)).ToArray()));
+		return Resources.Load<T>(path);
+	}
+
+	static void InPanels(Component owner, string name)
+	{
+		foreach (Component c in (Array)Get(owner, name)) c.transform.SetParent(Child(owner.gameObject, name + "Panel").transform, false);
+	}
+
+	static FieldInfo Field(Type type, string name)
+	{
+		for (; type != null; type = type.BaseType)
+			if (type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
+		throw new MissingFieldException(name);
+	}
+
+	static object Get(object target, string name) => Field(target.GetType(), name).GetValue(target);
+
+	// シリアライズされる値を置き換え, 代役が埋めていた子は消す
+	static void Set(object target, string name, object value)
+	{
+		var old = Get(target, name);
+		Field(target.GetType(), name).SetValue(target, value);
+		var keep = value is Array a ? a.Cast<object>().ToArray() : new[] { value };
+		foreach (var o in old is Array b ? b.Cast<object>() : new[] { old })
+		{
+			var go = o as GameObject ?? (o as Component)?.gameObject;
+			if (go != null && !keep.Contains(o) && go.transform.parent != null) UnityEngine.Object.DestroyImmediate(go);
+		}
+	}
+}
