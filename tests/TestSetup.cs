@@ -21,12 +21,36 @@ static class TestGame
 		return dir;
 	}
 
+	public const float Frame = 1f / 60f;
+
+	/// <summary>example と同じシーン一覧で起動し, 最初のシーンを読み込んで 1 フレーム進める.</summary>
+	public static void Boot(string firstScene)
+	{
+		Scenes.Register();
+		Host.Start(firstScene, typeof(GameManager).Assembly);
+		Host.Step(Frame);
+	}
+
+	/// <summary>条件が成り立つまでフレームを進める (成り立たなければ false).</summary>
+	public static bool RunUntil(Func<bool> done, int maxFrames = 600)
+	{
+		for (int i = 0; i < maxFrames; i++)
+		{
+			if (done())
+			{
+				return true;
+			}
+			Host.Step(Frame);
+		}
+		return done();
+	}
+
 	/// <summary>同じセーブのままアプリを起動し直す.</summary>
 	public static void Restart()
 	{
+		DialogManager.ResetAll();
 		Host.Reset();
 		typeof(GameDataManager).GetField("gameData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		((Dictionary<string, object>)typeof(LocalCacheManager).GetField("cache", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-		DialogManager.ResetAll();
 	}
 }
