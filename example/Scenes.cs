@@ -52,17 +52,38 @@ public static class Scenes
 		Host.RegisterScene("FailedDialog", root => Set(root.AddComponent<FailedDialogManager>(), "voiceList", Voices("failed")));
 		// VIP レベルごとのアイコン
 		Host.RegisterScene("VipDialog", root => Set(root.AddComponent<VipDialogManager>(), "iconSpriteArray", Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>("VipIcons/vip_" + i)).ToArray()));
+		// バージョンアップのボタンはストアを開く
+		Host.RegisterScene("VersionUpDialog", root =>
+		{
+			var versionUp = root.AddComponent<VersionUpDialogManager>();
+			foreach (var button in (UnityEngine.UI.Button[])Get(versionUp, "exitButtonArray")) button.onClick.AddListener(versionUp.OnOpenStore);
+		});
 		Host.RegisterScene("EvolutionScene", root =>
 		{
 			var evolution = root.AddComponent<EvolutionSceneManager>();
 			Set(evolution, "voiceListEvolutionCompanion", new[] { "evolution_companion" });
 			Set(evolution, "voiceListEvolutionAldafen", new[] { "evolution_aldafen" });
 		});
+		// ストアに登録した商品の値段 (ストアの商品カタログ). 課金の代役はここから値段を出す
+		foreach (var (id, price) in new[] { ("Gem1", 120m), ("Gem2", 610m), ("Gem3", 1220m), ("Gem4", 4900m), ("Gem5", 9800m), ("SpecialPack", 480m) })
+			UnityEngine.Purchasing.UnityPurchasing.Prices[id] = price;
 		Host.RegisterScene("Shop", root =>
 		{
-			root.AddComponent<ShopManager>();
-			Set(root.AddComponent<Purchaser>(), "voiceList", Voices("purchase"));
-			root.AddComponent<PurchaseInformation>();
+			// 商品ごとのボタンと値段. スペシャルパックのボタンはスペシャルパックの表示の中. 失敗はお知らせに出す
+			var shop = root.AddComponent<ShopManager>();
+			var specialPack = ((GameObject[])Get(shop, "specialPackArray"))[0];
+			Set(shop, "productUISets", Enum.GetValues(typeof(AldafenPurchasing.ProductType)).Cast<AldafenPurchasing.ProductType>().Select(id =>
+			{
+				var node = Child(id == AldafenPurchasing.ProductType.SpecialPack ? specialPack : root, id.ToString());
+				return new ProductUISet { itemId = id, itemObjects = Kids(node, "Item", 1), soldOutObject = Child(node, "SoldOut"), button = Child(node, "Button").AddComponent<UnityEngine.UI.Button>(),
+					priceText = Child(node, "Price").AddComponent<UnityEngine.UI.Text>(), ownCountText = Child(node, "OwnCount").AddComponent<UnityEngine.UI.Text>() };
+			}).ToArray());
+			var purchaser = root.AddComponent<Purchaser>();
+			Set(purchaser, "voiceList", Voices("purchase"));
+			Set(purchaser, "shopManager", shop);
+			var information = root.AddComponent<PurchaseInformation>();
+			shop.onPurchaseFailedEvent.AddListener(information.OnUpdateInfomation);
+			shop.onInitializePurchaserFailedEvent.AddListener(information.OnUpdateInfomation);
 		});
 		foreach (var (name, type) in new[]
 		{
@@ -72,7 +93,7 @@ public static class Scenes
 			("InheritanceDialog", typeof(InheritanceDialogManager)), ("MissionDialog", typeof(MissionDialogManager)), ("NewArea", typeof(NewAreaManager)),
 			("PlayerDetailsDialog", typeof(PlayerDetailsDialogManager)), ("ReviewRequestDialog", typeof(ReviewRequestDialogManager)),
 			("ShareDialog", typeof(ShareDialogManager)), ("StageLimitDialog", typeof(StageLimitDialogManager)), ("StatisticsDialog", typeof(StatisticsDialogManager)),
-			("VersionUpDialog", typeof(VersionUpDialogManager)), ("WebViewDialog", typeof(WebViewDialogManager)),
+			("WebViewDialog", typeof(WebViewDialogManager)),
 			(Const.PresentDialog, typeof(PresentDialogManager)), (Const.RankingDialog, typeof(RankingDialogManager)),
 			(Const.RegularlyBonusConfirmDialog, typeof(RegularlyBonusConfirmDialogManager)),
 			(Const.ReincarnationAccessoryDescriptionDialog, typeof(ReincarnationAccessoryDescriptionDialogManager)),
@@ -88,6 +109,8 @@ public static class Scenes
 	{
 		var game = root.AddComponent<GameManager>();
 		Set(game, "voiceListRegularlyBonus", Voices("bonus"));
+		// 時々出るボーナスキャラ: タップはその当たり判定 "aldafenBou" へのレイで見る
+		Child(((Animator)Get(game, "bonusCharacterAnimator")).gameObject, "aldafenBou").AddComponent<Collider2D>();
 		var camera = Child(root, "Main Camera");
 		Set(Add(camera, typeof(Camera), typeof(MainCameraManager), typeof(CameraMover))[1], "_camera", camera.GetComponent<Camera>());
 		foreach (var type in new[]
@@ -104,7 +127,7 @@ public static class Scenes
 		// プレイヤーと, GameManager と共有するアップグレードとスキル (id 1:レーザー 2:マシンガン 3:パワーアップ 4:クリティカル 5:ポイントアップ 6:カッター)
 		var player = Child(root, "Player").AddComponent<Player>();
 		var aldafen = Child(player.gameObject, "Aldafen").AddComponent<Aldafen>();
-		Set(aldafen, "prefabNameArray", Enum.GetNames(typeof(AldafenState)).Skip(1).Select(s => "aldafen_" + s.ToLower()).ToArray());
+		Set(aldafen, "prefabNameArray", Enum.GetNames(typeof(AldafenState)).Where(s => s != "None").Select(s => "aldafen_" + s.ToLower()).ToArray());
 		Set(player, "aldafenTransform", aldafen.transform);
 		var upgradeAldafen = Child(root, "UpgradeAldafen").AddComponent<Upgrade>();
 		var skillUpgrades = Kids<UpgradeSkill>(root, "UpgradeSkill", 6);
@@ -117,6 +140,13 @@ public static class Scenes
 			for (var i = 0; i < names.Length; i++) Set(owner, names[i], skillUpgrades[i]);
 			Set(owner, "skillArray", skills);
 		}
+		// 特別アイテムは SpecialItemManager の直下. 所持数が変わるとボタンを確かめ, スキルを使うか回復すると回復のボタンを確かめる
+		var special = Of<SpecialItemManager>(root);
+		Set(special, "itemsParent", special.transform);
+		Set(special, "skillsParent", root.transform);
+		foreach (var name in new[] { "specialItemEarnPointNow", "specialItemSkillRecovery", "specialItemAutoTap", "specialItemDoublePoint", "specialItemBomb" })
+			Of<GameMoneyManager>(root).OnUpdateOwnCount.AddListener((UnityEngine.Events.UnityAction<int>)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<int>), Get(special, name), "CheckInteractable"));
+		foreach (var skill in skills) ((UnityEngine.Events.UnityEvent)Get(skill, "onUseOrRecovery")).AddListener(special.OnCheckSkill);
 		// 弾のプレハブ
 		foreach (var name in new[] { "bulletPrefab", "criticalBulletPrefab", "laserBulletPrefab", "machineGunBulletPrefab", "cutterBulletPrefab" })
 			Set(player, name, Prefab<Bullet>("Bullets/" + name, typeof(Rigidbody2D), typeof(Collider2D), typeof(Animator)));
@@ -146,6 +176,12 @@ public static class Scenes
 			Kids(panel.gameObject, "Placeholder", companions + 1);
 		Set(companionManager, "iconSpriteArray", Enumerable.Range(1, companions).Select(i => Resources.Load<Sprite>("CompanionIcons/companion_" + i)).ToArray());
 
+		// キャンバスは UI カメラで描く
+		foreach (var canvas in (Canvas[])Get(Of<CanvasManager>(root), "canvasArray")) canvas.worldCamera = Of<UICameraManager>(root).Camera;
+		// ダメージの数字は文字を子に持つ
+		foreach (var name in new[] { "damageEffectPrefab", "criticalDamageEffectPrefab" })
+			Child(((Component)Get(Of<DamageEffectManager>(root), name)).gameObject, "Text").AddComponent<UnityEngine.UI.Text>();
+
 		var stage = Of<StageManager>(root);
 		Set(stage, "voiceListRevenge", Voices("revenge"));
 		// 親ごと表示を切り替えるボタンと文字は, それぞれパネルの中にある
@@ -153,11 +189,16 @@ public static class Scenes
 		InPanels(stage, "reincarnationButtonArray");
 		InPanels(stage, "enemyCountTextArray");
 
-		// 敵とコンパニオンのプレハブは Animator を持つ
-		foreach (var d in Sheet<EnemyData>(Const.EnemyDataSheet)) Prefab<Enemy>("Enemies/" + d.prefabName, typeof(Animator));
-		foreach (var d in Sheet<BossData>(Const.BossDataSheet)) Prefab<Boss>("Bosses/" + d.prefabName, typeof(Animator));
-		foreach (var d in Sheet<SubEnemyData>(Const.SubEnemyDataSheet)) Prefab<SubEnemy>("SubEnemies/" + d.prefabName, typeof(Animator));
-		foreach (var d in Sheet<CompanionEvolutionData>(Const.CompanionEvolutionDataSheet)) Prefab<Companion>("Companions/" + d.prefabName, typeof(Animator));
+		// 敵とコンパニオンのプレハブは Animator を持つ. 敵には弾の当たる所, コンパニオンには自分の弾のプレハブ
+		foreach (var d in Sheet<EnemyData>(Const.EnemyDataSheet)) Hittable(Prefab<Enemy>("Enemies/" + d.prefabName, typeof(Animator)));
+		foreach (var d in Sheet<BossData>(Const.BossDataSheet)) Hittable(Prefab<Boss>("Bosses/" + d.prefabName, typeof(Animator)));
+		foreach (var d in Sheet<SubEnemyData>(Const.SubEnemyDataSheet)) Hittable(Prefab<SubEnemy>("SubEnemies/" + d.prefabName, typeof(Animator)));
+		foreach (var d in Sheet<CompanionEvolutionData>(Const.CompanionEvolutionDataSheet))
+		{
+			var bullet = Prefab<CompanionBullet>("CompanionBullets/" + d.prefabName, typeof(Rigidbody2D), typeof(Collider2D));
+			Set(bullet, "bulletOwner", BulletOwner.Companion);
+			Set(Prefab<Companion>("Companions/" + d.prefabName, typeof(Animator)), "bulletPrefab", bullet);
+		}
 	}
 
 	static List<T> Sheet<T>(string sheet) => SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<T>(sheet);
@@ -187,6 +228,9 @@ public static class Scenes
 		Host.RegisterPrefab(path, go => Add(go, with.Append(typeof(T)).ToArray()));
 		return Resources.Load<T>(path);
 	}
+
+	// 弾が当たる所 (コライダー) は敵の子
+	static void Hittable(EnemyParent enemy) => Set(Kids<DamageTrigger>(enemy.gameObject, "DamageTrigger", 1, typeof(Collider2D))[0], "enemy", enemy);
 
 	static void InPanels(Component owner, string name)
 	{

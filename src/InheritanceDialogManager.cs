@@ -284,7 +284,10 @@ public class InheritanceDialogManager : DialogManagerParent {
     /// </summary>
     /// <param name="code">コード</param>
     private string CodeToPass(string code) {
-        return code.GetHashCode().ToString().Substring(0, CodeLength);
+        // string.GetHashCode は .NET では起動ごとに変わり, 別の起動で入れたパスが合わないので, 決まった計算 (h * 31 + 文字) にする
+        int hash = 0;
+        foreach (char c in code) hash = unchecked(hash * 31 + c);
+        return hash.ToString().Substring(0, CodeLength);
     }
 
     /// <summary>

@@ -19,11 +19,14 @@ public static class NativeUtils
 		return Screen.currentResolution.height;
 	}
 
+	// 起動時刻 (UNIX 秒). 起動直後の端末でも, 使ったことのない (0 の) スキルがクールダウン中にならないように
+	private static readonly long bootTime = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - Environment.TickCount64 / 1000;
+
 	/// <summary>
-	/// 端末が起動してからの秒数。プレイヤーが時計を変えても進み方は変わらない。
+	/// 端末の起動時刻に起動からの経過を足した秒数。プレイヤーが時計を変えても進み方は変わらない。
 	/// </summary>
 	public static long systemClockTime()
 	{
-		return Environment.TickCount64 / 1000;
+		return bootTime + Environment.TickCount64 / 1000;
 	}
 }

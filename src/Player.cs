@@ -376,6 +376,20 @@ public class Player : SingletonMonoBehaviour<Player>
 		spriteAnimator.SetTrigger("DeadPrev");
 	}
 
+	/// <summary>
+	/// ボスの攻撃が当たった: 倒れて敗北. 倒れる演出の終わりで StageManager.EndDefeat
+	/// </summary>
+	private void OnTriggerEnter2D(Collider2D collider)
+	{
+		if (!SingletonMonoBehaviour<StageManager>.Instance.IsBossAttacking || collider.transform.root.GetComponent<Boss>() == null)
+		{
+			return;
+		}
+		isDead = true;
+		spriteAnimator.SetTrigger("Dead");
+		SingletonMonoBehaviour<StageManager>.Instance.Defeat();
+	}
+
 	public void ResetBeforeDead()
 	{
 		isDead = false;

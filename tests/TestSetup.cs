@@ -15,9 +15,10 @@ static class TestGame
 {
 	public static string NewRun()
 	{
+		// 前の起動は前のセーブのまま閉じる (閉じるときの保存が新しいフォルダに入らないように)
+		Restart();
 		string dir = Path.Combine(Path.GetTempPath(), "tapgame-tests", Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_PATH", Path.Combine(dir, "PlayerPrefs.json"));
-		Restart();
 		return dir;
 	}
 
@@ -52,5 +53,9 @@ static class TestGame
 		Host.Reset();
 		typeof(GameDataManager).GetField("gameData", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		((Dictionary<string, object>)typeof(LocalCacheManager).GetField("cache", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+		foreach (var name in new[] { "dataCache", "walletLogPoolCache" })
+			typeof(GameMoneyWalletManager).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		ShopManager.storeController = null;
+		ShopManager.storeExtensionProvider = null;
 	}
 }

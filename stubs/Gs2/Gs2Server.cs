@@ -18,7 +18,7 @@ namespace Gs2
 		public Dictionary<string, string> accessTokens = new Dictionary<string, string>();	// アクセストークン → ユーザーID
 		public List<string> gs2Tokens = new List<string>();
 		public Dictionary<string, Money.Model.Wallet> wallets = new Dictionary<string, Money.Model.Wallet>();	// ユーザーID/通貨名/スロット
-		public List<string> transactions = new List<string>();	// 通貨名/トランザクションID
+		public List<string> transactions = new List<string>();	// 通貨名/トランザクションID, 通貨名/使ったレシート
 		public List<Matchmaking.GatheringData> gatherings = new List<Matchmaking.GatheringData>();
 		public Dictionary<string, string> variables = new Dictionary<string, string>();	// ユーザーID/変数名 → 値
 

@@ -1,5 +1,5 @@
 // GS2 SDK の Gs2.Money (有償・無償通貨のウォレット, レシート検証) の代役.
-// レシート検証: 課金の代役はレシートを出さないので, サーバーが知るレシートはなく, 検証は必ず失敗する.
+// レシート検証: 課金の代役 (UnityEngine.Purchasing) が出したレシートだけが通り, 二度目は使用済み (Conflict).
 using System.Collections;
 using Gs2.Core.Exception;
 using Gs2.Core.Model;
@@ -107,8 +107,17 @@ namespace Gs2.Money
 		{
 			return Gs2Server.Call<VerifyResult>(credential, callback, data =>
 			{
-				Find(data, request.accessToken, request.moneyName, request.slot);
-				throw new Gs2Exception("BadRequest: unknown receipt");
+				var wallet = Find(data, request.accessToken, request.moneyName, request.slot);
+				if (!UnityEngine.Purchasing.UnityPurchasing.IssuedReceipts.Contains(request.receipt))
+				{
+					throw new Gs2Exception("BadRequest: unknown receipt");
+				}
+				if (data.transactions.Contains(request.moneyName + "/" + request.receipt))
+				{
+					throw new ConflictException("receipt already used");
+				}
+				data.transactions.Add(request.moneyName + "/" + request.receipt);
+				return new VerifyResult { item = wallet };
 			});
 		}
 	}

@@ -101,12 +101,20 @@ namespace UnityEngine
 			time = unscaledTime = 0;
 			Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = Time.smoothDeltaTime = 0f;
 			Time.timeScale = 1f; Time.frameCount = 0;
+			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Input.Reset();
 		}
 
 		public static void Tap(Vector2 screenPosition) => Input.tap = screenPosition;
 		public static void PressKey(KeyCode key) => Input.pressed.Add(key);
 		public static void Pause(bool paused) => SendAll("OnApplicationPause", paused);
+		// 端末の回転: 画面の縦横を合わせ, シーンの向きのイベントとして聞き手の OnChangeDeviceOrientation を呼ぶ (その結線はシーンファイルにあり src には無い)
+		public static void Rotate(DeviceOrientation orientation)
+		{
+			var portrait = orientation == DeviceOrientation.Portrait || orientation == DeviceOrientation.PortraitUpsideDown;
+			if (portrait != Screen.height > Screen.width) Screen.SetResolution(Screen.height, Screen.width, true);
+			SendAll("OnChangeDeviceOrientation", orientation);
+		}
 
 		// ---- オブジェクトの状態とメッセージ ----
 

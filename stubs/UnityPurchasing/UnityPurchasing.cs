@@ -1,6 +1,7 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): the billing service. It initializes with the
 // products the builder was given and answers every purchase unpaid (PaymentDeclined). Only a test's
-// own call (UnityPurchasing.PayNextPurchaseForTest) makes one purchase succeed with a receipt.
+// own call (UnityPurchasing.PayNextPurchaseForTest) makes one purchase succeed with a receipt; the receipts
+// it issued are kept where the Gs2 stand-in's receipt check finds them. Prices come from Prices (the host's catalogue).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -144,6 +145,9 @@ namespace UnityEngine.Purchasing
 		// 店の値段表 (商品ID → 価格). ホストかテストが設定する. 無い商品は 0.
 		public static readonly Dictionary<string, decimal> Prices = new Dictionary<string, decimal>();
 
+		// 出したレシート (Gs2 の代役のレシート検証が見る)
+		internal static readonly HashSet<string> IssuedReceipts = new HashSet<string>();
+
 		private static bool payNextPurchase;
 
 		/// <summary>テストだけが呼ぶ: 次の購入一件を支払い済みにする.</summary>
@@ -200,6 +204,7 @@ namespace UnityEngine.Purchasing
 			}
 			product.transactionID = Guid.NewGuid().ToString("N");
 			product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
+			UnityPurchasing.IssuedReceipts.Add(product.receipt);
 			pendingTransactions.Add(product.transactionID);
 			if (listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product }) == PurchaseProcessingResult.Complete)
 			{

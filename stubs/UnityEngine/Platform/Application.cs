@@ -1,4 +1,4 @@
-// Unity の Application の代役. 決まった値を返し, OpenURL はアドレスをログに出し, Quit は実行を終わらせる.
+// Unity の Application の代役. 決まった値を返し (通信状態はホストが変えられる), OpenURL はアドレスをログに出し, Quit は実行を終わらせる.
 namespace UnityEngine
 {
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
@@ -17,7 +17,7 @@ namespace UnityEngine
 		public static string version => "1.0.0";
 		public static bool genuine => true;
 		public static bool genuineCheckAvailable => true;
-		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
 		public static SystemLanguage systemLanguage => SystemLanguage.Japanese;
 		public static int targetFrameRate { get; set; } = -1;
 

@@ -1,0 +1,218 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// 起動から Main までと, Main の保存・メニュー・画面の向き・言語・時間グループ (issue 6)
+public class StartJobsTests
+{
+	public StartJobsTests()
+	{
+		TestGame.NewRun();
+	}
+
+	static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+	// シーンファイルの値 (private なシリアライズ値) を読み書きする
+	static FieldInfo FieldOf(object target, string name)
+	{
+		for (var t = target.GetType(); ; t = t.BaseType)
+			if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
+	}
+
+	static object Field(object target, string name) => FieldOf(target, name).GetValue(target);
+
+	static void SetField(object target, string name, object value) => FieldOf(target, name).SetValue(target, value);
+
+	// カットインを飛ばし, 窓を閉じるクリップの終わりのイベントを送る
+	static void SkipCutIns()
+	{
+		if (Find<CutInManager>() is CutInManager cutIn)
+		{
+			cutIn.OnSkip();
+			foreach (var receiver in cutIn.gameObject.GetComponentsInChildren<AnimationEventReceiver>()) receiver.OnEvent1();
+		}
+	}
+
+	static bool EnemyAppeared() { SkipCutIns(); return Find<EnemyManager>()?.Enemy != null; }
+
+	[Fact]
+	public void BootSetsBackKeyToExitDialogAndStartsSRDebugger()
+	{
+		typeof(SRDebug).GetProperty("IsInitialized").SetValue(null, false);
+		TestGame.Boot("Story");
+		Assert.True(SRDebug.IsInitialized);
+		Host.PressKey(KeyCode.Escape);
+		Assert.True(TestGame.RunUntil(() => Find<ApplicationExitConfirmDialogManager>() != null, 10));
+	}
+
+	[Fact]
+	public void NewPlayerGetsStoryAndReturningPlayerGoesToMain()
+	{
+		TestGame.Boot("Story");
+		Assert.NotNull(Find<StoryManager>());
+		Assert.True(LocalCacheManager.Load(Const.FirstPlayTag, false));
+
+		GameDataManager.SaveGameData();
+		TestGame.Restart();
+		TestGame.Boot("Story");
+		Assert.Null(Find<StoryManager>());
+		Assert.NotNull(Find<GameManager>());
+	}
+
+	[Fact]
+	public void TitleOpensInheritanceAndATapFadesIntoMain()
+	{
+		TestGame.Boot("Title");
+		var title = Find<TitleManager>();
+		title.OnShowInheritance();
+		Assert.True(TestGame.RunUntil(() => Find<InheritanceDialogManager>() != null, 10));
+
+		Host.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+		Host.Step(TestGame.Frame);
+		Assert.True(Param((Animator)Field(title, "animator"), "BeginTransition"));
+		title.OnTransition();
+		Assert.True(TestGame.RunUntil(() => Find<GameManager>() != null, 120));
+	}
+
+	[Fact]
+	public void FirstPlayRunsTutorialCutInThenTheStage()
+	{
+		LocalCacheManager.Save(Const.FirstPlayTag, true);
+		TestGame.Boot("Main");
+		Assert.True(TestGame.RunUntil(() => Find<CutInManager>() != null, 30));
+		Assert.Null(Find<EnemyManager>().Enemy);
+		Assert.True(TestGame.RunUntil(EnemyAppeared, 600));
+	}
+
+	[Fact]
+	public void MainSavesEveryMinuteAndOnPauseAndTheNextStartResumes()
+	{
+		var data = GameDataManager.GameData;
+		data.stageCount = 4;
+		data.point = InfiniteFloat.CreateInstance(1234);
+		GameDataManager.SaveGameData();
+		TestGame.Restart();
+		TestGame.Boot("Main");
+		Assert.Equal(4, Find<StageManager>().StageCount);
+		Same(1234, Find<PointManager>().OwnPoint);
+
+		// 60 秒ごとの保存
+		Find<PointManager>().AddPoint(InfiniteFloat.CreateInstance(1000));
+		Host.Step(59, 1f);
+		Same(1234, Saved().point);
+		Host.Step(2, 1f);
+		Same(2234, Saved().point);
+
+		// 一時停止で保存し, 次の起動はそれを読む
+		Find<PointManager>().AddPoint(InfiniteFloat.CreateInstance(1000));
+		Host.Pause(true);
+		Same(3234, Saved().point);
+		TestGame.Restart();
+		TestGame.Boot("Main");
+		Same(3234, Find<PointManager>().OwnPoint);
+		Assert.Equal(4, Find<StageManager>().StageCount);
+	}
+
+	static void Same(float expected, InfiniteFloat actual) => Assert.True(actual >= expected && actual <= expected, actual.ToString());
+
+	static GameData Saved()
+	{
+		var bytes = System.Convert.FromBase64String(DataManager.Load<string>(Const.GameDataTag));
+		return (GameData)new System.Runtime.Serialization.DataContractSerializer(typeof(GameData)).ReadObject(new System.IO.MemoryStream(bytes));
+	}
+
+	static bool Param(Animator animator, string name) =>
+		((System.Collections.Generic.Dictionary<string, object>)Field(animator, "parameters")).TryGetValue(name, out var v) && (bool)v;
+
+	[Fact]
+	public void UpgradeMenuOpensSwitchesTabsAndCloses()
+	{
+		TestGame.Boot("Main");
+		var menu = Find<MenuManager>();
+		var panel = (Animator)Field(menu, "landscapeUpgradePanelAnimator");
+		((Button)Field(menu, "landscapeMenuButton")).onClick.Invoke();
+		Assert.True(menu.IsOpen);
+		Assert.True(panel.gameObject.activeSelf && Param(panel, "IsOpen"));
+
+		((Button[])Field(menu, "landscapeTabButtonArray"))[2].onClick.Invoke();
+		var panels = (RectTransform[])Field(menu, "landscapeUpgradePanelArray");
+		Assert.Equal(2, menu.OpenIndex);
+		Assert.Equal(new[] { false, false, true, false, false }, panels.Select(p => p.gameObject.activeSelf));
+
+		menu.OnCloseMenu();
+		Assert.False(menu.IsOpen || Param(panel, "IsOpen"));
+		menu.OnClosedMenu();
+		Assert.False(panel.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void DeviceRotationMovesTheOpenMenuToTheOtherLayout()
+	{
+		TestGame.Boot("Main");
+		var menu = Find<MenuManager>();
+		((Button)Field(menu, "landscapeMenuButton")).onClick.Invoke();
+		((Button[])Field(menu, "landscapeTabButtonArray"))[4].onClick.Invoke();
+
+		Host.Rotate(DeviceOrientation.Portrait);
+		var portraitPanels = (Animator[])Field(menu, "portraitUpgradePanelAnimatorArray");
+		Assert.Equal(new[] { false, false, false, false, true }, portraitPanels.Select(p => p.gameObject.activeSelf));
+		Assert.True(Param(portraitPanels[4], "IsOpen"));
+
+		Host.Rotate(DeviceOrientation.LandscapeLeft);
+		Assert.True(Screen.width > Screen.height);
+		var panel = (Animator)Field(menu, "landscapeUpgradePanelAnimator");
+		Assert.True(panel.gameObject.activeSelf && Param(panel, "ImmediateShow"));
+		Assert.True(((RectTransform[])Field(menu, "landscapeUpgradePanelArray"))[4].gameObject.activeSelf);
+		Host.Rotate(DeviceOrientation.Portrait);
+	}
+
+	[Fact]
+	public void LocalizersShowTheSavedLanguage()
+	{
+		DataManager.Save(Const.LanguageDataTypeTag, (int)LanguageDataType.CN);
+		TestGame.Boot("Main");
+		var go = new GameObject("Localized");
+		go.SetActive(false);
+		var text = go.AddComponent<TextLocalizer>();
+		var image = go.AddComponent<ImageLocalizer>();
+		var fonts = (TextFontLocalizeData[])Field(text, "localizeDataArray");
+		foreach (var f in fonts) foreach (TextLocalizeData d in (TextLocalizeData[])Field(f, "textLocalizeDataArray")) SetField(d, "localizeTextId", 6002);
+		go.SetActive(true);
+
+		var shown = ((TextLocalizeData[])Field(fonts[0], "textLocalizeDataArray"))[0].TextArray[0];
+		Assert.Equal(LanguageManager.Instance.GetWordUI(6002), shown.text);
+		Assert.NotEqual("閉じる", shown.text);
+		Assert.NotNull(shown.font);
+		Assert.Same(((Font[])Field(fonts[0], "localizeFontArray"))[1], shown.font);
+		var imageData = ((ImageLocalizeData[])Field(image, "localizeDataArray"))[0];
+		Assert.NotNull(((Image)Field(imageData, "image")).sprite);
+		Assert.Same(((Sprite[])Field(imageData, "localizeSpriteArray"))[1], ((Image)Field(imageData, "image")).sprite);
+	}
+
+	[Fact]
+	public void TimeGroupsFreezeAndRestore()
+	{
+		TestGame.Boot("Main");
+		var go = new GameObject("EnemyBody");
+		go.SetActive(false);
+		var animator = go.AddComponent<Animator>();
+		var managed = go.AddComponent<TimeManagedAnimator>();
+		SetField(managed, "group", TimeGroup.Enemy);
+		go.SetActive(true);
+		var done = false;
+		TimeManager.Instance.CreateWaitForSeconds(TimeGroup.Enemy, 0.5f, () => done = true);
+
+		// 当たりの硬直: グループを止め, 戻す
+		var groups = new[] { TimeGroup.PlayerPosition, TimeGroup.Enemy, TimeGroup.EnemyPosition };
+		TimeManager.Instance.ChangeTimeScale(0f, groups);
+		Host.Step(60, TestGame.Frame);
+		Assert.False(done);
+		Assert.Equal(0f, animator.speed);
+		TimeManager.Instance.ChangeTimeScale(1f, groups);
+		Assert.Equal(1f, animator.speed);
+		Assert.True(TestGame.RunUntil(() => done, 40));
+	}
+}
