@@ -147,6 +147,8 @@ public static class Scenes
 		foreach (var name in new[] { "specialItemEarnPointNow", "specialItemSkillRecovery", "specialItemAutoTap", "specialItemDoublePoint", "specialItemBomb" })
 			Of<GameMoneyManager>(root).OnUpdateOwnCount.AddListener((UnityEngine.Events.UnityAction<int>)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<int>), Get(special, name), "CheckInteractable"));
 		foreach (var skill in skills) ((UnityEngine.Events.UnityEvent)Get(skill, "onUseOrRecovery")).AddListener(special.OnCheckSkill);
+		// アップカウントのトグルは x1, x10, x100 の 3 つ (プレイヤーとコンパニオン)
+		foreach (var group in root.GetComponentsInChildren<UpCountToggleGroup>(true)) Set(group, "toggleArray", Kids<UnityEngine.UI.Toggle>(group.gameObject, "Toggle", 3));
 		// 弾のプレハブ
 		foreach (var name in new[] { "bulletPrefab", "criticalBulletPrefab", "laserBulletPrefab", "machineGunBulletPrefab", "cutterBulletPrefab" })
 			Set(player, name, Prefab<Bullet>("Bullets/" + name, typeof(Rigidbody2D), typeof(Collider2D), typeof(Animator)));

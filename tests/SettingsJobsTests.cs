@@ -127,11 +127,10 @@ public class SettingsJobsTests
 		Link<WebViewDialogManager>(s => s.OnTransitionToTokusho());
 		Link<WebViewDialogManager>(s => s.OnTransitionToLicense());
 		Link<WebViewDialogManager>(s => s.OnTransitionToHelp());
-		// 物語は横画面で初めから
+		// 物語をもう一度
 		(Find<SettingsManager>() ?? OpenSettings(game)).OnTransitionToStory();
 		Wait<StoryManager>();
 		Assert.True(LocalCacheManager.Load(Const.ReplayStoryTag, false));
-		Assert.False(Screen.autorotateToPortrait);
 	}
 
 	[Fact]

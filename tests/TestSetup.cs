@@ -57,5 +57,6 @@ static class TestGame
 			typeof(GameMoneyWalletManager).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		ShopManager.storeController = null;
 		ShopManager.storeExtensionProvider = null;
+		GameLogic.AllReset();
 	}
 }
