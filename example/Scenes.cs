@@ -67,6 +67,10 @@ public static class Scenes
 		// ストアに登録した商品の値段 (ストアの商品カタログ). 課金の代役はここから値段を出す
 		foreach (var (id, price) in new[] { ("Gem1", 120m), ("Gem2", 610m), ("Gem3", 1220m), ("Gem4", 4900m), ("Gem5", 9800m), ("SpecialPack", 480m) })
 			UnityEngine.Purchasing.UnityPurchasing.Prices[id] = price;
+		// Gs2 のサーバーに登録した商品 (レシート検証で有償通貨を加える数)
+		var counts = new[] { PurchaseConst.Gem1Count, PurchaseConst.Gem2Count, PurchaseConst.Gem3Count, PurchaseConst.Gem4Count, PurchaseConst.Gem5Count, PurchaseConst.GemSpecialPackCount };
+		for (int i = 0; i < counts.Length; i++)
+			Gs2.Money.Gs2MoneyClient.ProductCounts[PurchaseConst.ConsumableItems[i].productId] = counts[i];
 		Host.RegisterScene("Shop", root =>
 		{
 			// 商品ごとのボタンと値段. スペシャルパックのボタンはスペシャルパックの表示の中. 失敗はお知らせに出す
@@ -85,12 +89,19 @@ public static class Scenes
 			shop.onPurchaseFailedEvent.AddListener(information.OnUpdateInfomation);
 			shop.onInitializePurchaserFailedEvent.AddListener(information.OnUpdateInfomation);
 		});
+		Host.RegisterScene("MissionDialog", root =>
+		{
+			// 次のミッションを待つ枠は出るクリップと残り時間の文字を持つ
+			var waiting = ((RectTransform)Get(root.AddComponent<MissionDialogManager>(), "waitingNodePrefab")).gameObject;
+			waiting.AddComponent<Animator>();
+			Child(waiting, "RemainingTime").AddComponent<UnityEngine.UI.Text>();
+		});
 		foreach (var (name, type) in new[]
 		{
 			("AchievementDialog", typeof(AchievementDialogManager)), ("ApplicationExitConfirmDialog", typeof(ApplicationExitConfirmDialogManager)),
 			("ComebackBonusConfirmDialog", typeof(ComebackBonusConfirmDialogManager)), ("CompanionDetailsDialog", typeof(CompanionDetailsDialogManager)),
 			("CreditDialog", typeof(CreditDialogManager)), ("DetonatingTagConfirmDialog", typeof(DetonatingTagConfirmDialogManager)),
-			("InheritanceDialog", typeof(InheritanceDialogManager)), ("MissionDialog", typeof(MissionDialogManager)), ("NewArea", typeof(NewAreaManager)),
+			("InheritanceDialog", typeof(InheritanceDialogManager)), ("NewArea", typeof(NewAreaManager)),
 			("PlayerDetailsDialog", typeof(PlayerDetailsDialogManager)), ("ReviewRequestDialog", typeof(ReviewRequestDialogManager)),
 			("ShareDialog", typeof(ShareDialogManager)), ("StageLimitDialog", typeof(StageLimitDialogManager)), ("StatisticsDialog", typeof(StatisticsDialogManager)),
 			("WebViewDialog", typeof(WebViewDialogManager)),
@@ -180,12 +191,18 @@ public static class Scenes
 
 		// キャンバスは UI カメラで描く
 		foreach (var canvas in (Canvas[])Get(Of<CanvasManager>(root), "canvasArray")) canvas.worldCamera = Of<UICameraManager>(root).Camera;
-		// ダメージの数字は文字を子に持つ
+		// ダメージの数字は動く文字を子に持つ
 		foreach (var name in new[] { "damageEffectPrefab", "criticalDamageEffectPrefab" })
-			Child(((Component)Get(Of<DamageEffectManager>(root), name)).gameObject, "Text").AddComponent<UnityEngine.UI.Text>();
+			Add(Child(((Component)Get(Of<DamageEffectManager>(root), name)).gameObject, "Text"), typeof(UnityEngine.UI.Text), typeof(TypefaceAnimator));
 
 		var stage = Of<StageManager>(root);
 		Set(stage, "voiceListRevenge", Voices("revenge"));
+		// 背景とテロップはシーンに一つ. ステージが変わると背景と BGM を替える
+		foreach (var owner in new Component[] { game, stage }) { Set(owner, "backgroundManager", background); Set(owner, "telopManager", Of<TelopManager>(root)); }
+		stage.OnUpdateStage.AddListener(background.OnUpdateBackground);
+		// プレイヤーの強化の残り時間ゲージ (EnhancementCategory ごと)
+		var gauges = Child(player.gameObject, "EnhancementGauge");
+		Set(gauges.AddComponent<EnhancementGaugeManager>(), "gaugeArray", Kids<GaugeY>(gauges, "Gauge", Enum.GetValues(typeof(EnhancementCategory)).Length));
 		// 親ごと表示を切り替えるボタンと文字は, それぞれパネルの中にある
 		InPanels(game, "comebackBonusButtonArray");
 		InPanels(stage, "reincarnationButtonArray");
@@ -193,8 +210,17 @@ public static class Scenes
 
 		// 敵とコンパニオンのプレハブは Animator を持つ. 敵には弾の当たる所, コンパニオンには自分の弾のプレハブ
 		foreach (var d in Sheet<EnemyData>(Const.EnemyDataSheet)) Hittable(Prefab<Enemy>("Enemies/" + d.prefabName, typeof(Animator)));
-		foreach (var d in Sheet<BossData>(Const.BossDataSheet)) Hittable(Prefab<Boss>("Bosses/" + d.prefabName, typeof(Animator)));
-		foreach (var d in Sheet<SubEnemyData>(Const.SubEnemyDataSheet)) Hittable(Prefab<SubEnemy>("SubEnemies/" + d.prefabName, typeof(Animator)));
+		// コンパニオンを解放するステージのボスは EnemyCompanion (捕まえる演出のクリップのイベントを受ける)
+		var companionBosses = Sheet<StageEnemyData>(Const.StageEnemyDataSheet).Where(s => s.releaseCompanionId > 0).SelectMany(s => s.bossesId.Split(',')).ToList();
+		foreach (var d in Sheet<BossData>(Const.BossDataSheet))
+			Hittable(companionBosses.Contains(d.id.ToString()) ? Prefab<EnemyCompanion>("Bosses/" + d.prefabName, typeof(Animator), typeof(AnimationEventReceiver)) : Prefab<Boss>("Bosses/" + d.prefabName, typeof(Animator)));
+		// サブエネミーの種類はプレハブ名から (sub_player_power なら PlayerPower. 通常とボーナスは Normal)
+		foreach (var d in Sheet<SubEnemyData>(Const.SubEnemyDataSheet))
+		{
+			var sub = Prefab<SubEnemy>("SubEnemies/" + d.prefabName, typeof(Animator));
+			Hittable(sub);
+			Set(sub, "subEnemyType", Enum.TryParse(d.prefabName.Substring(4).Replace("_", ""), true, out SubEnemyType type) ? type : SubEnemyType.Normal);
+		}
 		foreach (var d in Sheet<CompanionEvolutionData>(Const.CompanionEvolutionDataSheet))
 		{
 			var bullet = Prefab<CompanionBullet>("CompanionBullets/" + d.prefabName, typeof(Rigidbody2D), typeof(Collider2D));

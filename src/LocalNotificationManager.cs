@@ -31,10 +31,14 @@ public class LocalNotificationManager : SingletonMonoBehaviour<LocalNotification
 	}
 
 	/// <summary>
-	/// 初回 (チュートリアル後) に通知を登録して有効にする
+	/// 初回 (チュートリアル後) に, 設定が許せば通知を登録して有効にする
 	/// </summary>
 	public void RegisterNotification()
 	{
+		if (!DataManager.LoadOrDefault(Const.LocalNotificationTag, true))
+		{
+			return;
+		}
 		Debug.Log("LocalNotification: registered");
 		Enable();
 	}

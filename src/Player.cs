@@ -92,6 +92,11 @@ public class Player : SingletonMonoBehaviour<Player>
 		{
 			power = status;
 			UpdateAldafenLevel(level, !isInitialize);
+			// 案内どおり強化したら, 次はメニューを閉じる案内
+			if (!isInitialize && SingletonMonoBehaviour<TutorialManager>.Instance.Type == TutorialType.UpgradeAldafenUpgradeButton)
+			{
+				SingletonMonoBehaviour<TutorialManager>.Instance.ShowGuid(TutorialType.UpgradeAldafenMenuCloseButton);
+			}
 		});
 		GameLogic.OnUpdatePlayerAttack += () =>
 		{
@@ -100,6 +105,14 @@ public class Player : SingletonMonoBehaviour<Player>
 		};
 		AddUpgrade(upgradeAldafen);
 		GameLogic.OnUpdatePlayerUpgradeCost += () => UpdateUpgrade(upgradeAldafen);
+		// 案内を終えるまでは, 強化できるポイントが貯まったらアルダフェン強化の案内を始める
+		pointManager.OnUpdatePoint.AddListener(point =>
+		{
+			if (GameDataManager.GameData.lastTutorialType < TutorialType.EndUpgradeAldafen && SingletonMonoBehaviour<TutorialManager>.Instance.Type == TutorialType.None && point >= GameLogic.PlayerAttackCost(upgradeAldafen.Level, 1))
+			{
+				SingletonMonoBehaviour<TutorialManager>.Instance.BeginUpgradeAldafen();
+			}
+		});
 
 		// スキル
 		InitializeSkill(1, upgradeLaser, laserNodeArray, gameData.skillLaserLevel, GameLogic.PlayerSkillLaser, GameLogic.PlayerSkillLaserCost, Const.SkillLockLevelLaser, -1, skill =>

@@ -1,5 +1,5 @@
 // GS2 SDK の Gs2.Money (有償・無償通貨のウォレット, レシート検証) の代役.
-// レシート検証: 課金の代役 (UnityEngine.Purchasing) が出したレシートだけが通り, 二度目は使用済み (Conflict).
+// レシート検証: 課金の代役 (UnityEngine.Purchasing) が出したレシートだけが通り, その商品の数を有償で加える. 二度目は使用済み (Conflict).
 using System.Collections;
 using Gs2.Core.Exception;
 using Gs2.Core.Model;
@@ -45,6 +45,12 @@ namespace Gs2.Money
 
 	public class Gs2MoneyClient
 	{
+		// サーバーに登録した商品 (商品ID → 有償通貨の数). ホストが設定する
+		public static readonly System.Collections.Generic.Dictionary<string, int> ProductCounts = new System.Collections.Generic.Dictionary<string, int>();
+
+		[System.Serializable]
+		class Receipt { public string Payload; }
+
 		IGs2Credential credential;
 
 		public Gs2MoneyClient(IGs2Credential credential)
@@ -117,6 +123,9 @@ namespace Gs2.Money
 					throw new ConflictException("receipt already used");
 				}
 				data.transactions.Add(request.moneyName + "/" + request.receipt);
+				// 検証が通ったレシートの商品の数だけ有償で加える (サーバーの商品設定)
+				int count;
+				if (ProductCounts.TryGetValue(UnityEngine.JsonUtility.FromJson<Receipt>(request.receipt).Payload, out count)) wallet.paid += count;
 				return new VerifyResult { item = wallet };
 			});
 		}

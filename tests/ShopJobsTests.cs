@@ -1,0 +1,262 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// 課金, ゲームマネー, 特別アイテム, 広告, オンラインサービスの仕事 (issue 10)
+public class ShopJobsTests
+{
+	internal static ShopManager OpenShop()
+	{
+		// Gs2 のアカウント作成とログインが済むまで待ってから店を開く
+		TestGame.Boot("Main");
+		Host.Step(60, TestGame.Frame);
+		Object.FindObjectOfType<GameManager>().OnOpenShop();
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<ShopManager>() != null));
+		return Object.FindObjectOfType<ShopManager>();
+	}
+
+	static string[] Texts(Component c) => c.gameObject.GetComponentsInChildren<Text>(true).Select(t => t.text).ToArray();
+
+	[Fact]
+	public void ShopSellsPacksForPaidPurchasesOnly()
+	{
+		TestGame.NewRun();
+		var shop = OpenShop();
+		var gem1 = shop.productUISets.First(s => s.itemId == AldafenPurchasing.ProductType.Gem1);
+		Assert.Equal("¥120", gem1.priceText.text);
+
+		// 店が払わない購入: 失敗のお知らせが出て, 何も増えない
+		gem1.button.onClick.Invoke();
+		Host.Step(3, TestGame.Frame);
+		Assert.Contains(LanguageManager.Instance.GetWordUI(30014), Texts(Object.FindObjectOfType<PurchaseInformation>()));
+		Assert.Equal(0, GameMoneyWalletManager.OwnGameMoney);
+
+		// 払われたスペシャルパック: レシートを Gs2 で確かめ, ゲームマネーが増え, パックは隠れる
+		UnityPurchasing.PayNextPurchaseForTest();
+		shop.productUISets.First(s => s.itemId == AldafenPurchasing.ProductType.SpecialPack).button.onClick.Invoke();
+		Assert.True(TestGame.RunUntil(() => !shop.SpecialPackArray[0].activeSelf, 60));
+		Assert.Equal(PurchaseConst.GemSpecialPackCount, GameMoneyWalletManager.OwnGameMoney);
+		Assert.True(GameDataManager.GameData.isPurchasedSpecialPack);
+	}
+}
+
+public class SpecialItemJobsTests
+{
+	static object Field(object o, string name)
+	{
+		for (var t = o.GetType(); t != null; t = t.BaseType)
+			if (t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly) is var f && f != null) return f.GetValue(o);
+		return null;
+	}
+
+	// 特別アイテムの最初の (横画面の) ボタン
+	static Button ItemButton(string item) => ((SpecialItemNode)((System.Collections.IList)Field(Field(SpecialItemManager.Instance, item), "nodeList"))[0]).Button;
+
+	[Fact]
+	public void SpecialItemsDoTheirWorkAndTakeTheirCost()
+	{
+		TestGame.NewRun();
+		TestGame.Boot("Main");
+		Host.Step(60, TestGame.Frame);
+		Assert.False(ItemButton("specialItemBomb").interactable);
+		GameMoneyManager.Instance.Charge(1000);
+		Assert.True(ItemButton("specialItemBomb").interactable);
+
+		var point = PointManager.Instance.OwnPoint.ToFloat();
+		ItemButton("specialItemEarnPointNow").onClick.Invoke();
+		Assert.True(PointManager.Instance.OwnPoint.ToFloat() > point);
+		var bombs = GameDataManager.GameData.bombItemCount;
+		ItemButton("specialItemBomb").onClick.Invoke();
+		Assert.Equal(bombs + 2, GameDataManager.GameData.bombItemCount);
+		ItemButton("specialItemDoublePoint").onClick.Invoke();
+		Assert.True(GameDataManager.GameData.isEnableSpecialItemDoublePoint);
+
+		var skill = Object.FindObjectOfType<Skill>();
+		skill.OnUseSkill();
+		Assert.True(skill.IsCooldowning);
+		Assert.True(ItemButton("specialItemSkillRecovery").interactable);
+		ItemButton("specialItemSkillRecovery").onClick.Invoke();
+		Assert.False(skill.IsCooldowning);
+
+		ItemButton("specialItemAutoTap").onClick.Invoke();
+		Assert.Equal(1000 - 60 - 150 - 100 - 30 - 30, GameMoneyWalletManager.OwnGameMoney);
+		Host.Step(60, TestGame.Frame);
+
+		// 自動タップは起動し直しても続く
+		TestGame.Restart();
+		TestGame.Boot("Main");
+		Host.Step(2, TestGame.Frame);
+		Assert.InRange(Object.FindObjectOfType<SpecialItemAutoTap>().RemainingTime, 3500f, 3600f);
+		Assert.True((bool)Field(Player.Instance, "isAutoTap"));
+	}
+}
+
+public class ServiceJobsTests
+{
+	// 実行中にコンソール (Debug.Log の先) に出たもの
+	static string Logged(Action run)
+	{
+		var old = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(log);
+		try { run(); } finally { Console.SetOut(old); }
+		return log.ToString();
+	}
+
+	[Fact]
+	public void WalletKeepsFreeAndPaidApartEncryptedWithBackup()
+	{
+		TestGame.NewRun();
+		// 有償は店の購入 (Gs2 のレシート検証でサーバーの財布にも入る), 無償は報酬
+		UnityPurchasing.PayNextPurchaseForTest();
+		ShopJobsTests.OpenShop().productUISets.First(s => s.itemId == AldafenPurchasing.ProductType.Gem1).button.onClick.Invoke();
+		Assert.True(TestGame.RunUntil(() => GameMoneyWalletManager.OwnGameMoney == PurchaseConst.Gem1Count, 60));
+		GameMoneyManager.Instance.Charge(50);
+		// 有償から先に使い, Gs2 に伝える
+		GameMoneyManager.Instance.SubCount(120, ConsumeType.SpecialItem);
+		int? serverPaid = null;
+		Host.Step(5, TestGame.Frame);
+		Gs2RequestManager.Instance.GetGameMoney(w => serverPaid = w.Paid);
+		Assert.True(TestGame.RunUntil(() => serverPaid != null, 30));
+		Assert.Equal(0, serverPaid);
+		var saved = DataManager.Load<string>("Wallet");
+		Assert.DoesNotContain("payd", saved);
+		var wallet = AvoEx.AesEncryptor.DecryptString(saved).XMLToData<GameMoneyWalletManager.Wallet>();
+		Assert.Equal((0, 30), (wallet.payd, wallet.free));
+
+		// 壊れた財布はバックアップから読む
+		DataManager.Save("Wallet", "broken");
+		TestGame.Restart();
+		Assert.Equal(30, GameMoneyWalletManager.OwnGameMoney);
+	}
+
+	[Fact]
+	public void AdsKeepTheirIntervalAndPurchasedOptOuts()
+	{
+		TestGame.NewRun();
+		TestGame.Boot("Main");
+		Host.Step(60, TestGame.Frame);
+		var ads = AdManager.Instance;
+		var log = Logged(() =>
+		{
+			ads.ShowInterstitial();
+			Host.Step(5, TestGame.Frame);
+			ads.ShowInterstitial();
+			Host.Step(5, TestGame.Frame);
+		});
+		Assert.Single(log.Split('\n'), l => l.Contains("[GoogleMobileAds] interstitial"));
+
+		bool? watched = null;
+		ads.ShowRewardVideo(r => watched = r);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(TestGame.RunUntil(() => watched != null, 10));
+		Assert.True(watched);
+		Assert.Equal(1f, Time.timeScale);
+
+		// 広告を消す購入と動画を飛ばす購入の後
+		GameDataManager.GameData.isSkipRewardVideo = true;
+		watched = null;
+		ads.ShowRewardVideo(r => watched = r);
+		Assert.True(watched);
+		GameDataManager.GameData.isDeleteAd = true;
+		GameManager.Instance.SaveData();
+		TestGame.Restart();
+		log = Logged(() =>
+		{
+			TestGame.Boot("Main");
+			Host.Step(60, TestGame.Frame);
+			AdManager.Instance.ShowInterstitial();
+			Host.Step(5, TestGame.Frame);
+		});
+		Assert.DoesNotContain("[GoogleMobileAds] interstitial", log);
+	}
+
+	[Fact]
+	public void Gs2AccountIsCreatedOnceAndLoggedInWithLater()
+	{
+		TestGame.NewRun();
+		TestGame.Boot("Main");
+		Host.Step(10, TestGame.Frame);
+		var userId = DataManager.Load<string>(Const.GS2AccountIDTag);
+		Assert.NotNull(userId);
+		var session = typeof(Gs2RequestManager).GetField("session", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+		Assert.NotNull(session.GetValue(Gs2RequestManager.Instance));
+
+		// 次の起動: 保存したアカウントでログインし, 偽のレシートは通らない
+		TestGame.Restart();
+		TestGame.Boot("Main");
+		bool? valid = null;
+		Gs2RequestManager.Instance.StoreReceiptCheck("{\"Store\":\"StandIn\",\"TransactionID\":\"forged\"}", r => valid = r);
+		Assert.True(TestGame.RunUntil(() => valid != null, 20));
+		Assert.False(valid);
+		Assert.NotNull(session.GetValue(Gs2RequestManager.Instance));
+		Assert.Equal(userId, Gs2RequestManager.Instance.Gs2UserId);
+		Assert.Equal(userId, DataManager.Load<string>(Const.GS2AccountIDTag));
+	}
+
+	[Fact]
+	public void AnalyticsEventsReachTheStandIns()
+	{
+		TestGame.NewRun();
+		var log = Logged(() =>
+		{
+			TestGame.Boot("Main");
+			Host.Step(60 * 4, TestGame.Frame);
+		});
+		Assert.Contains("[Analytics] Initialize {version=Ver 1.0.0", log);
+		Assert.Contains("[Analytics] TimeValidate {result=Success}", log);
+		Assert.Contains("[Adbrix] InitPlugin", log);
+		Assert.Contains("[Adbrix] firstTimeExperience GameStart", log);
+	}
+
+	[Fact]
+	public void NewerReleasedVersionOpensTheVersionUpDialog()
+	{
+		TestGame.NewRun();
+		DataManager.Save(Const.ReleasedVersionTag, "1.0.0");
+		TestGame.Boot("Main");
+		Host.Step(60 * 3, TestGame.Frame);
+		Assert.Null(Object.FindObjectOfType<VersionUpDialogManager>());
+
+		TestGame.Restart();
+		DataManager.Save(Const.ReleasedVersionTag, "1.0.1");
+		TestGame.Boot("Main");
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<VersionUpDialogManager>() != null, 60 * 3));
+		var log = Logged(() => Object.FindObjectOfType<VersionUpDialogManager>().gameObject.GetComponentsInChildren<Button>()[0].onClick.Invoke());
+		Assert.Contains("OpenURL: " + Const.VersionUpURL, log);
+	}
+
+	// チュートリアルを最後まで (カットインは飛ばす)
+	static string PlayTutorial()
+	{
+		return Logged(() =>
+		{
+			LocalCacheManager.Save(Const.FirstPlayTag, true);
+			TestGame.Boot("Main");
+			TestGame.RunUntil(() =>
+			{
+				if (Object.FindObjectOfType<CutInManager>() is CutInManager cutIn)
+				{
+					cutIn.OnSkip();
+					foreach (var receiver in cutIn.gameObject.GetComponentsInChildren<AnimationEventReceiver>()) receiver.OnEvent1();
+				}
+				return Object.FindObjectOfType<EnemyManager>()?.Enemy != null;
+			}, 60 * 60);
+		});
+	}
+
+	[Fact]
+	public void TutorialEndRegistersNotificationsUnlessTurnedOff()
+	{
+		TestGame.NewRun();
+		Assert.Contains("LocalNotification: registered", PlayTutorial());
+		TestGame.NewRun();
+		DataManager.Save(Const.LocalNotificationTag, false);
+		Assert.DoesNotContain("LocalNotification: registered", PlayTutorial());
+	}
+}
