@@ -1,0 +1,208 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+// ステージクリア, コンパニオン加入, サブエネミーの強化, 背景と BGM, カットイン, ガイドのチュートリアル
+public class StageJobsTests
+{
+	// 保存データを置いてメインを起動し, ステージが始まるまで進める
+	static StageManager BootAt(int stage, int cleared, int phase, Action before = null)
+	{
+		TestGame.NewRun();
+		var data = GameDataManager.GameData;
+		data.stageCount = stage;
+		data.clearedStageCount = cleared;
+		data.phaseCount = phase;
+		data.lastDailyBonusTime = DateTime.UtcNow.ToBinary();
+		before?.Invoke();
+		TestGame.Boot("Main");
+		TestGame.RunUntil(() => false, 240);
+		return StageManager.Instance;
+	}
+
+	static T Field<T>(object target, string name)
+	{
+		for (var type = target.GetType(); type != null; type = type.BaseType)
+			if (type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return (T)f.GetValue(target);
+		throw new MissingFieldException(name);
+	}
+
+	// 倒す (弾の当たり) と, 死んだ後のクリップのイベント
+	static void Kill(EnemyParent enemy)
+	{
+		enemy.AddDamage(InfiniteFloat.CreateInstance(1e30f), (dead, companion) => { }, true);
+		enemy.OnBeginDeadEffect();
+	}
+
+	// ボスを出して倒す. 初めてのボスは登場演出の終わりに出る
+	static void BeatBoss(StageManager stage)
+	{
+		if (stage.IsNewBoss) stage.OnEndBossAppear();
+		Assert.True(TestGame.RunUntil(() => EnemyManager.Instance.Enemy is Boss, 300));
+		Kill(EnemyManager.Instance.Enemy);
+	}
+
+	// カットインを飛ばし, 窓を閉じるクリップの終わりのイベントを送る
+	static void SkipCutIn()
+	{
+		if (Object.FindObjectOfType<CutInManager>() is CutInManager cutIn)
+		{
+			cutIn.OnSkip();
+			foreach (var receiver in cutIn.gameObject.GetComponentsInChildren<AnimationEventReceiver>()) receiver.OnEvent1();
+		}
+	}
+
+	[Fact]
+	public void StageClearEntersANewAreaWithItsCutInAndPresent()
+	{
+		var stage = BootAt(10, 9, 100);
+		BeatBoss(stage);
+		Assert.Equal(11, stage.StageCount);
+		Assert.Equal(1, CostumeTicketManager.Instance.OwnCount);
+		// 初めてのクリアはクリア演出の終わりに次へ. エリアが変わるのでカットイン, NewArea, プレゼント
+		stage.OnEndStageClear();
+		Assert.Equal(10, GameDataManager.GameData.clearedStageCount);
+		Assert.True(TestGame.RunUntil(() => { SkipCutIn(); return Object.FindObjectOfType<NewAreaManager>() != null; }, 600));
+		var area = Object.FindObjectOfType<NewAreaManager>();
+		Assert.Equal("竹林", Field<Text[]>(area, "areaNameTextArray")[0].text);
+		Assert.Equal("sky_b_a", Field<Image[]>(area, "skyImageArray")[0].sprite.name);
+		area.OnClosed();
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<PresentDialogManager>() != null, 300));
+		Assert.Equal(TutorialType.CostumeGachaMenuButton, GameDataManager.GameData.lastTutorialType);
+	}
+
+	[Fact]
+	public void StageLimitDialogAfterStage300()
+	{
+		var stage = BootAt(300, 300, 100);
+		BeatBoss(stage);
+		Assert.Equal(301, stage.StageCount);
+		// 301 はシートの始めに戻るのでエリアも変わる
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<NewAreaManager>() != null, 300));
+		Object.FindObjectOfType<NewAreaManager>().OnClosed();
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<StageLimitDialogManager>() != null, 300));
+		Assert.False(stage.IsBoss);
+	}
+
+	[Fact]
+	public void CompanionBossJoinsAndTheReviewIsRequested()
+	{
+		var stage = BootAt(15, 14, 100);
+		BeatBoss(stage);
+		// 捕まえる演出のクリップのイベント
+		var events = Assert.IsType<EnemyCompanion>(EnemyManager.Instance.Enemy).GetComponent<AnimationEventReceiver>();
+		events.OnEvent1();
+		events.OnEvent2();
+		var telop = Field<Text[]>(Object.FindObjectOfType<TelopManager>(), "infoTextArray")[0];
+		Assert.True(TestGame.RunUntil(() => telop.text == "狸が仲間になった!", 60));
+		Assert.Null(CompanionManager.Instance.ReleaseCompanion(2));
+		Assert.True(TestGame.RunUntil(() => stage.StageCount == 16, 300));
+		stage.OnEndStageClear();
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<ReviewRequestDialogManager>() != null, 300));
+	}
+
+	[Fact]
+	public void SpecialSideEnemyGivesA30SecondBoost()
+	{
+		// ステージ 3 から強化のサブエネミー. 出る率を上げておく
+		BootAt(3, 2, 0, () => GameLogic.PowerUp(PowerUpExecutor.ReincarnationAccessory, 1, PowerUpState.Overwrite, PowerUpCategory.EnhancementSubEnemy, 50f));
+		SubEnemy sub;
+		for (var i = 0; (sub = Object.FindObjectOfType<SubEnemy>())?.SubEnemyType != SubEnemyType.PlayerPower; i++)
+		{
+			Assert.True(i < 3000);
+			if (sub != null && sub.SubEnemyType != SubEnemyType.Normal)
+			{
+				Kill(sub);
+				Object.Destroy(sub.gameObject);
+			}
+			Host.Step(TestGame.Frame);
+		}
+		var attack = GameLogic.PlayerAttack(100);
+		Kill(sub);
+		Assert.Equal(2f, (GameLogic.PlayerAttack(100) / attack).ToFloat(), 3);
+		var gauge = Field<GaugeY[]>(Player.Instance.gameObject.GetComponentsInChildren<EnhancementGaugeManager>()[0], "gaugeArray")[(int)EnhancementCategory.PlayerPower - 1];
+		Host.Step(60 * 15, TestGame.Frame);
+		Assert.Equal(0.5f, Field<float>(gauge, "percentage"), 1);
+		Host.Step(60 * 16, TestGame.Frame);
+		Assert.Equal(1f, (GameLogic.PlayerAttack(100) / attack).ToFloat(), 3);
+		Assert.False(gauge.gameObject.activeSelf);
+		Assert.False(EnhancementManager.Instance.CheckEnhancement(EnhancementCategory.PlayerPower));
+	}
+
+	[Fact]
+	public void StageChangeSwapsSceneryAndMusic()
+	{
+		var stage = BootAt(9, 9, 93);
+		var background = Object.FindObjectOfType<BackgroundManager>();
+		var sky = Field<SpriteRenderer>(Field<CustomFadeMaterial[]>(background, "skyFadeArray")[0], "baseRenderer");
+		var ground = Field<SpriteRenderer[]>(background, "groundFadeArray1")[0];
+		var bgm = Field<AudioSource>(Object.FindObjectOfType<SoundManager>(), "bgmSource");
+		Assert.Equal(("sky_a_a", "ground_a", "Main"), (sky.sprite.name, ground.sprite.name, bgm.clip.name));
+		// あと 1 体でボス. クリア済みのボスなので, 倒すとすぐ次のステージ (エリアのボスの嵐)
+		Assert.True(TestGame.RunUntil(() => EnemyManager.Instance.Enemy != null, 300));
+		Kill(EnemyManager.Instance.Enemy);
+		BeatBoss(stage);
+		// 倒した後のヒットストップ (3 秒) と 1 秒のクロスフェード
+		Host.Step(300, TestGame.Frame);
+		Assert.Equal(("sky_c_a", "ground_a", "Boss"), (sky.sprite.name, ground.sprite.name, bgm.clip.name));
+		Assert.All(Field<GameObject[]>(background, "thunderstormsEffectArray"), effect => Assert.True(effect.activeSelf));
+	}
+
+	[Fact]
+	public void CutInPlaysItsRowsOnceAndRunsTheCallback()
+	{
+		BootAt(12, 11, 0);
+		var done = false;
+		Assert.True(CutInManager.CheckCutIn(CutInCategory.BeginStage, 11, 0));
+		CutInManager.ShowScene(CutInCategory.BeginStage, 11, 0, () => done = true);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<CutInManager>() != null, 60));
+		var cutIn = Object.FindObjectOfType<CutInManager>();
+		var serif = Field<TextWithCaptionSpeedParent[]>(cutIn, "serifTextArray")[0];
+		// 1 行目は次の行の autoNext で進み, 2 行目はタップを待つ
+		Assert.True(TestGame.RunUntil(() => serif.text == LanguageManager.Instance.getWord(522), 600));
+		Host.Step(10, TestGame.Frame);
+		Assert.False(done);
+		Host.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
+		Host.Step(TestGame.Frame);
+		// 窓を閉じるクリップの終わり
+		foreach (var receiver in cutIn.gameObject.GetComponentsInChildren<AnimationEventReceiver>()) receiver.OnEvent1();
+		Assert.True(TestGame.RunUntil(() => done, 300));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Contains("1_11_-1", GameDataManager.GameData.showedCutInList);
+		Assert.False(CutInManager.CheckCutIn(CutInCategory.BeginStage, 11, 0));
+	}
+
+	[Fact]
+	public void GuidesAdvanceStepByStepAndNeverGoBack()
+	{
+		BootAt(1, 0, 0);
+		var tutorial = TutorialManager.Instance;
+		var data = GameDataManager.GameData;
+		var guides = Field<RectTransform[]>(tutorial, "guidLandscapeArray");
+		// アルダフェンを強化できるポイントが貯まると案内が始まる
+		PointManager.Instance.AddPoint(GameLogic.PlayerAttackCost(data.aldafenLevel, 1));
+		Assert.Equal(TutorialType.UpgradeAldafenMenuButton, data.lastTutorialType);
+		Field<Button>(MenuManager.Instance, "landscapeMenuButton").onClick.Invoke();
+		Assert.Equal(TutorialType.UpgradeAldafenUpgradeButton, data.lastTutorialType);
+		Field<UpgradeNode[]>(Player.Instance, "aldafenNodeArray")[0].UpgradeButton.onClick.Invoke();
+		Assert.Equal(TutorialType.UpgradeAldafenMenuCloseButton, data.lastTutorialType);
+		MenuManager.Instance.OnCloseMenu();
+		Assert.Equal(TutorialType.EndUpgradeAldafen, data.lastTutorialType);
+		Assert.False(guides[(int)TutorialType.UpgradeAldafenMenuCloseButton].gameObject.activeSelf);
+		// コスチュームガチャの案内 (ステージ 11 で始まる): メニュー, タブ
+		tutorial.BeginCostumeGacha();
+		Assert.True(guides[(int)TutorialType.CostumeGachaMenuButton].gameObject.activeSelf);
+		Field<Button>(MenuManager.Instance, "landscapeMenuButton").onClick.Invoke();
+		Field<Button[]>(MenuManager.Instance, "landscapeTabButtonArray")[4].onClick.Invoke();
+		Assert.Equal(TutorialType.CostumeGachaDialogButton, data.lastTutorialType);
+		// 戻らない
+		tutorial.ShowGuid(TutorialType.UpgradeAldafenMenuButton);
+		tutorial.BeginUpgradeAldafen();
+		Assert.Equal(TutorialType.CostumeGachaDialogButton, data.lastTutorialType);
+	}
+}
