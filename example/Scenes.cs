@@ -73,15 +73,9 @@ public static class Scenes
 			Gs2.Money.Gs2MoneyClient.ProductCounts[PurchaseConst.ConsumableItems[i].productId] = counts[i];
 		Host.RegisterScene("Shop", root =>
 		{
-			// 商品ごとのボタンと値段. スペシャルパックのボタンはスペシャルパックの表示の中. 失敗はお知らせに出す
+			// 商品ごとの組 (ボタンと値段は代役が埋める). 失敗はお知らせに出す
 			var shop = root.AddComponent<ShopManager>();
-			var specialPack = ((GameObject[])Get(shop, "specialPackArray"))[0];
-			Set(shop, "productUISets", Enum.GetValues(typeof(AldafenPurchasing.ProductType)).Cast<AldafenPurchasing.ProductType>().Select(id =>
-			{
-				var node = Child(id == AldafenPurchasing.ProductType.SpecialPack ? specialPack : root, id.ToString());
-				return new ProductUISet { itemId = id, itemObjects = Kids(node, "Item", 1), soldOutObject = Child(node, "SoldOut"), button = Child(node, "Button").AddComponent<UnityEngine.UI.Button>(),
-					priceText = Child(node, "Price").AddComponent<UnityEngine.UI.Text>(), ownCountText = Child(node, "OwnCount").AddComponent<UnityEngine.UI.Text>() };
-			}).ToArray());
+			Set(shop, "productUISets", Enum.GetValues(typeof(AldafenPurchasing.ProductType)).Cast<AldafenPurchasing.ProductType>().Select(id => new ProductUISet { itemId = id }).ToArray());
 			var purchaser = root.AddComponent<Purchaser>();
 			Set(purchaser, "voiceList", Voices("purchase"));
 			Set(purchaser, "shopManager", shop);

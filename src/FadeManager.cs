@@ -15,7 +15,7 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
 	public void FadeOut(float duration, Action callback)
 	{
 		fadeImage.gameObject.SetActive(true);
-		this.CallLerpRealtime(duration, t => SetAlpha(t), () =>
+		this.CallLerpRealtime(duration, SetAlpha, () =>
 		{
 			callback();
 			this.CallWaitForOneFrame(() =>

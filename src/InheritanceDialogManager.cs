@@ -284,10 +284,8 @@ public class InheritanceDialogManager : DialogManagerParent {
     /// </summary>
     /// <param name="code">コード</param>
     private string CodeToPass(string code) {
-        // string.GetHashCode は .NET では起動ごとに変わり, 別の起動で入れたパスが合わないので, 決まった計算 (h * 31 + 文字) にする
-        int hash = 0;
-        foreach (char c in code) hash = unchecked(hash * 31 + c);
-        return hash.ToString().Substring(0, CodeLength);
+        // string.GetHashCode は起動ごとに変わるので, 決まった計算 (h * 31 + 文字) にする
+        return System.Linq.Enumerable.Aggregate(code, 0, (hash, c) => unchecked(hash * 31 + c)).ToString().Substring(0, CodeLength);
     }
 
     /// <summary>

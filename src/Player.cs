@@ -314,17 +314,17 @@ public class Player : SingletonMonoBehaviour<Player>
 	{
 		var state = AldafenState.Default;
 		var lockLevels = new[] { Const.SkillLockLevelLaser, Const.SkillLockLevelMachineGun, Const.SkillLockLevelPowerUp, Const.SkillLockLevelCritical, Const.SkillLockLevelPointUp, Const.SkillLockLevelCutter };
-		var skillIds = new[] { 1, 2, 3, 4, 5, 6 };
 		for (int i = 0; i < lockLevels.Length; i++)
 		{
 			if (level < lockLevels[i])
 			{
 				break;
 			}
+			// スキルの id は段階の値と同じ
 			state = (AldafenState)(i + 1);
-			if (skillUpgradeDictionary.ContainsKey(skillIds[i]))
+			if (skillUpgradeDictionary.ContainsKey(i + 1))
 			{
-				skillUpgradeDictionary[skillIds[i]].Unlock();
+				skillUpgradeDictionary[i + 1].Unlock();
 			}
 		}
 		SingletonMonoBehaviour<Aldafen>.Instance.Upgrade(state, isShowEvolution);

@@ -19,10 +19,7 @@ public abstract class TextWithCaptionSpeedParent : Text
 	/// <param name="callback">全文表示後の処理</param>
 	public void BeginChangingCaption(string caption, float secondsPerCharacter, Action callback)
 	{
-		if (coroutine != null)
-		{
-			StopCoroutine(coroutine);
-		}
+		this.SafeStopCoroutine(coroutine);
 		coroutine = StartCoroutine(ChangingCaption(caption, secondsPerCharacter, callback));
 	}
 

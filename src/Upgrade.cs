@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// ポイントで上げるアップグレード (アルダフェンのレベル, コンパニオン)
 /// </summary>

@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
+using static TestGame;
 
 // 戦闘: 敵の波と段階, 当たりとダメージ, ボス戦, ボム, 敗北・撤退・再戦 (issue 7).
 // 物理の当たりと演出のクリップのイベントは, エンジンの代わりにここから送る.
@@ -16,41 +16,22 @@ public class BattleJobsTests
 		TestGame.NewRun();
 	}
 
-	static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-
-	static T Field<T>(object target, string name)
-	{
-		for (var t = target.GetType(); ; t = t.BaseType)
-			if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f) return (T)f.GetValue(target);
-	}
-
 	static void Message(object target, string name, object arg) => target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, new[] { arg });
 
 	static string Text(object target, string name) => Field<Text[]>(target, name)[0].text;
 
 	static string Points => PointManager.Instance.OwnPoint.ToString();
 
-	// 今日のデイリーボーナスは受取済みのセーブで Main を起動し, 最初の敵が出るまで進める
+	// 最初の敵が出るまで進める
 	static StageManager BootMain(int phase = 0, int bombs = 0)
 	{
-		var data = GameDataManager.GameData;
-		data.lastDailyBonusTime = DateTime.Now.ToBinary();
-		data.phaseCount = phase;
-		data.bombItemCount = bombs;
-		TestGame.Boot("Main");
+		TestGame.BootMain(data => { data.phaseCount = phase; data.bombItemCount = bombs; });
 		Assert.True(TestGame.RunUntil(() => EnemyManager.Instance.Enemy != null));
 		return StageManager.Instance;
 	}
 
 	// 弾が敵の当たり判定に重なる (物理)
 	static void Hit(EnemyParent enemy, BulletParent bullet) => Message(enemy.gameObject.GetComponentsInChildren<DamageTrigger>()[0], "OnTriggerStay2D", bullet.GetComponent<Collider2D>());
-
-	// 倒し, 倒れる演出の始めのイベントを送る
-	static void Kill(EnemyParent enemy)
-	{
-		enemy.AddDamage(new InfiniteFloat(1, 100), (dead, companion) => { });
-		enemy.OnBeginDeadEffect();
-	}
 
 	// 段階 100 でボス: 近づく演出の終わりで出て, 登場の演出の終わりで戦いが始まる
 	static Boss BringBoss(StageManager stage)
@@ -183,8 +164,7 @@ public class BattleJobsTests
 		Host.Step(31, 1f);
 		Assert.True(StageManager.Instance.IsBossAttacking);
 		Assert.True(Player.Instance.IsDead);
-		Assert.True(TestGame.RunUntil(() => Find<DetonatingTagConfirmDialogManager>() != null, 120));
-		return Find<DetonatingTagConfirmDialogManager>();
+		return Wait<DetonatingTagConfirmDialogManager>(120);
 	}
 
 	[Fact]
@@ -246,8 +226,7 @@ public class BattleJobsTests
 		Assert.True(stage.IsDefeated);
 		Assert.True(Player.Instance.IsDead);
 		stage.EndDefeat();
-		Assert.True(TestGame.RunUntil(() => Find<FailedDialogManager>() != null, 60));
-		var failed = Find<FailedDialogManager>();
+		var failed = Wait<FailedDialogManager>(60);
 		failed.OnClose();
 		failed.OnClosed();
 		// 再開: ボスは消え, 波が戻り, 再戦のボタンが出る

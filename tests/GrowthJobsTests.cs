@@ -1,16 +1,14 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 // 育成の仕事: シーン一覧で Main を起動し, ボタンを押して結果を見る
 public class GrowthJobsTests
 {
 	static PointManager Points => SingletonMonoBehaviour<PointManager>.Instance;
 	static Player Player => SingletonMonoBehaviour<Player>.Instance;
-
-	static T Field<T>(object target, string name) => (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 
 	// J18: x10 を選び, 足りないポイントでは何も起きず, 足りれば 10 レベル上がってコストが引かれ, 解放レベルでスキルが解放される. 上限でボタンが消える
 	[Fact]
@@ -108,19 +106,17 @@ public class GrowthJobsTests
 		Assert.Equal(3f, Points.OwnPoint.ToFloat());
 		Assert.True(upgrade.GetStatus() > attack);
 		Assert.True(GameLogic.EnemyPoint(50) > enemyPoint);
-		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<EvolutionSceneManager>() != null, 10));
-		var evolution = UnityEngine.Object.FindObjectOfType<EvolutionSceneManager>();
+		var evolution = Wait<EvolutionSceneManager>(10);
 		Assert.Equal(0f, Time.timeScale);
 		evolution.OnPlayVoise();
 		evolution.OnEvolution();
 		evolution.OnClosed();
-		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<EvolutionSceneManager>() == null, 10));
+		Assert.True(TestGame.RunUntil(() => Find<EvolutionSceneManager>() == null, 10));
 		Assert.Equal(2, slot.gameObject.GetComponentsInChildren<Companion>(true)[0].ID);
 		Assert.Equal(34, GameDataManager.GameData.companionMaxLevelDictionary[1]);
 
 		node.Button.onClick.Invoke();
-		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<CompanionDetailsDialogManager>() != null, 10));
-		var details = UnityEngine.Object.FindObjectOfType<CompanionDetailsDialogManager>();
+		var details = Wait<CompanionDetailsDialogManager>(10);
 		Assert.Equal(SingletonMonoBehaviour<LanguageManager>.Instance.getWord(302), Field<Text[]>(details, "nameTextArray")[0].text);
 		Assert.Contains("34", Field<Text[]>(details, "levelTextArray")[0].text);
 		Assert.Contains(SingletonMonoBehaviour<LanguageManager>.Instance.ToLocalizeInt(upgrade.GetStatus()), Field<Text[]>(details, "statusTextArray")[0].text);
@@ -140,12 +136,11 @@ public class GrowthJobsTests
 		Points.ChangePoint(GameLogic.PlayerAttackCost(Const.SkillLockLevelLaser - 1, 1));
 
 		Field<UpgradeNode[]>(Player, "aldafenNodeArray")[0].UpgradeButton.onClick.Invoke();
-		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<EvolutionSceneManager>() != null, 10));
-		var evolution = UnityEngine.Object.FindObjectOfType<EvolutionSceneManager>();
+		var evolution = Wait<EvolutionSceneManager>(10);
 		evolution.OnEvolution();
 		Assert.Equal("aldafen_default(Clone)", aldafen.GetChild(0).name);
 		evolution.OnClosed();
-		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<EvolutionSceneManager>() == null, 10));
+		Assert.True(TestGame.RunUntil(() => Find<EvolutionSceneManager>() == null, 10));
 		Assert.Equal("aldafen_laser(Clone)", aldafen.GetChild(0).name);
 		Assert.Equal(1, aldafen.childCount);
 		Assert.Equal(1f, Time.timeScale);
@@ -165,8 +160,7 @@ public class GrowthJobsTests
 		TestGame.Boot("Main");
 
 		SingletonMonoBehaviour<GameManager>.Instance.OnOpenPlayerDetails();
-		Assert.True(TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<PlayerDetailsDialogManager>() != null, 10));
-		var dialog = UnityEngine.Object.FindObjectOfType<PlayerDetailsDialogManager>();
+		var dialog = Wait<PlayerDetailsDialogManager>(10);
 		var language = SingletonMonoBehaviour<LanguageManager>.Instance;
 		string Text(string name) => Field<Text[]>(dialog, name)[1].text;
 		Assert.Equal("Lv.60", Text("levelTextArray"));

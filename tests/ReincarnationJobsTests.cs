@@ -1,10 +1,9 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
+using static TestGame;
 
 // 転生, 転生アクセサリー, コスチュームガチャ, 衣装替え (J23-J26)
 public class ReincarnationJobsTests
@@ -20,21 +19,7 @@ public class ReincarnationJobsTests
 		TestGame.Restart();
 		TestGame.Boot("Main");
 		Host.Step(180, TestGame.Frame);
-		return Object.FindObjectOfType<GameManager>();
-	}
-
-	// シーンが持つ参照 (インスペクターの値)
-	static T Get<T>(object target, string name)
-	{
-		for (var type = target.GetType(); type != null; type = type.BaseType)
-			if (type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return (T)f.GetValue(target);
-		throw new MissingFieldException(name);
-	}
-
-	static T Open<T>() where T : Object
-	{
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<T>() != null));
-		return Object.FindObjectOfType<T>();
+		return Find<GameManager>();
 	}
 
 	static float Attack() => GameLogic.PlayerAttackExcludingActiveSkill(500).ToFloat();
@@ -46,26 +31,26 @@ public class ReincarnationJobsTests
 		var points = GameLogic.ReincarnationPoint(41, 0);
 		var text = string.Format(LanguageManager.Instance.GetWordUI(28001), LanguageManager.Instance.ToLocalizeInt(points));
 
-		Func<bool> button = () => Get<Button[]>(StageManager.Instance, "reincarnationButtonArray")[0].gameObject.activeInHierarchy;
+		Func<bool> button = () => Field<Button[]>(StageManager.Instance, "reincarnationButtonArray")[0].gameObject.activeInHierarchy;
 		Assert.True(button());
 
 		// いいえ: 閉じるだけ
 		game.OnReincarnation();
-		var dialog = Open<ReincarnationConfirmDialogManager>();
-		Assert.All(Get<Text[]>(dialog, "reincarnationPointTextArray"), t => Assert.Equal(text, t.text));
+		var dialog = Wait<ReincarnationConfirmDialogManager>();
+		Assert.All(Field<Text[]>(dialog, "reincarnationPointTextArray"), t => Assert.Equal(text, t.text));
 		dialog.OnNo();
 		dialog.OnClosed();
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<ReincarnationConfirmDialogManager>() == null));
+		Assert.True(TestGame.RunUntil(() => Find<ReincarnationConfirmDialogManager>() == null));
 		Assert.False(game.IsReincarnationing);
 
 		// はい: 演出の後でメインを読み直し, ポイントを足してやり直す
 		game.OnReincarnation();
-		dialog = Open<ReincarnationConfirmDialogManager>();
+		dialog = Wait<ReincarnationConfirmDialogManager>();
 		dialog.OnReincarnation();
 		dialog.OnClosed();
 		Assert.True(TestGame.RunUntil(() => game.IsReincarnationing));
 		game.OnEndReincarnation();
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<GameManager>() is GameManager g && g != game));
+		Assert.True(TestGame.RunUntil(() => Find<GameManager>() is GameManager g && g != game));
 		Host.Step(TestGame.Frame);
 		var saved = GameDataManager.GameData;
 		Assert.Equal(1, saved.reincarnationCount);
@@ -105,21 +90,21 @@ public class ReincarnationJobsTests
 		});
 		var manager = ReincarnationAccessoryManager.Instance;
 		var points = ReincarnationPointManager.Instance;
-		var gacha = Get<Button[]>(manager, "gachaButtonArray")[0];
+		var gacha = Field<Button[]>(manager, "gachaButtonArray")[0];
 		var cost = GameLogic.ReincarnationAccessoryGachaCost(4);
 		var attack = Attack();
 		Assert.True(gacha.interactable);
 
 		// 抽選: ルーレットの後で 2 つの候補を出し, 1 つを取る
 		gacha.onClick.Invoke();
-		var trade = Open<ReincarnationAccessoryTradeDialogManager>();
-		var nodes = Get<ReincarnationAccessoryTradeNodeList[]>(trade, "nodeListArray");
+		var trade = Wait<ReincarnationAccessoryTradeDialogManager>();
+		var nodes = Field<ReincarnationAccessoryTradeNodeList[]>(trade, "nodeListArray");
 		Assert.True(TestGame.RunUntil(() => nodes.All(n => n.NodeList[0].ExplanationText.text != "")));
 		Assert.Equal(new[] { 1, 2 }, GameDataManager.GameData.reincarnationAccessoryGachaResultIdList.OrderBy(i => i));
 		var data = ReincarnationAccessoryData(GameDataManager.GameData.reincarnationAccessoryGachaResultIdList[0]);
 		nodes[0].NodeList[0].Button.onClick.Invoke();
 		trade.OnClosed();
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<ReincarnationAccessoryTradeDialogManager>() == null));
+		Assert.True(TestGame.RunUntil(() => Find<ReincarnationAccessoryTradeDialogManager>() == null));
 		Assert.Equal(1, GameDataManager.GameData.reincarnationAccessoryLevelDictionary[data.id]);
 		Assert.Equal((InfiniteFloat.CreateInstance(100) - cost).ToString(), points.OwnPoint.ToString());
 		var bonus = GameLogic.OwnReincarnationAccessoryBonus(5) / GameLogic.OwnReincarnationAccessoryBonus(4);
@@ -130,7 +115,7 @@ public class ReincarnationJobsTests
 
 		// 強化: 魂を払ってレベル 2, 効果も上がる
 		var upgrade = manager.UpgradeList.Find(u => u.ID == data.id);
-		var node = Get<UpgradeNode[]>(upgrade, "upgradeNodeArray")[0];
+		var node = Field<UpgradeNode[]>(upgrade, "upgradeNodeArray")[0];
 		var before = points.OwnPoint;
 		node.UpgradeButton.onClick.Invoke();
 		Assert.Equal(2, upgrade.Level);
@@ -141,8 +126,8 @@ public class ReincarnationJobsTests
 		GameMoneyManager.Instance.Charge(100);
 		before = points.OwnPoint;
 		node.Button.onClick.Invoke();
-		var details = Open<ReincarnationAccessoryDetailsDialogManager>();
-		var sell = Get<Button[]>(details, "sellButtonArray")[0];
+		var details = Wait<ReincarnationAccessoryDetailsDialogManager>();
+		var sell = Field<Button[]>(details, "sellButtonArray")[0];
 		Assert.True(sell.interactable);
 		sell.onClick.Invoke();
 		var refund = GameLogic.SellReincarnationAccessory(data.id, data.lvUpRate, 2, 5);
@@ -170,30 +155,30 @@ public class ReincarnationJobsTests
 		var result = Draw(game, "gachaButtonWithCostumeTicketArray", "gachaButtonWithGameMoneyArray");
 		Assert.Equal(1, GameDataManager.GameData.costumeLevelDictionary[2]);
 		Assert.Equal(0, CostumeTicketManager.Instance.OwnCount);
-		Assert.Equal(string.Format(LanguageManager.Instance.GetWordUI(5001), name), Get<Text[]>(result, "resultTextArray")[0].text);
-		Assert.Equal("", Get<Text[]>(result, "levelUpTextArray")[0].text);
+		Assert.Equal(string.Format(LanguageManager.Instance.GetWordUI(5001), name), Field<Text[]>(result, "resultTextArray")[0].text);
+		Assert.Equal("", Field<Text[]>(result, "levelUpTextArray")[0].text);
 		result.OnClosed();
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<CostumeGachaResultManager>() == null));
+		Assert.True(TestGame.RunUntil(() => Find<CostumeGachaResultManager>() == null));
 
 		// 無料のチャージの 400 で引く: チケットはない. 持っているのでレベルが上がる
 		GameMoneyManager.Instance.Charge(Const.CostumeGachaCost);
 		result = Draw(game, "gachaButtonWithGameMoneyArray", "gachaButtonWithCostumeTicketArray");
 		Assert.Equal(2, GameDataManager.GameData.costumeLevelDictionary[2]);
 		Assert.Equal(0, GameMoneyWalletManager.OwnGameMoney);
-		Assert.Equal(string.Format(LanguageManager.Instance.GetWordUI(5002), name, 2), Get<Text[]>(result, "levelUpTextArray")[0].text);
+		Assert.Equal(string.Format(LanguageManager.Instance.GetWordUI(5002), name, 2), Field<Text[]>(result, "levelUpTextArray")[0].text);
 	}
 
 	// ガチャを開き, 払えない方のボタンが押せないことを見て, 払える方で引き, 結果を待つ
 	static CostumeGachaResultManager Draw(GameManager game, string pay, string refused)
 	{
 		game.OnOpenCostumeGacha();
-		var dialog = Open<CostumeGachaDialogManager>();
-		Assert.False(Get<Button[]>(dialog, refused)[0].interactable);
-		var button = Get<Button[]>(dialog, pay)[0];
+		var dialog = Wait<CostumeGachaDialogManager>();
+		Assert.False(Field<Button[]>(dialog, refused)[0].interactable);
+		var button = Field<Button[]>(dialog, pay)[0];
 		Assert.True(button.interactable);
 		button.onClick.Invoke();
 		dialog.OnClosed();
-		return Open<CostumeGachaResultManager>();
+		return Wait<CostumeGachaResultManager>();
 	}
 
 	[Fact]
@@ -205,7 +190,7 @@ public class ReincarnationJobsTests
 		var list = SpreadsheetDataManager.Instance.GetBaseDataList<CostumeData>(Const.CostumeDataSheet).FindAll(d => gameData.costumeLevelDictionary.ContainsKey(d.id));
 		var bonus = GameLogic.OwnCostumeBonus(list, gameData.costumeLevelDictionary);
 		Assert.True(bonus > 1f);
-		Assert.Equal(string.Format(LanguageManager.Instance.GetWordUI(40001), Mathf.RoundToInt((bonus - 1f) * 100f)), Get<Text[]>(costumes, "bonusTextArray")[0].text);
+		Assert.Equal(string.Format(LanguageManager.Instance.GetWordUI(40001), Mathf.RoundToInt((bonus - 1f) * 100f)), Field<Text[]>(costumes, "bonusTextArray")[0].text);
 		var attack = Attack();
 		var player = Player.Instance;
 
@@ -213,7 +198,7 @@ public class ReincarnationJobsTests
 		Change(costumes, 1001);
 		Assert.Equal(1001, gameData.costumeId);
 		Assert.Equal(1.1f * attack, Attack(), attack * 1e-4f);
-		var costume = Get<Transform>(player, "costumeParent").gameObject.GetComponentsInChildren<Costume>(false)[0];
+		var costume = Field<Transform>(player, "costumeParent").gameObject.GetComponentsInChildren<Costume>(false)[0];
 		Assert.Contains("c01", costume.name);
 
 		// 頭飾り 3 に着替える: 今のコスチュームの頭に付く
@@ -231,8 +216,8 @@ public class ReincarnationJobsTests
 
 	static void Change(CostumeManager costumes, int id)
 	{
-		var node = Get<System.Collections.Generic.List<CostumeNode>[]>(costumes, "nodeListArray")[0].Find(n => n.CostumeID == id);
-		Get<Button>(node, "changeButton").onClick.Invoke();
+		var node = Field<System.Collections.Generic.List<CostumeNode>[]>(costumes, "nodeListArray")[0].Find(n => n.CostumeID == id);
+		Field<Button>(node, "changeButton").onClick.Invoke();
 		costumes.OnClosedCurtain();
 		costumes.OnOpenedCurtain();
 		Host.Step(TestGame.Frame);

@@ -4,31 +4,20 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 using Object = UnityEngine.Object;
 
 // 報酬: ボーナスの付与, 時々のボーナス, カムバック, デイリー, ミッション, アチーブメント, 統計, VIP (issue 9).
 // 時間の要る仕事はセーブの時刻をずらして確かめる. クリップのイベントと物理はエンジンの代わりにここから送る.
 public class RewardJobsTests
 {
-	static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-
-	// 今日のデイリーボーナスは受け取り済みにして (そのダイアログが先に出ないように) 起動する
+	// 起動して 1 フレーム
 	static GameData BootMain(Action<GameData> setSave)
 	{
 		TestGame.NewRun();
-		var gameData = GameDataManager.GameData;
-		gameData.lastDailyBonusTime = DateTime.UtcNow.ToBinary();
-		setSave(gameData);
-		TestGame.Boot("Main");
+		var gameData = TestGame.BootMain(setSave);
 		Host.Step(TestGame.Frame);
 		return gameData;
-	}
-
-	// 倒し, 倒れる演出の始めのイベントを送る
-	static void Kill(EnemyParent enemy)
-	{
-		enemy.AddDamage(new InfiniteFloat(1, 100), (dead, companion) => { });
-		enemy.OnBeginDeadEffect();
 	}
 
 	static void KillFirstEnemy()
@@ -104,7 +93,7 @@ public class RewardJobsTests
 		Host.Step(902, 1f);
 		var money = GameMoneyWalletManager.OwnGameMoney;
 		Tap(character);
-		Assert.True(TestGame.RunUntil(() => Find<RegularlyBonusConfirmDialogManager>() != null));
+		Wait<RegularlyBonusConfirmDialogManager>();
 		Assert.Equal(money, GameMoneyWalletManager.OwnGameMoney);
 		Find<RegularlyBonusConfirmDialogManager>().OnYes();
 		Assert.True(TestGame.RunUntil(() => GameMoneyWalletManager.OwnGameMoney == money + 10, 10));
@@ -127,8 +116,7 @@ public class RewardJobsTests
 		var bonus = GameLogic.ComebackBonus(Find<CompanionManager>().GetCompanionsPowerExcludingActiveSkill(), gameData.stageCount, gameData.comebackBonusTimeDiff);
 		var points = Find<PointManager>().OwnPoint;
 		button.onClick.Invoke();
-		Assert.True(TestGame.RunUntil(() => Find<ComebackBonusConfirmDialogManager>() != null));
-		Find<ComebackBonusConfirmDialogManager>().OnYes();
+		Wait<ComebackBonusConfirmDialogManager>().OnYes();
 		Assert.True(TestGame.RunUntil(() => Find<PointManager>().OwnPoint >= points + bonus * 2f));
 		Assert.Equal(0f, gameData.comebackBonusTimeDiff);
 		Assert.False(button.gameObject.activeInHierarchy);
@@ -156,8 +144,7 @@ public class RewardJobsTests
 		gameData.dailyBonusCount = 3;
 		gameData.lastDailyBonusTime = DateTime.UtcNow.AddDays(-1).ToBinary();
 		TestGame.Boot("Main");
-		Assert.True(TestGame.RunUntil(() => Find<DailyBonusDialogManager>() != null, 300));
-		var dialog = Find<DailyBonusDialogManager>();
+		var dialog = Wait<DailyBonusDialogManager>(300);
 		var days = dialog.gameObject.GetComponentsInChildren<DailyBonusNode>(true);
 		Assert.Equal(28, days.Length);
 		Assert.Equal(6, ReceivedMarks());
@@ -199,9 +186,8 @@ public class RewardJobsTests
 		Assert.True(Find<GameManager>().HasMissionNotification);
 
 		// 一覧の最初 (ミッション 1: 勾玉 10) を受け取る
-		Assert.True(TestGame.RunUntil(() => Find<MissionDialogManager>() != null));
+		var dialog = Wait<MissionDialogManager>();
 		var money = GameMoneyWalletManager.OwnGameMoney;
-		var dialog = Find<MissionDialogManager>();
 		var nodes = Nodes<MissionNode>(dialog);
 		Assert.True(ButtonOf(nodes[0]).interactable);
 		ButtonOf(nodes[0]).onClick.Invoke();
@@ -233,13 +219,13 @@ public class RewardJobsTests
 		Assert.True(TestGame.RunUntil(() => Find<GameManager>().HasAchievementNotification));
 
 		Find<GameManager>().OnOpenAchievement();
-		Assert.True(TestGame.RunUntil(() => Find<AchievementDialogManager>() != null));
+		var dialog = Wait<AchievementDialogManager>();
 		var money = GameMoneyWalletManager.OwnGameMoney;
-		ButtonOf(Nodes<AchievementNode>(Find<AchievementDialogManager>())[0]).onClick.Invoke();
+		ButtonOf(Nodes<AchievementNode>(dialog)[0]).onClick.Invoke();
 		Assert.Equal(money + 10, GameMoneyWalletManager.OwnGameMoney);
 		Assert.Contains(1, gameData.receivedAchievementIdList);
 		// 作り直した一覧では段階 2 で, まだ押せない. 段階 1 をもう一度受け取っても払わない
-		Assert.False(ButtonOf(Nodes<AchievementNode>(Find<AchievementDialogManager>())[0]).interactable);
+		Assert.False(ButtonOf(Nodes<AchievementNode>(dialog)[0]).interactable);
 		Find<AchievementManager>().ReceiveBonus(1);
 		Assert.Equal(money + 10, GameMoneyWalletManager.OwnGameMoney);
 		Assert.Single(gameData.receivedAchievementIdList, id => id == 1);
@@ -260,8 +246,7 @@ public class RewardJobsTests
 
 		// 11 の戦いの数と, プレイ時間, 実プレイ時間, 始めた日. 倒した敵は 6 行目
 		StatisticsDialogManager.ShowDialog();
-		Assert.True(TestGame.RunUntil(() => Find<StatisticsDialogManager>() != null));
-		var names = TextOf(Find<StatisticsDialogManager>(), "nameTextArray[0]").Split('\n');
+		var names = TextOf(Wait<StatisticsDialogManager>(), "nameTextArray[0]").Split('\n');
 		var values = TextOf(Find<StatisticsDialogManager>(), "statusTextArray[0]").Split('\n');
 		Assert.Equal(14, values.Length);
 		Assert.Equal(StatisticsCategory.DestroyEnemy.ToStatusName(), names[5]);
@@ -284,8 +269,7 @@ public class RewardJobsTests
 		Assert.True(VipNode().activeSelf);
 
 		game.OnOpenVip();
-		Assert.True(TestGame.RunUntil(() => Find<VipDialogManager>() != null));
-		var dialog = Find<VipDialogManager>();
+		var dialog = Wait<VipDialogManager>();
 		Assert.Contains("2", TextOf(dialog, "levelTextArray[0]"));
 		Assert.Contains(GameLogic.VipReward(2).ToString(), TextOf(dialog, "rewardTextArray[0]"));
 		var money = GameMoneyWalletManager.OwnGameMoney;

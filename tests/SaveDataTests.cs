@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using System.Reflection;
 using Xunit;
 
 public class SaveDataTests
@@ -49,18 +46,10 @@ public class SaveDataTests
 		Assert.Equal(42, GameDataManager.GameData.stageCount);
 	}
 
+	// 版の比較は数ごと (バージョンアップの確認が頼る). 財布のバックアップと既定値はそれぞれの仕事のテストが通る
 	[Fact]
-	public void DataManagerKeepsValuesAndBackup()
+	public void VersionsCompareNumberByNumber()
 	{
-		DataManager.Save("Volume", 0.5f);
-		DataManager.Save("Tag", "Key", "value");
-		DataManager.SaveAndBackup("Wallet", "data");
-		Assert.Equal(0.5f, DataManager.LoadOrDefault("Volume", 1f));
-		Assert.True(DataManager.LoadOrDefault("LowPower", true));
-		Assert.Null(DataManager.LoadOrDefault<string>("Missing"));
-		Assert.Equal("value", DataManager.Load<string>("Tag", "Key"));
-		Assert.True(DataManager.ExistsBackup("Wallet"));
-		Assert.Equal("data", DataManager.LoadBackup("Wallet"));
 		Assert.Equal(-1, "1.2.9".CompareVersion("1.2.10"));
 		Assert.Equal(0, "1.0".CompareVersion("1.0.0"));
 	}

@@ -4,27 +4,17 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestGame;
 
 // 設定, Web ページ, データ引き継ぎ, 共有, レビュー依頼, 終了確認 (J39-J43, J45).
 // ダイアログは閉じるボタン (または戻るキー) で Hide のクリップが始まり, テストがクリップの終わりのイベント OnClosed を呼ぶ.
 // 画面の向きのイベント OnChangeDeviceOrientation もシーンの部品が送るものなので, テストが送る (端末は縦: レイアウト 1).
 public class SettingsJobsTests
 {
-	static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
-
-	static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-
-	static T Wait<T>() where T : UnityEngine.Object
-	{
-		Assert.True(TestGame.RunUntil(() => Find<T>() != null));
-		return Find<T>();
-	}
-
-	// Main を起動する. 今日のデイリーボーナスは受け取り済みにして, 起動後に割り込ませない
+	// Main を起動して 10 フレーム
 	static GameManager BootMain()
 	{
-		TestGame.Boot("Main");
-		GameDataManager.GameData.lastDailyBonusTime = DateTime.UtcNow.ToBinary();
+		TestGame.BootMain();
 		TestGame.RunUntil(() => false, 10);
 		return Find<GameManager>();
 	}
@@ -42,15 +32,6 @@ public class SettingsJobsTests
 		return Wait<SettingsManager>();
 	}
 
-	static string Log(Action action)
-	{
-		var old = Console.Out;
-		var log = new StringWriter();
-		Console.SetOut(log);
-		try { action(); } finally { Console.SetOut(old); }
-		return log.ToString();
-	}
-
 	[Fact]
 	public void SettingsAreSavedAndApplied()
 	{
@@ -62,7 +43,7 @@ public class SettingsJobsTests
 		Field<Slider[]>(settings, "sliderArraySE")[1].value = 0.5f;
 		settings.ChangeScreenRotateStateLandscape();
 		settings.OnChangeLocalNotification(false);
-		var mail = Log(settings.OnOpenMailer);
+		var mail = Logged(settings.OnOpenMailer);
 		Assert.Contains("OpenURL: mailto:" + Const.MailAdress + "?subject=", mail);
 		Assert.Contains(Uri.EscapeDataString(SystemInfo.deviceModel), mail);
 		Assert.False(Screen.autorotateToPortrait);
@@ -70,7 +51,7 @@ public class SettingsJobsTests
 		settings.OnClosed();
 		// 通知を切ったので, 裏に回っても予約しない
 		SingletonMonoBehaviour<LocalNotificationManager>.Instance.Enable();
-		Assert.DoesNotContain("LocalNotification:", Log(() => Host.Pause(true)));
+		Assert.DoesNotContain("LocalNotification:", Logged(() => Host.Pause(true)));
 
 		// 音量と音のオンオフは閉じたときに保存され, 次の起動でも同じ
 		TestGame.Restart();
@@ -122,12 +103,7 @@ public class SettingsJobsTests
 		Link<DailyBonusDialogManager>(s => s.OnTransitionToDailyBonus());
 		Link<StatisticsDialogManager>(s => s.OnTransitionToStatistics());
 		Link<CreditDialogManager>(s => s.OnTransitionToCredit());
-		Link<InheritanceDialogManager>(s => s.OnTransitionToInheritance());
-		Link<WebViewDialogManager>(s => s.OnTransitionToPolicy());
-		Link<WebViewDialogManager>(s => s.OnTransitionToTokusho());
-		Link<WebViewDialogManager>(s => s.OnTransitionToLicense());
-		Link<WebViewDialogManager>(s => s.OnTransitionToHelp());
-		// 物語をもう一度
+		// データ引き継ぎと Web ページはそれぞれのテストが設定から開く. 最後に物語をもう一度
 		(Find<SettingsManager>() ?? OpenSettings(game)).OnTransitionToStory();
 		Wait<StoryManager>();
 		Assert.True(LocalCacheManager.Load(Const.ReplayStoryTag, false));
@@ -242,7 +218,7 @@ public class SettingsJobsTests
 		Assert.Equal(shared, statistics.GetStatisticsInt(StatisticsCategory.Share));
 
 		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		var log = Log(dialog.OnShare);
+		var log = Logged(dialog.OnShare);
 		Assert.Contains("OpenURL: https://twitter.com/intent/tweet?text=", log);
 		Assert.Contains("[Analytics] Share {sns_name=twitter}", log);
 		Assert.Equal(shared + 1, statistics.GetStatisticsInt(StatisticsCategory.Share));
@@ -263,15 +239,11 @@ public class SettingsJobsTests
 			Find<StageManager>().OnEndStageClear();
 			Assert.True(TestGame.RunUntil(() =>
 			{
-				if (Find<CutInManager>() is CutInManager cutIn)
-				{
-					cutIn.OnSkip();
-					foreach (var receiver in cutIn.gameObject.GetComponentsInChildren<AnimationEventReceiver>(true)) receiver.OnEvent1();
-				}
+				SkipCutIn();
 				return Find<ReviewRequestDialogManager>() != null;
 			}));
 			var dialog = Find<ReviewRequestDialogManager>();
-			var log = Log(yes ? dialog.OnYes : dialog.OnNo);
+			var log = Logged(yes ? dialog.OnYes : dialog.OnNo);
 			Assert.Equal(yes, log.Contains("OpenURL: " + Const.ReviewURL));
 			Assert.Contains($"[Analytics] ReviewTransition {{transition={yes}}}", log);
 			dialog.OnClosed();

@@ -1,11 +1,10 @@
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
+using static TestGame;
 
 // 課金, ゲームマネー, 特別アイテム, 広告, オンラインサービスの仕事 (issue 10)
 public class ShopJobsTests
@@ -15,9 +14,8 @@ public class ShopJobsTests
 		// Gs2 のアカウント作成とログインが済むまで待ってから店を開く
 		TestGame.Boot("Main");
 		Host.Step(60, TestGame.Frame);
-		Object.FindObjectOfType<GameManager>().OnOpenShop();
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<ShopManager>() != null));
-		return Object.FindObjectOfType<ShopManager>();
+		Find<GameManager>().OnOpenShop();
+		return Wait<ShopManager>();
 	}
 
 	static string[] Texts(Component c) => c.gameObject.GetComponentsInChildren<Text>(true).Select(t => t.text).ToArray();
@@ -33,7 +31,7 @@ public class ShopJobsTests
 		// 店が払わない購入: 失敗のお知らせが出て, 何も増えない
 		gem1.button.onClick.Invoke();
 		Host.Step(3, TestGame.Frame);
-		Assert.Contains(LanguageManager.Instance.GetWordUI(30014), Texts(Object.FindObjectOfType<PurchaseInformation>()));
+		Assert.Contains(LanguageManager.Instance.GetWordUI(30014), Texts(Find<PurchaseInformation>()));
 		Assert.Equal(0, GameMoneyWalletManager.OwnGameMoney);
 
 		// 払われたスペシャルパック: レシートを Gs2 で確かめ, ゲームマネーが増え, パックは隠れる
@@ -47,15 +45,8 @@ public class ShopJobsTests
 
 public class SpecialItemJobsTests
 {
-	static object Field(object o, string name)
-	{
-		for (var t = o.GetType(); t != null; t = t.BaseType)
-			if (t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly) is var f && f != null) return f.GetValue(o);
-		return null;
-	}
-
 	// 特別アイテムの最初の (横画面の) ボタン
-	static Button ItemButton(string item) => ((SpecialItemNode)((System.Collections.IList)Field(Field(SpecialItemManager.Instance, item), "nodeList"))[0]).Button;
+	static Button ItemButton(string item) => ((SpecialItemNode)Field<System.Collections.IList>(Field<object>(SpecialItemManager.Instance, item), "nodeList")[0]).Button;
 
 	[Fact]
 	public void SpecialItemsDoTheirWorkAndTakeTheirCost()
@@ -76,7 +67,7 @@ public class SpecialItemJobsTests
 		ItemButton("specialItemDoublePoint").onClick.Invoke();
 		Assert.True(GameDataManager.GameData.isEnableSpecialItemDoublePoint);
 
-		var skill = Object.FindObjectOfType<Skill>();
+		var skill = Find<Skill>();
 		skill.OnUseSkill();
 		Assert.True(skill.IsCooldowning);
 		Assert.True(ItemButton("specialItemSkillRecovery").interactable);
@@ -91,23 +82,13 @@ public class SpecialItemJobsTests
 		TestGame.Restart();
 		TestGame.Boot("Main");
 		Host.Step(2, TestGame.Frame);
-		Assert.InRange(Object.FindObjectOfType<SpecialItemAutoTap>().RemainingTime, 3500f, 3600f);
-		Assert.True((bool)Field(Player.Instance, "isAutoTap"));
+		Assert.InRange(Find<SpecialItemAutoTap>().RemainingTime, 3500f, 3600f);
+		Assert.True(Field<bool>(Player.Instance, "isAutoTap"));
 	}
 }
 
 public class ServiceJobsTests
 {
-	// 実行中にコンソール (Debug.Log の先) に出たもの
-	static string Logged(Action run)
-	{
-		var old = Console.Out;
-		var log = new StringWriter();
-		Console.SetOut(log);
-		try { run(); } finally { Console.SetOut(old); }
-		return log.ToString();
-	}
-
 	[Fact]
 	public void WalletKeepsFreeAndPaidApartEncryptedWithBackup()
 	{
@@ -184,8 +165,7 @@ public class ServiceJobsTests
 		Host.Step(10, TestGame.Frame);
 		var userId = DataManager.Load<string>(Const.GS2AccountIDTag);
 		Assert.NotNull(userId);
-		var session = typeof(Gs2RequestManager).GetField("session", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-		Assert.NotNull(session.GetValue(Gs2RequestManager.Instance));
+		Assert.NotNull(Field<object>(Gs2RequestManager.Instance, "session"));
 
 		// 次の起動: 保存したアカウントでログインし, 偽のレシートは通らない
 		TestGame.Restart();
@@ -194,7 +174,7 @@ public class ServiceJobsTests
 		Gs2RequestManager.Instance.StoreReceiptCheck("{\"Store\":\"StandIn\",\"TransactionID\":\"forged\"}", r => valid = r);
 		Assert.True(TestGame.RunUntil(() => valid != null, 20));
 		Assert.False(valid);
-		Assert.NotNull(session.GetValue(Gs2RequestManager.Instance));
+		Assert.NotNull(Field<object>(Gs2RequestManager.Instance, "session"));
 		Assert.Equal(userId, Gs2RequestManager.Instance.Gs2UserId);
 		Assert.Equal(userId, DataManager.Load<string>(Const.GS2AccountIDTag));
 	}
@@ -221,34 +201,22 @@ public class ServiceJobsTests
 		DataManager.Save(Const.ReleasedVersionTag, "1.0.0");
 		TestGame.Boot("Main");
 		Host.Step(60 * 3, TestGame.Frame);
-		Assert.Null(Object.FindObjectOfType<VersionUpDialogManager>());
+		Assert.Null(Find<VersionUpDialogManager>());
 
 		TestGame.Restart();
 		DataManager.Save(Const.ReleasedVersionTag, "1.0.1");
 		TestGame.Boot("Main");
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<VersionUpDialogManager>() != null, 60 * 3));
-		var log = Logged(() => Object.FindObjectOfType<VersionUpDialogManager>().gameObject.GetComponentsInChildren<Button>()[0].onClick.Invoke());
+		var log = Logged(Wait<VersionUpDialogManager>(60 * 3).gameObject.GetComponentsInChildren<Button>()[0].onClick.Invoke);
 		Assert.Contains("OpenURL: " + Const.VersionUpURL, log);
 	}
 
 	// チュートリアルを最後まで (カットインは飛ばす)
-	static string PlayTutorial()
+	static string PlayTutorial() => Logged(() =>
 	{
-		return Logged(() =>
-		{
-			LocalCacheManager.Save(Const.FirstPlayTag, true);
-			TestGame.Boot("Main");
-			TestGame.RunUntil(() =>
-			{
-				if (Object.FindObjectOfType<CutInManager>() is CutInManager cutIn)
-				{
-					cutIn.OnSkip();
-					foreach (var receiver in cutIn.gameObject.GetComponentsInChildren<AnimationEventReceiver>()) receiver.OnEvent1();
-				}
-				return Object.FindObjectOfType<EnemyManager>()?.Enemy != null;
-			}, 60 * 60);
-		});
-	}
+		LocalCacheManager.Save(Const.FirstPlayTag, true);
+		TestGame.Boot("Main");
+		TestGame.RunUntil(() => { SkipCutIn(); return Find<EnemyManager>()?.Enemy != null; }, 60 * 60);
+	});
 
 	[Fact]
 	public void TutorialEndRegistersNotificationsUnlessTurnedOff()

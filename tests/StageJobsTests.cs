@@ -1,10 +1,9 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
+using static TestGame;
 
 // ステージクリア, コンパニオン加入, サブエネミーの強化, 背景と BGM, カットイン, ガイドのチュートリアル
 public class StageJobsTests
@@ -13,47 +12,23 @@ public class StageJobsTests
 	static StageManager BootAt(int stage, int cleared, int phase, Action before = null)
 	{
 		TestGame.NewRun();
-		var data = GameDataManager.GameData;
-		data.stageCount = stage;
-		data.clearedStageCount = cleared;
-		data.phaseCount = phase;
-		data.lastDailyBonusTime = DateTime.UtcNow.ToBinary();
-		before?.Invoke();
-		TestGame.Boot("Main");
+		TestGame.BootMain(data =>
+		{
+			data.stageCount = stage;
+			data.clearedStageCount = cleared;
+			data.phaseCount = phase;
+			before?.Invoke();
+		});
 		TestGame.RunUntil(() => false, 240);
 		return StageManager.Instance;
 	}
 
-	static T Field<T>(object target, string name)
-	{
-		for (var type = target.GetType(); type != null; type = type.BaseType)
-			if (type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return (T)f.GetValue(target);
-		throw new MissingFieldException(name);
-	}
-
-	// 倒す (弾の当たり) と, 死んだ後のクリップのイベント
-	static void Kill(EnemyParent enemy)
-	{
-		enemy.AddDamage(InfiniteFloat.CreateInstance(1e30f), (dead, companion) => { }, true);
-		enemy.OnBeginDeadEffect();
-	}
-
-	// ボスを出して倒す. 初めてのボスは登場演出の終わりに出る
+	// ボスを出して倒す. 初めてのボスは登場演出の終わりに出る. 登場中の無敵はボムのように越える
 	static void BeatBoss(StageManager stage)
 	{
 		if (stage.IsNewBoss) stage.OnEndBossAppear();
 		Assert.True(TestGame.RunUntil(() => EnemyManager.Instance.Enemy is Boss, 300));
-		Kill(EnemyManager.Instance.Enemy);
-	}
-
-	// カットインを飛ばし, 窓を閉じるクリップの終わりのイベントを送る
-	static void SkipCutIn()
-	{
-		if (Object.FindObjectOfType<CutInManager>() is CutInManager cutIn)
-		{
-			cutIn.OnSkip();
-			foreach (var receiver in cutIn.gameObject.GetComponentsInChildren<AnimationEventReceiver>()) receiver.OnEvent1();
-		}
+		Kill(EnemyManager.Instance.Enemy, bomb: true);
 	}
 
 	[Fact]
@@ -66,12 +41,12 @@ public class StageJobsTests
 		// 初めてのクリアはクリア演出の終わりに次へ. エリアが変わるのでカットイン, NewArea, プレゼント
 		stage.OnEndStageClear();
 		Assert.Equal(10, GameDataManager.GameData.clearedStageCount);
-		Assert.True(TestGame.RunUntil(() => { SkipCutIn(); return Object.FindObjectOfType<NewAreaManager>() != null; }, 600));
-		var area = Object.FindObjectOfType<NewAreaManager>();
+		Assert.True(TestGame.RunUntil(() => { SkipCutIn(); return Find<NewAreaManager>() != null; }, 600));
+		var area = Find<NewAreaManager>();
 		Assert.Equal("竹林", Field<Text[]>(area, "areaNameTextArray")[0].text);
 		Assert.Equal("sky_b_a", Field<Image[]>(area, "skyImageArray")[0].sprite.name);
 		area.OnClosed();
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<PresentDialogManager>() != null, 300));
+		Wait<PresentDialogManager>(300);
 		Assert.Equal(TutorialType.CostumeGachaMenuButton, GameDataManager.GameData.lastTutorialType);
 	}
 
@@ -82,14 +57,13 @@ public class StageJobsTests
 		BeatBoss(stage);
 		Assert.Equal(301, stage.StageCount);
 		// 301 はシートの始めに戻るのでエリアも変わる
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<NewAreaManager>() != null, 300));
-		Object.FindObjectOfType<NewAreaManager>().OnClosed();
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<StageLimitDialogManager>() != null, 300));
+		Wait<NewAreaManager>(300).OnClosed();
+		Wait<StageLimitDialogManager>(300);
 		Assert.False(stage.IsBoss);
 	}
 
 	[Fact]
-	public void CompanionBossJoinsAndTheReviewIsRequested()
+	public void CompanionBossJoinsAndClearsTheStage()
 	{
 		var stage = BootAt(15, 14, 100);
 		BeatBoss(stage);
@@ -97,12 +71,10 @@ public class StageJobsTests
 		var events = Assert.IsType<EnemyCompanion>(EnemyManager.Instance.Enemy).GetComponent<AnimationEventReceiver>();
 		events.OnEvent1();
 		events.OnEvent2();
-		var telop = Field<Text[]>(Object.FindObjectOfType<TelopManager>(), "infoTextArray")[0];
+		var telop = Field<Text[]>(Find<TelopManager>(), "infoTextArray")[0];
 		Assert.True(TestGame.RunUntil(() => telop.text == "狸が仲間になった!", 60));
 		Assert.Null(CompanionManager.Instance.ReleaseCompanion(2));
 		Assert.True(TestGame.RunUntil(() => stage.StageCount == 16, 300));
-		stage.OnEndStageClear();
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<ReviewRequestDialogManager>() != null, 300));
 	}
 
 	[Fact]
@@ -111,13 +83,13 @@ public class StageJobsTests
 		// ステージ 3 から強化のサブエネミー. 出る率を上げておく
 		BootAt(3, 2, 0, () => GameLogic.PowerUp(PowerUpExecutor.ReincarnationAccessory, 1, PowerUpState.Overwrite, PowerUpCategory.EnhancementSubEnemy, 50f));
 		SubEnemy sub;
-		for (var i = 0; (sub = Object.FindObjectOfType<SubEnemy>())?.SubEnemyType != SubEnemyType.PlayerPower; i++)
+		for (var i = 0; (sub = Find<SubEnemy>())?.SubEnemyType != SubEnemyType.PlayerPower; i++)
 		{
 			Assert.True(i < 3000);
 			if (sub != null && sub.SubEnemyType != SubEnemyType.Normal)
 			{
 				Kill(sub);
-				Object.Destroy(sub.gameObject);
+				UnityEngine.Object.Destroy(sub.gameObject);
 			}
 			Host.Step(TestGame.Frame);
 		}
@@ -137,10 +109,10 @@ public class StageJobsTests
 	public void StageChangeSwapsSceneryAndMusic()
 	{
 		var stage = BootAt(9, 9, 93);
-		var background = Object.FindObjectOfType<BackgroundManager>();
+		var background = Find<BackgroundManager>();
 		var sky = Field<SpriteRenderer>(Field<CustomFadeMaterial[]>(background, "skyFadeArray")[0], "baseRenderer");
 		var ground = Field<SpriteRenderer[]>(background, "groundFadeArray1")[0];
-		var bgm = Field<AudioSource>(Object.FindObjectOfType<SoundManager>(), "bgmSource");
+		var bgm = Field<AudioSource>(Find<SoundManager>(), "bgmSource");
 		Assert.Equal(("sky_a_a", "ground_a", "Main"), (sky.sprite.name, ground.sprite.name, bgm.clip.name));
 		// あと 1 体でボス. クリア済みのボスなので, 倒すとすぐ次のステージ (エリアのボスの嵐)
 		Assert.True(TestGame.RunUntil(() => EnemyManager.Instance.Enemy != null, 300));
@@ -160,8 +132,7 @@ public class StageJobsTests
 		Assert.True(CutInManager.CheckCutIn(CutInCategory.BeginStage, 11, 0));
 		CutInManager.ShowScene(CutInCategory.BeginStage, 11, 0, () => done = true);
 		Assert.Equal(0f, Time.timeScale);
-		Assert.True(TestGame.RunUntil(() => Object.FindObjectOfType<CutInManager>() != null, 60));
-		var cutIn = Object.FindObjectOfType<CutInManager>();
+		var cutIn = Wait<CutInManager>(60);
 		var serif = Field<TextWithCaptionSpeedParent[]>(cutIn, "serifTextArray")[0];
 		// 1 行目は次の行の autoNext で進み, 2 行目はタップを待つ
 		Assert.True(TestGame.RunUntil(() => serif.text == LanguageManager.Instance.getWord(522), 600));

@@ -1,9 +1,8 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
+using static TestGame;
 
 // 起動から Main までと, Main の保存・メニュー・画面の向き・言語・時間グループ (issue 6)
 public class StartJobsTests
@@ -13,30 +12,7 @@ public class StartJobsTests
 		TestGame.NewRun();
 	}
 
-	static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
-
-	// シーンファイルの値 (private なシリアライズ値) を読み書きする
-	static FieldInfo FieldOf(object target, string name)
-	{
-		for (var t = target.GetType(); ; t = t.BaseType)
-			if (t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
-	}
-
-	static object Field(object target, string name) => FieldOf(target, name).GetValue(target);
-
-	static void SetField(object target, string name, object value) => FieldOf(target, name).SetValue(target, value);
-
-	// カットインを飛ばし, 窓を閉じるクリップの終わりのイベントを送る
-	static void SkipCutIns()
-	{
-		if (Find<CutInManager>() is CutInManager cutIn)
-		{
-			cutIn.OnSkip();
-			foreach (var receiver in cutIn.gameObject.GetComponentsInChildren<AnimationEventReceiver>()) receiver.OnEvent1();
-		}
-	}
-
-	static bool EnemyAppeared() { SkipCutIns(); return Find<EnemyManager>()?.Enemy != null; }
+	static bool EnemyAppeared() { SkipCutIn(); return Find<EnemyManager>()?.Enemy != null; }
 
 	[Fact]
 	public void BootSetsBackKeyToExitDialogAndStartsSRDebugger()
@@ -45,7 +21,7 @@ public class StartJobsTests
 		TestGame.Boot("Story");
 		Assert.True(SRDebug.IsInitialized);
 		Host.PressKey(KeyCode.Escape);
-		Assert.True(TestGame.RunUntil(() => Find<ApplicationExitConfirmDialogManager>() != null, 10));
+		Wait<ApplicationExitConfirmDialogManager>(10);
 	}
 
 	[Fact]
@@ -68,13 +44,13 @@ public class StartJobsTests
 		TestGame.Boot("Title");
 		var title = Find<TitleManager>();
 		title.OnShowInheritance();
-		Assert.True(TestGame.RunUntil(() => Find<InheritanceDialogManager>() != null, 10));
+		Wait<InheritanceDialogManager>(10);
 
 		Host.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
 		Host.Step(TestGame.Frame);
-		Assert.True(Param((Animator)Field(title, "animator"), "BeginTransition"));
+		Assert.True(Param(Field<Animator>(title, "animator"), "BeginTransition"));
 		title.OnTransition();
-		Assert.True(TestGame.RunUntil(() => Find<GameManager>() != null, 120));
+		Wait<GameManager>(120);
 	}
 
 	[Fact]
@@ -82,7 +58,7 @@ public class StartJobsTests
 	{
 		LocalCacheManager.Save(Const.FirstPlayTag, true);
 		TestGame.Boot("Main");
-		Assert.True(TestGame.RunUntil(() => Find<CutInManager>() != null, 30));
+		Wait<CutInManager>(30);
 		Assert.Null(Find<EnemyManager>().Enemy);
 		Assert.True(TestGame.RunUntil(EnemyAppeared, 600));
 	}
@@ -125,20 +101,20 @@ public class StartJobsTests
 	}
 
 	static bool Param(Animator animator, string name) =>
-		((System.Collections.Generic.Dictionary<string, object>)Field(animator, "parameters")).TryGetValue(name, out var v) && (bool)v;
+		Field<System.Collections.Generic.Dictionary<string, object>>(animator, "parameters").TryGetValue(name, out var v) && (bool)v;
 
 	[Fact]
 	public void UpgradeMenuOpensSwitchesTabsAndCloses()
 	{
 		TestGame.Boot("Main");
 		var menu = Find<MenuManager>();
-		var panel = (Animator)Field(menu, "landscapeUpgradePanelAnimator");
-		((Button)Field(menu, "landscapeMenuButton")).onClick.Invoke();
+		var panel = Field<Animator>(menu, "landscapeUpgradePanelAnimator");
+		Field<Button>(menu, "landscapeMenuButton").onClick.Invoke();
 		Assert.True(menu.IsOpen);
 		Assert.True(panel.gameObject.activeSelf && Param(panel, "IsOpen"));
 
-		((Button[])Field(menu, "landscapeTabButtonArray"))[2].onClick.Invoke();
-		var panels = (RectTransform[])Field(menu, "landscapeUpgradePanelArray");
+		Field<Button[]>(menu, "landscapeTabButtonArray")[2].onClick.Invoke();
+		var panels = Field<RectTransform[]>(menu, "landscapeUpgradePanelArray");
 		Assert.Equal(2, menu.OpenIndex);
 		Assert.Equal(new[] { false, false, true, false, false }, panels.Select(p => p.gameObject.activeSelf));
 
@@ -153,19 +129,19 @@ public class StartJobsTests
 	{
 		TestGame.Boot("Main");
 		var menu = Find<MenuManager>();
-		((Button)Field(menu, "landscapeMenuButton")).onClick.Invoke();
-		((Button[])Field(menu, "landscapeTabButtonArray"))[4].onClick.Invoke();
+		Field<Button>(menu, "landscapeMenuButton").onClick.Invoke();
+		Field<Button[]>(menu, "landscapeTabButtonArray")[4].onClick.Invoke();
 
 		Host.Rotate(DeviceOrientation.Portrait);
-		var portraitPanels = (Animator[])Field(menu, "portraitUpgradePanelAnimatorArray");
+		var portraitPanels = Field<Animator[]>(menu, "portraitUpgradePanelAnimatorArray");
 		Assert.Equal(new[] { false, false, false, false, true }, portraitPanels.Select(p => p.gameObject.activeSelf));
 		Assert.True(Param(portraitPanels[4], "IsOpen"));
 
 		Host.Rotate(DeviceOrientation.LandscapeLeft);
 		Assert.True(Screen.width > Screen.height);
-		var panel = (Animator)Field(menu, "landscapeUpgradePanelAnimator");
+		var panel = Field<Animator>(menu, "landscapeUpgradePanelAnimator");
 		Assert.True(panel.gameObject.activeSelf && Param(panel, "ImmediateShow"));
-		Assert.True(((RectTransform[])Field(menu, "landscapeUpgradePanelArray"))[4].gameObject.activeSelf);
+		Assert.True(Field<RectTransform[]>(menu, "landscapeUpgradePanelArray")[4].gameObject.activeSelf);
 		Host.Rotate(DeviceOrientation.Portrait);
 	}
 
@@ -178,18 +154,18 @@ public class StartJobsTests
 		go.SetActive(false);
 		var text = go.AddComponent<TextLocalizer>();
 		var image = go.AddComponent<ImageLocalizer>();
-		var fonts = (TextFontLocalizeData[])Field(text, "localizeDataArray");
-		foreach (var f in fonts) foreach (TextLocalizeData d in (TextLocalizeData[])Field(f, "textLocalizeDataArray")) SetField(d, "localizeTextId", 6002);
+		var fonts = Field<TextFontLocalizeData[]>(text, "localizeDataArray");
+		foreach (var f in fonts) foreach (TextLocalizeData d in Field<TextLocalizeData[]>(f, "textLocalizeDataArray")) SetField(d, "localizeTextId", 6002);
 		go.SetActive(true);
 
-		var shown = ((TextLocalizeData[])Field(fonts[0], "textLocalizeDataArray"))[0].TextArray[0];
+		var shown = Field<TextLocalizeData[]>(fonts[0], "textLocalizeDataArray")[0].TextArray[0];
 		Assert.Equal(LanguageManager.Instance.GetWordUI(6002), shown.text);
 		Assert.NotEqual("閉じる", shown.text);
 		Assert.NotNull(shown.font);
-		Assert.Same(((Font[])Field(fonts[0], "localizeFontArray"))[1], shown.font);
-		var imageData = ((ImageLocalizeData[])Field(image, "localizeDataArray"))[0];
-		Assert.NotNull(((Image)Field(imageData, "image")).sprite);
-		Assert.Same(((Sprite[])Field(imageData, "localizeSpriteArray"))[1], ((Image)Field(imageData, "image")).sprite);
+		Assert.Same(Field<Font[]>(fonts[0], "localizeFontArray")[1], shown.font);
+		var imageData = Field<ImageLocalizeData[]>(image, "localizeDataArray")[0];
+		Assert.NotNull(Field<Image>(imageData, "image").sprite);
+		Assert.Same(Field<Sprite[]>(imageData, "localizeSpriteArray")[1], Field<Image>(imageData, "image").sprite);
 	}
 
 	[Fact]

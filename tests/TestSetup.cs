@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
 // PlayerPrefs の保存先 (環境変数) とエンジンの代役は静的なので, テストは順に走らせる.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -44,6 +45,64 @@ static class TestGame
 			Host.Step(Frame);
 		}
 		return done();
+	}
+
+	/// <summary>今日のデイリーボーナスは受け取り済みのセーブで (そのダイアログが割り込まないように) Main を起動する.</summary>
+	public static GameData BootMain(Action<GameData> prepare = null)
+	{
+		var data = GameDataManager.GameData;
+		data.lastDailyBonusTime = DateTime.UtcNow.ToBinary();
+		prepare?.Invoke(data);
+		Boot("Main");
+		return data;
+	}
+
+	public static T Find<T>() where T : Object => Object.FindObjectOfType<T>();
+
+	/// <summary>T が開くまでフレームを進める.</summary>
+	public static T Wait<T>(int maxFrames = 600) where T : Object
+	{
+		Assert.True(RunUntil(() => Find<T>() != null, maxFrames));
+		return Find<T>();
+	}
+
+	/// <summary>シーンファイルの値 (private なシリアライズ値) を読む.</summary>
+	public static T Field<T>(object target, string name) => (T)FieldOf(target, name).GetValue(target);
+
+	public static void SetField(object target, string name, object value) => FieldOf(target, name).SetValue(target, value);
+
+	static FieldInfo FieldOf(object target, string name)
+	{
+		for (var type = target.GetType(); type != null; type = type.BaseType)
+			if (type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
+		throw new MissingFieldException(name);
+	}
+
+	/// <summary>実行中にコンソール (Debug.Log の先) に出たもの.</summary>
+	public static string Logged(Action run)
+	{
+		var old = Console.Out;
+		var log = new StringWriter();
+		Console.SetOut(log);
+		try { run(); } finally { Console.SetOut(old); }
+		return log.ToString();
+	}
+
+	/// <summary>カットインを飛ばし, 窓を閉じるクリップの終わりのイベントを送る.</summary>
+	public static void SkipCutIn()
+	{
+		if (Find<CutInManager>() is CutInManager cutIn)
+		{
+			cutIn.OnSkip();
+			foreach (var receiver in cutIn.gameObject.GetComponentsInChildren<AnimationEventReceiver>()) receiver.OnEvent1();
+		}
+	}
+
+	/// <summary>倒し (bomb なら無敵も越える), 倒れる演出の始めのイベントを送る.</summary>
+	public static void Kill(EnemyParent enemy, bool bomb = false)
+	{
+		enemy.AddDamage(new InfiniteFloat(1, 100), (dead, companion) => { }, bomb);
+		enemy.OnBeginDeadEffect();
 	}
 
 	/// <summary>同じセーブのままアプリを起動し直す.</summary>

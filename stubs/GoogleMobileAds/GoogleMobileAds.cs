@@ -17,16 +17,9 @@ namespace GoogleMobileAds.Api
 		}
 	}
 
-	public class AdFailedToLoadEventArgs : EventArgs
-	{
-		public string Message;
-	}
+	public class AdFailedToLoadEventArgs : EventArgs { }
 
-	public class Reward : EventArgs
-	{
-		public string Type = "coin";
-		public double Amount = 1;
-	}
+	public class Reward : EventArgs { }
 
 	// 広告の再生をフレームに乗せて進める
 	internal class AdPlayer : MonoBehaviour

@@ -1,13 +1,11 @@
 // GS2 SDK (Game Server Services) の Gs2.Client, Profile, GameSession の代役. サーバーは Gs2Server (同じプロセス内).
 namespace Gs2
 {
+	// 同じプロセス内のサーバーはクライアントを確かめない
 	public class Profile
 	{
-		internal string clientId;
-		internal string clientSecret;
-
-		public Profile ClientId(string clientId) { this.clientId = clientId; return this; }
-		public Profile ClientSecret(string clientSecret) { this.clientSecret = clientSecret; return this; }
+		public Profile ClientId(string clientId) { return this; }
+		public Profile ClientSecret(string clientSecret) { return this; }
 	}
 
 	public class Client

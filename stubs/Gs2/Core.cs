@@ -15,16 +15,10 @@ namespace Gs2.Core.Model
 
 	public interface IGs2Credential { }
 
+	// クライアントの認証情報 (サーバーは確かめない)
 	public class BasicGs2Credential : IGs2Credential
 	{
-		internal string clientId;
-		internal string clientSecret;
-
-		public BasicGs2Credential(string clientId, string clientSecret)
-		{
-			this.clientId = clientId;
-			this.clientSecret = clientSecret;
-		}
+		public BasicGs2Credential(string clientId, string clientSecret) { }
 	}
 
 	public class OnetimeTokenGs2Credential : IGs2Credential

@@ -271,11 +271,9 @@ namespace Gs2.Matchmaking
 		public RoomList(Model.Gathering[] items, string nextPageToken)
 		{
 			Rooms = Array.ConvertAll(items, o => new Room(o));
-			NextPageToken = nextPageToken;
 		}
 
 		public Room[] Rooms { get; private set; }
-		public string NextPageToken { get; private set; }
 	}
 
 	public class AlreadyStartMatchmakingException : Exception { }

@@ -150,13 +150,13 @@ namespace Gs2.Money.Control
 	public class ConsumeWalletRequest : Gs2Request<ConsumeWalletRequest>
 	{
 		internal string moneyName;
-		internal int slot, count, use;
+		internal int slot, count;
 		internal bool paidOnly;
 
 		public ConsumeWalletRequest WithMoneyName(string moneyName) { this.moneyName = moneyName; return this; }
 		public ConsumeWalletRequest WithSlot(int slot) { this.slot = slot; return this; }
 		public ConsumeWalletRequest WithCount(int count) { this.count = count; return this; }
-		public ConsumeWalletRequest WithUse(int use) { this.use = use; return this; }
+		public ConsumeWalletRequest WithUse(int use) { return this; }
 		public ConsumeWalletRequest WithPaidOnly(bool paidOnly) { this.paidOnly = paidOnly; return this; }
 	}
 

@@ -1,13 +1,9 @@
 // Stand-in for the i-mobile native ad plugin: a native ad request is answered at once with the
 // number of ad objects asked for. Nothing is displayed.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
-public class IMobileNativeAdObject
-{
-	public string spotId;
-}
+public class IMobileNativeAdObject { }
 
 public class IMobileNativeAdParams
 {
@@ -16,39 +12,34 @@ public class IMobileNativeAdParams
 
 public static class IMobileSdkAdsUnityPlugin
 {
-	private static readonly Dictionary<int, Action<IMobileNativeAdObject[]>> callbacks = new Dictionary<int, Action<IMobileNativeAdObject[]>>();
-	private static readonly HashSet<string> startedSpots = new HashSet<string>();
+	private static int lastViewId;
 
 	public static void registerInline(string publisherId, string mediaId, string spotId)
 	{
 		Debug.Log("[i-mobile] register " + spotId);
 	}
 
+	// 表示はしないので, 広告の回転の開始・停止と, 次の広告を受ける callback の差し替えには何もすることが無い
 	public static void start(string spotId)
 	{
-		startedSpots.Add(spotId);
 	}
 
 	public static void stop(string spotId)
 	{
-		startedSpots.Remove(spotId);
 	}
 
 	public static int getNativeAdData(string spotId, IMobileNativeAdParams adParams, Action<IMobileNativeAdObject[]> callback)
 	{
-		int viewId = callbacks.Count + 1;
-		callbacks[viewId] = callback;
 		var ads = new IMobileNativeAdObject[Math.Max(adParams.requestAdCount, 1)];
 		for (int i = 0; i < ads.Length; i++)
 		{
-			ads[i] = new IMobileNativeAdObject { spotId = spotId };
+			ads[i] = new IMobileNativeAdObject();
 		}
-		callbacks[viewId](ads);
-		return viewId;
+		callback(ads);
+		return ++lastViewId;
 	}
 
 	public static void replaceCallBack(int viewId, Action<IMobileNativeAdObject[]> callback)
 	{
-		callbacks[viewId] = callback;
 	}
 }

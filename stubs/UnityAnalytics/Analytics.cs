@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized }
+	public enum AnalyticsResult { Ok }
 
 	public static class Analytics
 	{

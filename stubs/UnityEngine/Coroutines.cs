@@ -45,18 +45,4 @@ namespace UnityEngine
 		public WaitForSecondsRealtime(float time) { end = Time.realtimeSinceStartup + time; }
 		public override bool keepWaiting => Time.realtimeSinceStartup < end - 1e-6f;
 	}
-
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => !predicate();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting => predicate();
-	}
 }

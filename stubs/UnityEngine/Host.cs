@@ -25,7 +25,7 @@ namespace UnityEngine
 		static bool quit, endOfFrame;
 		static double time, unscaledTime;
 
-		public static string ResourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
+		public static string ResourcesPath { get; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 		public static string DataPath => Path.GetDirectoryName(PlayerPrefs.FilePath);
 
 		// Application.Quit が立てる. 立った時に OnApplicationQuit を送り, Unity の終了と同じくシーンのもの, 次に DontDestroyOnLoad のものを破棄する
@@ -77,8 +77,7 @@ namespace UnityEngine
 			Time.smoothDeltaTime = Time.frameCount == 1 ? Time.deltaTime : Time.smoothDeltaTime + (Time.deltaTime - Time.smoothDeltaTime) * 0.2f;
 			time += Time.deltaTime;
 			unscaledTime += deltaTime;
-			Time.time = (float)time;
-			Time.unscaledTime = Time.realtimeSinceStartup = (float)unscaledTime;
+			Time.realtimeSinceStartup = (float)unscaledTime;
 			Input.BeginFrame();
 
 			foreach (var b in Behaviours()) if (Live(b) && !b.started) { b.started = true; Send(b, "Start"); }
@@ -99,7 +98,7 @@ namespace UnityEngine
 			destroyQueue.Clear(); sceneQueue.Clear(); coroutines.Clear(); scenes.Clear(); prefabs.Clear(); loaded.Clear(); Resources.cache.Clear();
 			activeScene = ""; loadingScene = null; building = 0; quit = false;
 			time = unscaledTime = 0;
-			Time.time = Time.unscaledTime = Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = Time.smoothDeltaTime = 0f;
+			Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = Time.smoothDeltaTime = 0f;
 			Time.timeScale = 1f; Time.frameCount = 0;
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Input.Reset();

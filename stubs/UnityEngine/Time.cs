@@ -3,9 +3,7 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		public static float time { get; internal set; }
 		public static float deltaTime { get; internal set; }
-		public static float unscaledTime { get; internal set; }
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float smoothDeltaTime { get; internal set; }
 		public static float realtimeSinceStartup { get; internal set; }

@@ -9,22 +9,22 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
+	public enum ProductType { Consumable, NonConsumable }
 
-	public enum FakeStoreUIMode { Default, StandardUser, DeveloperUser }
+	public enum FakeStoreUIMode { Default, StandardUser }
 
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	// 初期化は失敗しないので値は無い
+	public enum InitializationFailureReason { }
 
 	public enum PurchaseProcessingResult { Complete, Pending }
 
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
 
 	public interface IExtensionProvider { }
 
 	public interface IStoreListener
 	{
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-		void OnInitializeFailed(InitializationFailureReason error);
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 		void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason);
 	}
@@ -72,12 +72,10 @@ namespace UnityEngine.Purchasing
 	public class ProductDefinition
 	{
 		public string id { get; }
-		public ProductType type { get; }
 
-		public ProductDefinition(string id, ProductType type)
+		public ProductDefinition(string id)
 		{
 			this.id = id;
-			this.type = type;
 		}
 	}
 
@@ -135,7 +133,7 @@ namespace UnityEngine.Purchasing
 
 		public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
 		{
-			products.Add(new ProductDefinition(id, type));
+			products.Add(new ProductDefinition(id));
 			return this;
 		}
 	}
@@ -185,7 +183,6 @@ namespace UnityEngine.Purchasing
 	internal class StoreController : IStoreController
 	{
 		private readonly IStoreListener listener;
-		private readonly HashSet<string> pendingTransactions = new HashSet<string>();
 
 		public ProductCollection products { get; }
 
@@ -205,16 +202,12 @@ namespace UnityEngine.Purchasing
 			product.transactionID = Guid.NewGuid().ToString("N");
 			product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
 			UnityPurchasing.IssuedReceipts.Add(product.receipt);
-			pendingTransactions.Add(product.transactionID);
-			if (listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product }) == PurchaseProcessingResult.Complete)
-			{
-				ConfirmPendingPurchase(product);
-			}
+			listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
 		}
 
+		// 保留の購入を次の起動で渡し直すことはしないので, 確定で消すものは無い
 		public void ConfirmPendingPurchase(Product product)
 		{
-			pendingTransactions.Remove(product.transactionID);
 		}
 	}
 }

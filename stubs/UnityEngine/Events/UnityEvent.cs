@@ -27,7 +27,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => Add(call);
-		public void RemoveListener(UnityAction call) => Remove(call);
 		public void Invoke() { foreach (UnityAction a in Listeners) a(); }
 	}
 
@@ -43,7 +42,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1> call) => Add(call);
-		public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
 		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> a in Listeners) a(arg0, arg1); }
 	}
 }

@@ -1,7 +1,7 @@
 // Unity の Screen の代役. 縦長 1080x1920 の端末として決まった値を返す. SetResolution は width/height を変える.
 namespace UnityEngine
 {
-	public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+	public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3, AutoRotation = 5 }
 
 	public struct Resolution
 	{

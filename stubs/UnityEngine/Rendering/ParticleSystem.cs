@@ -1,13 +1,13 @@
 // Unity の ParticleSystem の代役. 粒は出さず, main モジュールの値を持つ.
 namespace UnityEngine
 {
-	public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
+	public enum ParticleSystemCurveMode { Constant }
 
 	public class ParticleSystem : Component
 	{
 		bool loop = true;
 		float simulationSpeed = 1f;
-		MinMaxCurve startLifetime = new MinMaxCurve(5f);
+		readonly MinMaxCurve startLifetime = new MinMaxCurve(5f);
 
 		public MainModule main => new MainModule(this);
 
@@ -20,7 +20,7 @@ namespace UnityEngine
 
 			public bool loop { get => ps.loop; set => ps.loop = value; }
 			public float simulationSpeed { get => ps.simulationSpeed; set => ps.simulationSpeed = value; }
-			public MinMaxCurve startLifetime { get => ps.startLifetime; set => ps.startLifetime = value; }
+			public MinMaxCurve startLifetime => ps.startLifetime;
 		}
 
 		public struct MinMaxCurve
