@@ -305,6 +305,10 @@ namespace UnityEngine
 			catch (Exception e) { Debug.LogException(e); }
 			finally { building--; loadingScene = previous; }
 			foreach (var r in roots.Where(r => r.scene == name).ToArray()) Refresh(r);
+			// シーンの向きのイベント: 読み込まれたシーンに今の向きを一度知らせる
+			var orientation = Screen.width > Screen.height ? DeviceOrientation.LandscapeLeft : DeviceOrientation.Portrait;
+			foreach (var r in roots.Where(r => r.scene == name).ToArray())
+				foreach (var b in r.GetComponentsInChildren<Behaviour>(false)) if (Live(b)) Send(b, "OnChangeDeviceOrientation", orientation);
 		}
 
 		// ---- コルーチン ----

@@ -1,4 +1,4 @@
-// Unity の Screen の代役. 縦長 1080x1920 の端末として決まった値を返す. SetResolution は width/height を変える.
+// Unity の Screen の代役. 横長 1920x1080 (横画面) の端末として決まった値を返す. SetResolution は width/height を変える.
 namespace UnityEngine
 {
 	public enum ScreenOrientation { Portrait = 1, LandscapeLeft = 3, AutoRotation = 5 }
@@ -10,10 +10,10 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get; private set; } = 1080;
-		public static int height { get; private set; } = 1920;
-		public static Resolution currentResolution => new Resolution { width = 1080, height = 1920 };
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+		public static int width { get; private set; } = 1920;
+		public static int height { get; private set; } = 1080;
+		public static Resolution currentResolution => new Resolution { width = 1920, height = 1080 };
+		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 		public static bool autorotateToPortrait { get; set; } = true;
 		public static bool autorotateToPortraitUpsideDown { get; set; } = true;
 		public static bool autorotateToLandscapeLeft { get; set; } = true;
