@@ -8,7 +8,7 @@ using static TestGame;
 
 // 設定, Web ページ, データ引き継ぎ, 共有, レビュー依頼, 終了確認 (J39-J43, J45).
 // ダイアログは閉じるボタン (または戻るキー) で Hide のクリップが始まり, テストがクリップの終わりのイベント OnClosed を呼ぶ.
-// 画面の向きのイベント OnChangeDeviceOrientation もシーンの部品が送るものなので, テストが送る (端末は縦: レイアウト 1).
+// 読み込まれたシーンは今の向きを知らされる (端末は横: レイアウト 0).
 public class SettingsJobsTests
 {
 	// Main を起動して 10 フレーム
@@ -38,9 +38,8 @@ public class SettingsJobsTests
 		TestGame.NewRun();
 		var game = BootMain();
 		var settings = OpenSettings(game);
-		settings.OnChangeDeviceOrientation(DeviceOrientation.Portrait);
-		Field<Slider[]>(settings, "sliderArrayBGM")[1].value = 0f;
-		Field<Slider[]>(settings, "sliderArraySE")[1].value = 0.5f;
+		Field<Slider[]>(settings, "sliderArrayBGM")[0].value = 0f;
+		Field<Slider[]>(settings, "sliderArraySE")[0].value = 0.5f;
 		settings.ChangeScreenRotateStateLandscape();
 		settings.OnChangeLocalNotification(false);
 		var mail = Logged(settings.OnOpenMailer);
@@ -117,12 +116,11 @@ public class SettingsJobsTests
 		settings.OnTransitionToHelp();
 		settings.OnClosed();
 		var web = Wait<WebViewDialogManager>();
-		web.OnChangeDeviceOrientation(DeviceOrientation.Portrait);
 		TestGame.RunUntil(() => false, 2);
-		var view = Field<UniWebView[]>(web, "webViewArray")[1];
+		var view = Field<UniWebView[]>(web, "webViewArray")[0];
 		Assert.Equal(Const.HelpURL, view.url);
 		Assert.True(view.isShown);
-		Assert.Equal(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(39004), Field<Text[]>(web, "titleTextArray")[1].text);
+		Assert.Equal(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(39004), Field<Text[]>(web, "titleTextArray")[0].text);
 		web.OnClose();
 		Assert.False(view.isShown);
 		web.OnClosed();

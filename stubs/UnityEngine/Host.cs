@@ -101,6 +101,7 @@ namespace UnityEngine
 			Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = Time.smoothDeltaTime = 0f;
 			Time.timeScale = 1f; Time.frameCount = 0;
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
 			Input.Reset();
 		}
 
