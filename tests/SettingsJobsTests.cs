@@ -68,18 +68,11 @@ public class SettingsJobsTests
 		Assert.Equal(LanguageDataType.EN, SingletonMonoBehaviour<LanguageManager>.Instance.GetDeviceLanguageDataType());
 
 		// 省電力: 半分の解像度と 24 fps で Main を読み直す
-		try
-		{
-			OpenSettings(game).OnLowPower(true);
-			Reloaded(game);
-			Assert.Equal(NativeUtils.getWidth() / 2, Screen.width);
-			Assert.Equal(24, Application.targetFrameRate);
-			Assert.True(DataManager.Load<bool>(Const.LowPowerTag));
-		}
-		finally
-		{
-			Screen.SetResolution(NativeUtils.getWidth(), NativeUtils.getHeight(), false);
-		}
+		OpenSettings(game).OnLowPower(true);
+		Reloaded(game);
+		Assert.Equal(NativeUtils.getWidth() / 2, Screen.width);
+		Assert.Equal(24, Application.targetFrameRate);
+		Assert.True(DataManager.Load<bool>(Const.LowPowerTag));
 	}
 
 	[Fact]
