@@ -17,20 +17,13 @@ public class ParticleEventReceiver : MonoBehaviour
 
 	private void Awake()
 	{
-		TransformExtensions.FindComponent<ParticleSystem>(transform, ps =>
+		foreach (var ps in gameObject.GetComponentsInChildren<ParticleSystem>(true))
 		{
 			if (ps.main.startLifetime.mode == ParticleSystemCurveMode.Constant)
 			{
 				interval = Mathf.Max(ps.main.startLifetime.constant, interval);
 			}
-		});
-		TransformExtensions.FindAllChildrensComponent<ParticleSystem>(transform, ps =>
-		{
-			if (ps.main.startLifetime.mode == ParticleSystemCurveMode.Constant)
-			{
-				interval = Mathf.Max(ps.main.startLifetime.constant, interval);
-			}
-		});
+		}
 	}
 
 	private void OnEnable()
