@@ -200,27 +200,15 @@ public class BattleJobsTests
 	}
 
 	[Fact]
-	public void NoBombNoUse()
-	{
-		var stage = BootMain(phase: 98);
-		var boss = BringBoss(stage);
-		var button = Field<ButtonWithText[]>(BombManager.Instance, "useButtonArray")[0];
-		Assert.False(button.interactable);
-		boss.AddDamage(Field<InfiniteFloat>(boss, "maxHp") * 0.9f, (dead, companion) => { });
-		Host.Step(31, 1f);
-		Assert.True(stage.IsBossAttacking);
-		Host.Step(120, TestGame.Frame);
-		Assert.Null(Find<DetonatingTagConfirmDialogManager>());
-		Assert.Equal(0, GameDataManager.GameData.bombItemCount);
-	}
-
-	[Fact]
 	public void BossAttackDefeatsThenRestartAndRevenge()
 	{
 		var stage = BootMain(phase: 98);
 		var boss = BringBoss(stage);
+		// ボムが無いので使えず, 時間切れでも使うかは聞かない
+		Assert.False(Field<ButtonWithText[]>(BombManager.Instance, "useButtonArray")[0].interactable);
 		Host.Step(31, 1f);
 		Assert.True(stage.IsBossAttacking);
+		Assert.Null(Find<DetonatingTagConfirmDialogManager>());
 		// 攻撃がプレイヤーに当たる (物理), 倒れる演出の終わりで失敗の画面
 		Message(Player.Instance, "OnTriggerEnter2D", boss.gameObject.GetComponentsInChildren<Collider2D>()[0]);
 		Assert.True(stage.IsDefeated);

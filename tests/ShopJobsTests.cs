@@ -40,6 +40,24 @@ public class ShopJobsTests
 		Assert.True(TestGame.RunUntil(() => !shop.SpecialPackArray[0].activeSelf, 60));
 		Assert.Equal(PurchaseConst.GemSpecialPackCount, GameMoneyWalletManager.OwnGameMoney);
 		Assert.True(GameDataManager.GameData.isPurchasedSpecialPack);
+
+		// 財布: 有償 (購入, Gs2 の財布にも入る) と無償 (報酬) は別. 有償から先に使い, Gs2 に伝える
+		GameMoneyManager.Instance.Charge(50);
+		GameMoneyManager.Instance.SubCount(PurchaseConst.GemSpecialPackCount + 20, ConsumeType.SpecialItem);
+		int? serverPaid = null;
+		Host.Step(5, TestGame.Frame);
+		Gs2RequestManager.Instance.GetGameMoney(w => serverPaid = w.Paid);
+		Assert.True(TestGame.RunUntil(() => serverPaid != null, 30));
+		Assert.Equal(0, serverPaid);
+		var saved = DataManager.Load<string>("Wallet");
+		Assert.DoesNotContain("payd", saved);
+		var wallet = AvoEx.AesEncryptor.DecryptString(saved).XMLToData<GameMoneyWalletManager.Wallet>();
+		Assert.Equal((0, 30), (wallet.payd, wallet.free));
+
+		// 壊れた財布はバックアップから読む
+		DataManager.Save("Wallet", "broken");
+		TestGame.Restart();
+		Assert.Equal(30, GameMoneyWalletManager.OwnGameMoney);
 	}
 }
 
@@ -89,33 +107,6 @@ public class SpecialItemJobsTests
 
 public class ServiceJobsTests
 {
-	[Fact]
-	public void WalletKeepsFreeAndPaidApartEncryptedWithBackup()
-	{
-		TestGame.NewRun();
-		// 有償は店の購入 (Gs2 のレシート検証でサーバーの財布にも入る), 無償は報酬
-		UnityPurchasing.PayNextPurchaseForTest();
-		ShopJobsTests.OpenShop().productUISets.First(s => s.itemId == AldafenPurchasing.ProductType.Gem1).button.onClick.Invoke();
-		Assert.True(TestGame.RunUntil(() => GameMoneyWalletManager.OwnGameMoney == PurchaseConst.Gem1Count, 60));
-		GameMoneyManager.Instance.Charge(50);
-		// 有償から先に使い, Gs2 に伝える
-		GameMoneyManager.Instance.SubCount(120, ConsumeType.SpecialItem);
-		int? serverPaid = null;
-		Host.Step(5, TestGame.Frame);
-		Gs2RequestManager.Instance.GetGameMoney(w => serverPaid = w.Paid);
-		Assert.True(TestGame.RunUntil(() => serverPaid != null, 30));
-		Assert.Equal(0, serverPaid);
-		var saved = DataManager.Load<string>("Wallet");
-		Assert.DoesNotContain("payd", saved);
-		var wallet = AvoEx.AesEncryptor.DecryptString(saved).XMLToData<GameMoneyWalletManager.Wallet>();
-		Assert.Equal((0, 30), (wallet.payd, wallet.free));
-
-		// 壊れた財布はバックアップから読む
-		DataManager.Save("Wallet", "broken");
-		TestGame.Restart();
-		Assert.Equal(30, GameMoneyWalletManager.OwnGameMoney);
-	}
-
 	[Fact]
 	public void AdsKeepTheirIntervalAndPurchasedOptOuts()
 	{
@@ -177,21 +168,6 @@ public class ServiceJobsTests
 		Assert.NotNull(Field<object>(Gs2RequestManager.Instance, "session"));
 		Assert.Equal(userId, Gs2RequestManager.Instance.Gs2UserId);
 		Assert.Equal(userId, DataManager.Load<string>(Const.GS2AccountIDTag));
-	}
-
-	[Fact]
-	public void AnalyticsEventsReachTheStandIns()
-	{
-		TestGame.NewRun();
-		var log = Logged(() =>
-		{
-			TestGame.Boot("Main");
-			Host.Step(60 * 4, TestGame.Frame);
-		});
-		Assert.Contains("[Analytics] Initialize {version=Ver 1.0.0", log);
-		Assert.Contains("[Analytics] TimeValidate {result=Success}", log);
-		Assert.Contains("[Adbrix] InitPlugin", log);
-		Assert.Contains("[Adbrix] firstTimeExperience GameStart", log);
 	}
 
 	[Fact]

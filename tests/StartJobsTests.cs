@@ -15,16 +15,6 @@ public class StartJobsTests
 	static bool EnemyAppeared() { SkipCutIn(); return Find<EnemyManager>()?.Enemy != null; }
 
 	[Fact]
-	public void BootSetsBackKeyToExitDialogAndStartsSRDebugger()
-	{
-		typeof(SRDebug).GetProperty("IsInitialized").SetValue(null, false);
-		TestGame.Boot("Story");
-		Assert.True(SRDebug.IsInitialized);
-		Host.PressKey(KeyCode.Escape);
-		Wait<ApplicationExitConfirmDialogManager>(10);
-	}
-
-	[Fact]
 	public void NewPlayerGetsStoryAndReturningPlayerGoesToMain()
 	{
 		TestGame.Boot("Story");

@@ -103,6 +103,8 @@ namespace UnityEngine
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
 			Input.Reset();
+			// 使われずに残った支払いは次の起動に持ち越さない
+			Purchasing.UnityPurchasing.TakePayment();
 		}
 
 		public static void Tap(Vector2 screenPosition) => Input.tap = screenPosition;

@@ -148,8 +148,8 @@ namespace UnityEngine.Purchasing
 
 		private static bool payNextPurchase;
 
-		/// <summary>テストだけが呼ぶ: 次の購入一件を支払い済みにする.</summary>
-		public static void PayNextPurchaseForTest()
+		/// <summary>テストだけが呼ぶ (テストのアセンブリにだけ見える): 次の購入一件を支払い済みにする.</summary>
+		internal static void PayNextPurchaseForTest()
 		{
 			payNextPurchase = true;
 		}
