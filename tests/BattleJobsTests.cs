@@ -31,7 +31,7 @@ public class BattleJobsTests
 	}
 
 	// 弾が敵の当たり判定に重なる (物理)
-	static void Hit(EnemyParent enemy, BulletParent bullet) => Message(enemy.gameObject.GetComponentsInChildren<DamageTrigger>()[0], "OnTriggerStay2D", bullet.GetComponent<Collider2D>());
+	internal static void Hit(EnemyParent enemy, BulletParent bullet) => Message(enemy.gameObject.GetComponentsInChildren<DamageTrigger>()[0], "OnTriggerStay2D", bullet.GetComponent<Collider2D>());
 
 	// 段階 100 でボス: 近づく演出の終わりで出て, 登場の演出の終わりで戦いが始まる
 	static Boss BringBoss(StageManager stage)
@@ -46,7 +46,7 @@ public class BattleJobsTests
 	}
 
 	// 飛んでいる弾
-	static T[] Bullets<T>() => Field<Transform>(BulletManager.Instance, "bulletParentTransform").gameObject.GetComponentsInChildren<T>();
+	internal static T[] Bullets<T>() => Field<Transform>(BulletManager.Instance, "bulletParentTransform").gameObject.GetComponentsInChildren<T>();
 
 	[Fact]
 	public void WavesPayPointsAndFillThePhaseToTheBoss()

@@ -65,16 +65,27 @@ public class StageJobsTests
 	[Fact]
 	public void CompanionBossJoinsAndClearsTheStage()
 	{
-		var stage = BootAt(15, 14, 100);
-		BeatBoss(stage);
+		// ステージ 5 まで来たプレイヤーのアルダフェンは強化済み
+		var stage = BootAt(5, 4, 100, () => GameDataManager.GameData.aldafenLevel = 10);
+		// 初めてのボスは登場演出の終わりに出て, 自分の登場演出の終わりから弾が効く
+		stage.OnEndBossAppear();
+		var boss = Assert.IsType<EnemyCompanion>(EnemyManager.Instance.Enemy);
+		boss.OnEndAppear();
+		// タップの弾をボスの当たり判定へ (物理)
+		Assert.True(TestGame.RunUntil(() =>
+		{
+			foreach (var bullet in BattleJobsTests.Bullets<Bullet>()) BattleJobsTests.Hit(boss, bullet);
+			Host.Tap(new Vector2(100, 100));
+			return boss.IsDead;
+		}, 60 * 30));
 		// 捕まえる演出のクリップのイベント
-		var events = Assert.IsType<EnemyCompanion>(EnemyManager.Instance.Enemy).GetComponent<AnimationEventReceiver>();
+		var events = boss.GetComponent<AnimationEventReceiver>();
 		events.OnEvent1();
 		events.OnEvent2();
 		var telop = Field<Text[]>(Find<TelopManager>(), "infoTextArray")[0];
-		Assert.True(TestGame.RunUntil(() => telop.text == "狸が仲間になった!", 60));
-		Assert.Null(CompanionManager.Instance.ReleaseCompanion(2));
-		Assert.True(TestGame.RunUntil(() => stage.StageCount == 16, 300));
+		Assert.True(TestGame.RunUntil(() => telop.text == "狐が仲間になった!", 60));
+		Assert.Null(CompanionManager.Instance.ReleaseCompanion(1));
+		Assert.True(TestGame.RunUntil(() => stage.StageCount == 6, 300));
 	}
 
 	[Fact]

@@ -1,4 +1,4 @@
-// Unity の Resources と TextAsset の代役. テキストは Host.ResourcesPath のファイルを読み, 他のアセットは空の代わり, プレハブは参照を埋めた代わりの物.
+// Unity の Resources と TextAsset の代役. テキストは Host.ResourcesPath のファイルを読み, 他のアセットは空の代わり, プレハブはパスに一つの参照を埋めた代わりの物.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,14 +23,19 @@ namespace UnityEngine
 			}
 			else if (typeof(T) == typeof(GameObject) || typeof(Component).IsAssignableFrom(typeof(T)))
 			{
-				// シーンに入らないプレハブ: メッセージを受けず, Instantiate の元になる
-				var go = new GameObject(name);
-				go.transform.Detach();
-				go.scene = null;
+				// シーンに入らないプレハブ: メッセージを受けず, Instantiate の元になる. Unity と同じくパスに一つで, どの型で読んでもそのプレハブのもの
+				var go = cache.TryGetValue((path, typeof(GameObject)), out var p) && p != null ? (GameObject)p : null;
 				Host.building++;
 				try
 				{
-					if (Host.prefabs.TryGetValue(path, out var build)) build(go);
+					if (go == null)
+					{
+						go = new GameObject(name);
+						go.transform.Detach();
+						go.scene = null;
+						if (Host.prefabs.TryGetValue(path, out var build)) build(go);
+						cache[(path, typeof(GameObject))] = go;
+					}
 					o = typeof(T) == typeof(GameObject) ? go : go.GetComponent(typeof(T)) ?? go.Add(typeof(T), new List<object>());
 				}
 				finally { Host.building--; }
