@@ -201,6 +201,12 @@ public static class Scenes
 		InPanels(game, "comebackBonusButtonArray");
 		InPanels(stage, "reincarnationButtonArray");
 		InPanels(stage, "enemyCountTextArray");
+		// ボムの数の書式と, 使うボタンと数の文字はそれぞれのボムのパネルの中
+		var bomb = Of<BombManager>(root);
+		Set(bomb, "bombCountTextFormat", "{0}");
+		var bombPanels = (Animator[])Get(bomb, "bombPanelAnimatorArray");
+		foreach (var name in new[] { "useButtonArray", "bombCountTextArray" })
+			for (var i = 0; i < bombPanels.Length; i++) ((Component[])Get(bomb, name))[i].transform.SetParent(bombPanels[i].transform, false);
 
 		// 敵とコンパニオンのプレハブは Animator を持つ. 敵には弾の当たる所, コンパニオンには自分の弾のプレハブ
 		foreach (var d in Sheet<EnemyData>(Const.EnemyDataSheet)) Hittable(Prefab<Enemy>("Enemies/" + d.prefabName, typeof(Animator)));

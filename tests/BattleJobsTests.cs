@@ -171,11 +171,17 @@ public class BattleJobsTests
 	public void BombOfferedAtTimeOutYesUsesOneAndBeatsTheBoss()
 	{
 		var stage = BootMain(phase: 98, bombs: 2);
+		// 使うボタンはボス戦の間だけ出るパネルの中. 数はパネルに出る
+		var button = Field<ButtonWithText[]>(BombManager.Instance, "useButtonArray")[0];
+		Assert.False(button.gameObject.activeInHierarchy);
 		var boss = BringBoss(stage);
+		Assert.True(button.gameObject.activeInHierarchy);
+		Assert.Equal("2", Text(BombManager.Instance, "bombCountTextArray"));
 		var dialog = TimeOutWithLowHP(boss);
 		dialog.OnYes();
 		dialog.OnClosed();
 		Assert.True(TestGame.RunUntil(() => GameDataManager.GameData.bombItemCount == 1, 120));
+		Assert.Equal("1", Text(BombManager.Instance, "bombCountTextArray"));
 		var hp = Field<InfiniteFloat>(boss, "hpCounter");
 		// 爆発のクリップのイベント: ダメージ, 終わり
 		BombManager.Instance.OnBombDamage();
