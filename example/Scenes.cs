@@ -30,9 +30,19 @@ public static class Scenes
 		});
 		Host.RegisterScene("DailyBonusDialog", root =>
 		{
-			// 1 レベル 14 日
+			// 1 レベル 14 日. 日ごとのアイコンは 4 つ (ポイント, 勾玉, ボム, コスチュームチケット)
 			foreach (var list in (DailyBonusNodeList[])Get(root.AddComponent<DailyBonusDialogManager>(), "nodeListArray"))
-				Set(list, "nodeList", Kids<DailyBonusNode>(root, "DailyBonusNode", 14));
+			{
+				var nodes = Kids<DailyBonusNode>(root, "DailyBonusNode", 14);
+				foreach (var node in nodes) Set(node, "iconArray", Kids<UnityEngine.UI.Image>(node.gameObject, "Icon", 4));
+				Set(list, "nodeList", nodes);
+			}
+		});
+		// アイコンは 1 レイアウト 3 つ (ポイント, 勾玉, ボム)
+		Host.RegisterScene(Const.RegularlyBonusConfirmDialog, root =>
+		{
+			var confirm = root.AddComponent<RegularlyBonusConfirmDialogManager>();
+			foreach (var name in new[] { "iconArrayLandscape", "iconArrayPortrait" }) Set(confirm, name, Kids<UnityEngine.UI.Image>(root, name, 3));
 		});
 		Host.RegisterScene("CostumeGachaDialog", root =>
 		{
@@ -100,7 +110,6 @@ public static class Scenes
 			("ShareDialog", typeof(ShareDialogManager)), ("StageLimitDialog", typeof(StageLimitDialogManager)), ("StatisticsDialog", typeof(StatisticsDialogManager)),
 			("WebViewDialog", typeof(WebViewDialogManager)),
 			(Const.PresentDialog, typeof(PresentDialogManager)), (Const.RankingDialog, typeof(RankingDialogManager)),
-			(Const.RegularlyBonusConfirmDialog, typeof(RegularlyBonusConfirmDialogManager)),
 			(Const.ReincarnationAccessoryDescriptionDialog, typeof(ReincarnationAccessoryDescriptionDialogManager)),
 			(Const.ReincarnationAccessoryDetailsDialog, typeof(ReincarnationAccessoryDetailsDialogManager)),
 			(Const.ReincarnationAccessoryTradeDialog, typeof(ReincarnationAccessoryTradeDialogManager)),

@@ -93,7 +93,8 @@ public class RewardJobsTests
 		Host.Step(902, 1f);
 		var money = GameMoneyWalletManager.OwnGameMoney;
 		Tap(character);
-		Wait<RegularlyBonusConfirmDialogManager>();
+		// 勾玉のアイコン
+		Assert.True(Field<Image[]>(Wait<RegularlyBonusConfirmDialogManager>(), "iconArrayPortrait")[1].gameObject.activeSelf);
 		Assert.Equal(money, GameMoneyWalletManager.OwnGameMoney);
 		Find<RegularlyBonusConfirmDialogManager>().OnYes();
 		Assert.True(TestGame.RunUntil(() => GameMoneyWalletManager.OwnGameMoney == money + 10, 10));
@@ -148,6 +149,9 @@ public class RewardJobsTests
 		var days = dialog.gameObject.GetComponentsInChildren<DailyBonusNode>(true);
 		Assert.Equal(28, days.Length);
 		Assert.Equal(6, ReceivedMarks());
+		// 2 日目はボム, 7 日目はコスチュームチケットのアイコン
+		Assert.True(Field<Image[]>(days[1], "iconArray")[2].gameObject.activeSelf);
+		Assert.True(Field<Image[]>(days[6], "iconArray")[3].gameObject.activeSelf);
 		var money = GameMoneyWalletManager.OwnGameMoney;
 		// 閉じるボタン, 受け取りのクリップの終わり, 閉じるクリップの終わり
 		dialog.OnClose();
