@@ -58,7 +58,14 @@ public static class Scenes
 			Set(result, "voiceListRare", Voices("costume_rare"));
 			Set(result, "voiceList", Voices("costume"));
 		});
-		Host.RegisterScene("SettingsDialog", root => Set(root.AddComponent<SettingsManager>(), "voiceList", Voices("settings")));
+		Host.RegisterScene("SettingsDialog", root =>
+		{
+			// 言語のボタンと, 言語を選ぶ一覧のノードは言語名の文字を子に持つ
+			var settings = root.AddComponent<SettingsManager>();
+			Set(settings, "voiceList", Voices("settings"));
+			foreach (var button in ((UnityEngine.UI.Button[])Get(settings, "languageButtonArray")).Append((UnityEngine.UI.Button)Get(settings, "languageButtonNodePrefab")))
+				Child(button.gameObject, "Text").AddComponent<UnityEngine.UI.Text>();
+		});
 		Host.RegisterScene("FailedDialog", root => Set(root.AddComponent<FailedDialogManager>(), "voiceList", Voices("failed")));
 		// VIP レベルごとのアイコン
 		Host.RegisterScene("VipDialog", root => Set(root.AddComponent<VipDialogManager>(), "iconSpriteArray", Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>("VipIcons/vip_" + i)).ToArray()));

@@ -62,8 +62,12 @@ public class SettingsJobsTests
 
 		// 別の言語を選ぶと保存して, その言語で Main を読み直す
 		settings = OpenSettings(game);
-		Field<Button[]>(settings, "languageButtonArray")[0].onClick.Invoke();
-		Field<RectTransform[]>(settings, "languageContentArray")[0].GetChild((int)LanguageDataType.EN).GetComponent<Button>().onClick.Invoke();
+		var language = Field<Button[]>(settings, "languageButtonArray")[0];
+		Assert.Equal("日本語", language.gameObject.GetComponentsInChildren<Text>()[0].text);
+		language.onClick.Invoke();
+		var english = Field<RectTransform[]>(settings, "languageContentArray")[0].GetChild((int)LanguageDataType.EN).GetComponent<Button>();
+		Assert.Equal("English", english.gameObject.GetComponentsInChildren<Text>()[0].text);
+		english.onClick.Invoke();
 		game = Reloaded(game);
 		Assert.Equal(LanguageDataType.EN, SingletonMonoBehaviour<LanguageManager>.Instance.GetDeviceLanguageDataType());
 
