@@ -19,12 +19,12 @@ public static class Scenes
 		Host.RegisterScene("Main", Main);
 		Host.RegisterScene("CutIn", root =>
 		{
-			// セリフの窓は横画面用と縦画面用. 横画面なので縦画面用 (1) は無効な親の下にあり, 文字は窓の中
+			// セリフの窓は横画面用と縦画面用. それぞれの向きの親 (向きのイベントで今の向きの方だけが有効) の下にあり, 文字は窓の中
 			var cutIn = root.AddComponent<CutInManager>();
 			var windows = Kids<Animator>(root, "SerifWindow", 2, typeof(AnimationEventReceiver));
-			var portrait = Child(root, "Portrait");
-			portrait.SetActive(false);
-			windows[1].transform.SetParent(portrait.transform, false);
+			var layouts = new[] { Child(root, "Landscape"), Child(root, "Portrait") };
+			for (var i = 0; i < 2; i++) windows[i].transform.SetParent(layouts[i].transform, false);
+			Host.RegisterLayout(layouts[0], layouts[1]);
 			Set(cutIn, "serifWindowAnimatorArray", windows);
 			Set(cutIn, "serifTextArray", windows.Select(w => Child(w.gameObject, "SerifText").AddComponent<TextWithCaptionSpeed>()).ToArray());
 		});
@@ -133,7 +133,7 @@ public static class Scenes
 		// 時々出るボーナスキャラ: タップはその当たり判定 "aldafenBou" へのレイで見る
 		Child(((Animator)Get(game, "bonusCharacterAnimator")).gameObject, "aldafenBou").AddComponent<Collider2D>();
 		var camera = Child(root, "Main Camera");
-		Set(Add(camera, typeof(Camera), typeof(MainCameraManager), typeof(CameraMover))[1], "_camera", camera.GetComponent<Camera>());
+		Set(Add(camera, typeof(Camera), typeof(MainCameraManager), typeof(CameraMover), typeof(CameraSizeFitter))[1], "_camera", camera.GetComponent<Camera>());
 		foreach (var type in new[]
 		{
 			typeof(StageManager), typeof(EnemyManager), typeof(MenuManager), typeof(PointManager), typeof(ReincarnationPointManager), typeof(CompanionManager),
@@ -199,8 +199,12 @@ public static class Scenes
 			Kids(panel.gameObject, "Placeholder", companions + 1);
 		Set(companionManager, "iconSpriteArray", Enumerable.Range(1, companions).Select(i => Resources.Load<Sprite>("CompanionIcons/companion_" + i)).ToArray());
 
-		// キャンバスは UI カメラで描く
-		foreach (var canvas in (Canvas[])Get(Of<CanvasManager>(root), "canvasArray")) canvas.worldCamera = Of<UICameraManager>(root).Camera;
+		// キャンバスは UI カメラで描く. 横画面用と縦画面用 (後ろの UI の親も) は向きのイベントで今の向きの方だけが有効
+		var canvases = (Canvas[])Get(Of<CanvasManager>(root), "canvasArray");
+		foreach (var canvas in canvases) canvas.worldCamera = Of<UICameraManager>(root).Camera;
+		Host.RegisterLayout(canvases[0].gameObject, canvases[1].gameObject);
+		var backUIs = (RectTransform[])Get(Of<CanvasManager>(root), "backUITransformArray");
+		Host.RegisterLayout(backUIs[0].gameObject, backUIs[1].gameObject);
 		// ダメージの数字は動く文字を子に持つ
 		foreach (var name in new[] { "damageEffectPrefab", "criticalDamageEffectPrefab" })
 			Add(Child(((Component)Get(Of<DamageEffectManager>(root), name)).gameObject, "Text"), typeof(UnityEngine.UI.Text), typeof(TypefaceAnimator));

@@ -128,17 +128,26 @@ public class StartJobsTests
 	public void DeviceRotationMovesTheOpenMenuToTheOtherLayout()
 	{
 		TestGame.Boot("Main");
+		// 横画面のキャンバスとカメラで始まる
+		var canvases = Field<Canvas[]>(Find<CanvasManager>(), "canvasArray");
+		var camera = Find<CameraSizeFitter>().GetComponent<Camera>();
+		Assert.Same(canvases[0], CanvasManager.Instance.ActiveCanvas);
+		Assert.Equal(1080f / 1920f * 11.36f * 0.5f, camera.orthographicSize, 3);
 		var menu = Find<MenuManager>();
 		Field<Button>(menu, "landscapeMenuButton").onClick.Invoke();
 		Field<Button[]>(menu, "landscapeTabButtonArray")[4].onClick.Invoke();
 
 		Host.Rotate(DeviceOrientation.Portrait);
+		Assert.Same(canvases[1], CanvasManager.Instance.ActiveCanvas);
+		Assert.False(canvases[0].gameObject.activeSelf);
+		Assert.Equal(0.5f / (1080f / 1920f) * 11.36f, camera.orthographicSize, 3);
 		var portraitPanels = Field<Animator[]>(menu, "portraitUpgradePanelAnimatorArray");
 		Assert.Equal(new[] { false, false, false, false, true }, portraitPanels.Select(p => p.gameObject.activeSelf));
 		Assert.True(Param(portraitPanels[4], "IsOpen"));
 
 		Host.Rotate(DeviceOrientation.LandscapeLeft);
 		Assert.True(Screen.width > Screen.height);
+		Assert.Same(canvases[0], CanvasManager.Instance.ActiveCanvas);
 		var panel = Field<Animator>(menu, "landscapeUpgradePanelAnimator");
 		Assert.True(panel.gameObject.activeSelf && Param(panel, "ImmediateShow"));
 		Assert.True(Field<RectTransform[]>(menu, "landscapeUpgradePanelArray")[4].gameObject.activeSelf);

@@ -20,6 +20,7 @@ namespace UnityEngine
 		static readonly List<Object> destroyQueue = new List<Object>();
 		static readonly List<Action> sceneQueue = new List<Action>();
 		static readonly List<string> loaded = new List<string>();
+		static readonly List<(GameObject landscape, GameObject portrait)> layouts = new List<(GameObject, GameObject)>();
 		internal static int building;
 		static string activeScene = "", loadingScene;
 		static bool quit, endOfFrame;
@@ -47,6 +48,8 @@ namespace UnityEngine
 		public static void RegisterScene(string name, Action<GameObject> build) => scenes[name] = build;
 		// Resources のプレハブの中身 (パス -> 組み立て関数). 無ければ要求された型のコンポーネントだけを持つ
 		public static void RegisterPrefab(string path, Action<GameObject> build) => prefabs[path] = build;
+		// シーンの向きのイベントが切り替えるレイアウトの組 (横画面用, 縦画面用). シーンの組み立て関数が登録する
+		public static void RegisterLayout(GameObject landscape, GameObject portrait) => layouts.Add((landscape, portrait));
 
 		public static void Start(string firstScene, params Assembly[] assemblies)
 		{
@@ -95,7 +98,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (var r in roots.ToArray()) DestroyNow(r);
-			destroyQueue.Clear(); sceneQueue.Clear(); coroutines.Clear(); scenes.Clear(); prefabs.Clear(); loaded.Clear(); Resources.cache.Clear();
+			destroyQueue.Clear(); sceneQueue.Clear(); coroutines.Clear(); scenes.Clear(); prefabs.Clear(); loaded.Clear(); layouts.Clear(); Resources.cache.Clear();
 			activeScene = ""; loadingScene = null; building = 0; quit = false;
 			time = unscaledTime = 0;
 			Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = Time.smoothDeltaTime = 0f;
@@ -108,12 +111,24 @@ namespace UnityEngine
 		public static void Tap(Vector2 screenPosition) => Input.tap = screenPosition;
 		public static void PressKey(KeyCode key) => Input.pressed.Add(key);
 		public static void Pause(bool paused) => SendAll("OnApplicationPause", paused);
-		// 端末の回転: 画面の縦横を合わせ, シーンの向きのイベントとして聞き手の OnChangeDeviceOrientation を呼ぶ (その結線はシーンファイルにあり src には無い)
+		// 端末の回転: 画面の縦横を合わせ, シーンの向きのイベントとして今の向きのレイアウトを有効にし, 聞き手の OnChangeDeviceOrientation を呼ぶ (その結線はシーンファイルにあり src には無い)
 		public static void Rotate(DeviceOrientation orientation)
 		{
 			var portrait = orientation == DeviceOrientation.Portrait || orientation == DeviceOrientation.PortraitUpsideDown;
 			if (portrait != Screen.height > Screen.width) Screen.SetResolution(Screen.height, Screen.width, true);
+			SwitchLayouts();
 			SendAll("OnChangeDeviceOrientation", orientation);
+		}
+
+		static void SwitchLayouts()
+		{
+			var portrait = Screen.height > Screen.width;
+			layouts.RemoveAll(l => l.landscape.destroyed || l.portrait.destroyed);
+			foreach (var (landscape, portraitLayout) in layouts.ToArray())
+			{
+				landscape.SetActive(!portrait);
+				portraitLayout.SetActive(portrait);
+			}
 		}
 
 		// ---- オブジェクトの状態とメッセージ ----
@@ -302,6 +317,8 @@ namespace UnityEngine
 				// 後から足されたシングルトンも参照できるように, 構築後にもう一度埋める
 				foreach (var c in roots.Where(r => r.scene == name).ToArray().SelectMany(r => r.GetComponentsInChildren<Component>(true)))
 					SerializedFill.Fill(c);
+				// シーンの向きのイベント: 今の向きのレイアウトだけが有効
+				SwitchLayouts();
 			}
 			catch (Exception e) { Debug.LogException(e); }
 			finally { building--; loadingScene = previous; }
