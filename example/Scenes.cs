@@ -100,6 +100,19 @@ public static class Scenes
 			shop.onPurchaseFailedEvent.AddListener(information.OnUpdateInfomation);
 			shop.onInitializePurchaserFailedEvent.AddListener(information.OnUpdateInfomation);
 		});
+		Host.RegisterScene("WebViewDialog", root =>
+		{
+			// キャンバスは基準の解像度 (横 1136x640, 縦 640x1136). ページの枠はその中で四方に余白を残す
+			var web = root.AddComponent<WebViewDialogManager>();
+			var canvases = (Canvas[])Get(web, "canvasArray");
+			var views = (UniWebView[])Get(web, "webViewArray");
+			var sizes = new[] { (new Vector2(1136, 640), new Vector2(1036, 500)), (new Vector2(640, 1136), new Vector2(560, 936)) };
+			for (var i = 0; i < sizes.Length; i++)
+			{
+				((RectTransform)canvases[i].transform).sizeDelta = sizes[i].Item1;
+				((RectTransform)views[i].transform).sizeDelta = sizes[i].Item2;
+			}
+		});
 		Host.RegisterScene("MissionDialog", root =>
 		{
 			// 次のミッションを待つ枠は出るクリップと残り時間の文字を持つ
@@ -115,7 +128,6 @@ public static class Scenes
 			("InheritanceDialog", typeof(InheritanceDialogManager)), ("NewArea", typeof(NewAreaManager)),
 			("PlayerDetailsDialog", typeof(PlayerDetailsDialogManager)), ("ReviewRequestDialog", typeof(ReviewRequestDialogManager)),
 			("ShareDialog", typeof(ShareDialogManager)), ("StageLimitDialog", typeof(StageLimitDialogManager)), ("StatisticsDialog", typeof(StatisticsDialogManager)),
-			("WebViewDialog", typeof(WebViewDialogManager)),
 			(Const.PresentDialog, typeof(PresentDialogManager)), (Const.RankingDialog, typeof(RankingDialogManager)),
 			(Const.ReincarnationAccessoryDescriptionDialog, typeof(ReincarnationAccessoryDescriptionDialogManager)),
 			(Const.ReincarnationAccessoryDetailsDialog, typeof(ReincarnationAccessoryDetailsDialogManager)),

@@ -117,6 +117,8 @@ public class SettingsJobsTests
 		var view = Field<UniWebView[]>(web, "webViewArray")[0];
 		Assert.Equal(Const.HelpURL, view.url);
 		Assert.True(view.isShown);
+		// ページは枠の外の余白を除いて出る (1136x640 のキャンバスに 1036x500 の枠, 画面は 1920x1080)
+		Assert.Equal((118, 84, 118, 84), (view.insets.top, view.insets.left, view.insets.bottom, view.insets.right));
 		Assert.Equal(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(39004), Field<Text[]>(web, "titleTextArray")[0].text);
 		web.OnClose();
 		Assert.False(view.isShown);
