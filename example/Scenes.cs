@@ -19,20 +19,30 @@ public static class Scenes
 		Host.RegisterScene("Main", Main);
 		Host.RegisterScene("CutIn", root =>
 		{
-			// セリフの窓は横画面用と縦画面用. 横画面なので縦画面用 (1) は無効な親の下にあり, 文字は窓の中
+			// セリフの窓は横画面用と縦画面用. それぞれの向きの親 (向きのイベントで今の向きの方だけが有効) の下にあり, 文字は窓の中
 			var cutIn = root.AddComponent<CutInManager>();
 			var windows = Kids<Animator>(root, "SerifWindow", 2, typeof(AnimationEventReceiver));
-			var portrait = Child(root, "Portrait");
-			portrait.SetActive(false);
-			windows[1].transform.SetParent(portrait.transform, false);
+			var layouts = new[] { Child(root, "Landscape"), Child(root, "Portrait") };
+			for (var i = 0; i < 2; i++) windows[i].transform.SetParent(layouts[i].transform, false);
+			Host.RegisterLayout(layouts[0], layouts[1]);
 			Set(cutIn, "serifWindowAnimatorArray", windows);
 			Set(cutIn, "serifTextArray", windows.Select(w => Child(w.gameObject, "SerifText").AddComponent<TextWithCaptionSpeed>()).ToArray());
 		});
 		Host.RegisterScene("DailyBonusDialog", root =>
 		{
-			// 1 レベル 14 日
+			// 1 レベル 14 日. 日ごとのアイコンは 4 つ (ポイント, 勾玉, ボム, コスチュームチケット)
 			foreach (var list in (DailyBonusNodeList[])Get(root.AddComponent<DailyBonusDialogManager>(), "nodeListArray"))
-				Set(list, "nodeList", Kids<DailyBonusNode>(root, "DailyBonusNode", 14));
+			{
+				var nodes = Kids<DailyBonusNode>(root, "DailyBonusNode", 14);
+				foreach (var node in nodes) Set(node, "iconArray", Kids<UnityEngine.UI.Image>(node.gameObject, "Icon", 4));
+				Set(list, "nodeList", nodes);
+			}
+		});
+		// アイコンは 1 レイアウト 3 つ (ポイント, 勾玉, ボム)
+		Host.RegisterScene(Const.RegularlyBonusConfirmDialog, root =>
+		{
+			var confirm = root.AddComponent<RegularlyBonusConfirmDialogManager>();
+			foreach (var name in new[] { "iconArrayLandscape", "iconArrayPortrait" }) Set(confirm, name, Kids<UnityEngine.UI.Image>(root, name, 3));
 		});
 		Host.RegisterScene("CostumeGachaDialog", root =>
 		{
@@ -48,7 +58,14 @@ public static class Scenes
 			Set(result, "voiceListRare", Voices("costume_rare"));
 			Set(result, "voiceList", Voices("costume"));
 		});
-		Host.RegisterScene("SettingsDialog", root => Set(root.AddComponent<SettingsManager>(), "voiceList", Voices("settings")));
+		Host.RegisterScene("SettingsDialog", root =>
+		{
+			// 言語のボタンと, 言語を選ぶ一覧のノードは言語名の文字を子に持つ
+			var settings = root.AddComponent<SettingsManager>();
+			Set(settings, "voiceList", Voices("settings"));
+			foreach (var button in ((UnityEngine.UI.Button[])Get(settings, "languageButtonArray")).Append((UnityEngine.UI.Button)Get(settings, "languageButtonNodePrefab")))
+				Child(button.gameObject, "Text").AddComponent<UnityEngine.UI.Text>();
+		});
 		Host.RegisterScene("FailedDialog", root => Set(root.AddComponent<FailedDialogManager>(), "voiceList", Voices("failed")));
 		// VIP レベルごとのアイコン
 		Host.RegisterScene("VipDialog", root => Set(root.AddComponent<VipDialogManager>(), "iconSpriteArray", Enumerable.Range(1, 3).Select(i => Resources.Load<Sprite>("VipIcons/vip_" + i)).ToArray()));
@@ -83,6 +100,19 @@ public static class Scenes
 			shop.onPurchaseFailedEvent.AddListener(information.OnUpdateInfomation);
 			shop.onInitializePurchaserFailedEvent.AddListener(information.OnUpdateInfomation);
 		});
+		Host.RegisterScene("WebViewDialog", root =>
+		{
+			// キャンバスは基準の解像度 (横 1136x640, 縦 640x1136). ページの枠はその中で四方に余白を残す
+			var web = root.AddComponent<WebViewDialogManager>();
+			var canvases = (Canvas[])Get(web, "canvasArray");
+			var views = (UniWebView[])Get(web, "webViewArray");
+			var sizes = new[] { (new Vector2(1136, 640), new Vector2(1036, 500)), (new Vector2(640, 1136), new Vector2(560, 936)) };
+			for (var i = 0; i < sizes.Length; i++)
+			{
+				((RectTransform)canvases[i].transform).sizeDelta = sizes[i].Item1;
+				((RectTransform)views[i].transform).sizeDelta = sizes[i].Item2;
+			}
+		});
 		Host.RegisterScene("MissionDialog", root =>
 		{
 			// 次のミッションを待つ枠は出るクリップと残り時間の文字を持つ
@@ -98,9 +128,7 @@ public static class Scenes
 			("InheritanceDialog", typeof(InheritanceDialogManager)), ("NewArea", typeof(NewAreaManager)),
 			("PlayerDetailsDialog", typeof(PlayerDetailsDialogManager)), ("ReviewRequestDialog", typeof(ReviewRequestDialogManager)),
 			("ShareDialog", typeof(ShareDialogManager)), ("StageLimitDialog", typeof(StageLimitDialogManager)), ("StatisticsDialog", typeof(StatisticsDialogManager)),
-			("WebViewDialog", typeof(WebViewDialogManager)),
 			(Const.PresentDialog, typeof(PresentDialogManager)), (Const.RankingDialog, typeof(RankingDialogManager)),
-			(Const.RegularlyBonusConfirmDialog, typeof(RegularlyBonusConfirmDialogManager)),
 			(Const.ReincarnationAccessoryDescriptionDialog, typeof(ReincarnationAccessoryDescriptionDialogManager)),
 			(Const.ReincarnationAccessoryDetailsDialog, typeof(ReincarnationAccessoryDetailsDialogManager)),
 			(Const.ReincarnationAccessoryTradeDialog, typeof(ReincarnationAccessoryTradeDialogManager)),
@@ -117,7 +145,7 @@ public static class Scenes
 		// 時々出るボーナスキャラ: タップはその当たり判定 "aldafenBou" へのレイで見る
 		Child(((Animator)Get(game, "bonusCharacterAnimator")).gameObject, "aldafenBou").AddComponent<Collider2D>();
 		var camera = Child(root, "Main Camera");
-		Set(Add(camera, typeof(Camera), typeof(MainCameraManager), typeof(CameraMover))[1], "_camera", camera.GetComponent<Camera>());
+		Set(Add(camera, typeof(Camera), typeof(MainCameraManager), typeof(CameraMover), typeof(CameraSizeFitter))[1], "_camera", camera.GetComponent<Camera>());
 		foreach (var type in new[]
 		{
 			typeof(StageManager), typeof(EnemyManager), typeof(MenuManager), typeof(PointManager), typeof(ReincarnationPointManager), typeof(CompanionManager),
@@ -183,8 +211,12 @@ public static class Scenes
 			Kids(panel.gameObject, "Placeholder", companions + 1);
 		Set(companionManager, "iconSpriteArray", Enumerable.Range(1, companions).Select(i => Resources.Load<Sprite>("CompanionIcons/companion_" + i)).ToArray());
 
-		// キャンバスは UI カメラで描く
-		foreach (var canvas in (Canvas[])Get(Of<CanvasManager>(root), "canvasArray")) canvas.worldCamera = Of<UICameraManager>(root).Camera;
+		// キャンバスは UI カメラで描く. 横画面用と縦画面用 (後ろの UI の親も) は向きのイベントで今の向きの方だけが有効
+		var canvases = (Canvas[])Get(Of<CanvasManager>(root), "canvasArray");
+		foreach (var canvas in canvases) canvas.worldCamera = Of<UICameraManager>(root).Camera;
+		Host.RegisterLayout(canvases[0].gameObject, canvases[1].gameObject);
+		var backUIs = (RectTransform[])Get(Of<CanvasManager>(root), "backUITransformArray");
+		Host.RegisterLayout(backUIs[0].gameObject, backUIs[1].gameObject);
 		// ダメージの数字は動く文字を子に持つ
 		foreach (var name in new[] { "damageEffectPrefab", "criticalDamageEffectPrefab" })
 			Add(Child(((Component)Get(Of<DamageEffectManager>(root), name)).gameObject, "Text"), typeof(UnityEngine.UI.Text), typeof(TypefaceAnimator));
@@ -201,6 +233,12 @@ public static class Scenes
 		InPanels(game, "comebackBonusButtonArray");
 		InPanels(stage, "reincarnationButtonArray");
 		InPanels(stage, "enemyCountTextArray");
+		// ボムの数の書式と, 使うボタンと数の文字はそれぞれのボムのパネルの中
+		var bomb = Of<BombManager>(root);
+		Set(bomb, "bombCountTextFormat", "{0}");
+		var bombPanels = (Animator[])Get(bomb, "bombPanelAnimatorArray");
+		foreach (var name in new[] { "useButtonArray", "bombCountTextArray" })
+			for (var i = 0; i < bombPanels.Length; i++) ((Component[])Get(bomb, name))[i].transform.SetParent(bombPanels[i].transform, false);
 
 		// 敵とコンパニオンのプレハブは Animator を持つ. 敵には弾の当たる所, コンパニオンには自分の弾のプレハブ
 		foreach (var d in Sheet<EnemyData>(Const.EnemyDataSheet)) Hittable(Prefab<Enemy>("Enemies/" + d.prefabName, typeof(Animator)));

@@ -62,8 +62,12 @@ public class SettingsJobsTests
 
 		// 別の言語を選ぶと保存して, その言語で Main を読み直す
 		settings = OpenSettings(game);
-		Field<Button[]>(settings, "languageButtonArray")[0].onClick.Invoke();
-		Field<RectTransform[]>(settings, "languageContentArray")[0].GetChild((int)LanguageDataType.EN).GetComponent<Button>().onClick.Invoke();
+		var language = Field<Button[]>(settings, "languageButtonArray")[0];
+		Assert.Equal("日本語", language.gameObject.GetComponentsInChildren<Text>()[0].text);
+		language.onClick.Invoke();
+		var english = Field<RectTransform[]>(settings, "languageContentArray")[0].GetChild((int)LanguageDataType.EN).GetComponent<Button>();
+		Assert.Equal("English", english.gameObject.GetComponentsInChildren<Text>()[0].text);
+		english.onClick.Invoke();
 		game = Reloaded(game);
 		Assert.Equal(LanguageDataType.EN, SingletonMonoBehaviour<LanguageManager>.Instance.GetDeviceLanguageDataType());
 
@@ -113,6 +117,8 @@ public class SettingsJobsTests
 		var view = Field<UniWebView[]>(web, "webViewArray")[0];
 		Assert.Equal(Const.HelpURL, view.url);
 		Assert.True(view.isShown);
+		// ページは枠の外の余白を除いて出る (1136x640 のキャンバスに 1036x500 の枠, 画面は 1920x1080)
+		Assert.Equal((118, 84, 118, 84), (view.insets.top, view.insets.left, view.insets.bottom, view.insets.right));
 		Assert.Equal(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(39004), Field<Text[]>(web, "titleTextArray")[0].text);
 		web.OnClose();
 		Assert.False(view.isShown);
