@@ -162,7 +162,8 @@ public class BombManager : SingletonMonoBehaviour<BombManager> {
 
     public void OnDisabledBombCallback() {
         foreach (var useButton in useButtonArray) {
-            useButton.interactable = true;
+            // As in SetUsable, the buttons work again only while a bomb is held.
+            useButton.interactable = isUsable && GameDataManager.GameData.HasBomb;
             useButton.text = unUsingText;
         }
     }

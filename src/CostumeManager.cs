@@ -158,6 +158,8 @@ public class CostumeManager : SingletonMonoBehaviour<CostumeManager>
 
   public void Upgrade(CostumeData data, int level)
   {
+    UpdateBonus();
+
     if (data.isHeadgear != isHeadgear)
       return;
 

@@ -33,11 +33,13 @@ public class DailyBonusDialogManager : DialogManagerParent {
 
         var gameData = GameDataManager.GameData;
         // Rewards come in levels of 14 days: a count of 20 gives level 2 covering ids 15 to 28.
-        var level = (gameData.dailyBonusCount / 14) + 1;
+        // The count wraps over the sheet as the payout does, so with 28 rows a count of 28 is level 1 again.
+        var dailyBonusSheet = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<DailyBonusData>(Const.DailyBonusDataSheet);
+        var level = ((gameData.dailyBonusCount % dailyBonusSheet.Count) / 14) + 1;
         var firstId = ((level - 1) * 14) + 1;
         var lastId = level * 14;
 
-        var dailyBonusDataList = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<DailyBonusData>(Const.DailyBonusDataSheet).FindAll(data => {
+        var dailyBonusDataList = dailyBonusSheet.FindAll(data => {
             return (data.id >= firstId && data.id <= lastId);
         });
 

@@ -562,6 +562,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 	
 	public override void OnDestroy () {
 		SaveData(false);
+		// 次の Main の始まりにセーブから掛け直すので, 強化はここで消す
+		GameLogic.AllReset();
 		base.OnDestroy();
 	}
 	

@@ -25,7 +25,8 @@ public class ImageLocalizer : MonoBehaviour
     void Awake()
     {
         LanguageDataType type = SingletonMonoBehaviour<LanguageManager>.Instance.GetDeviceLanguageDataType();
-        if (type == LanguageDataType.None) return;
+        // 日本語はシーンに置かれた画像のまま
+        if (type == LanguageDataType.None || type == LanguageDataType.JP) return;
 
         var index = (int)type - 1;
         for (int i = 0; i < this.localizeDataArray.Length; i++)

@@ -153,7 +153,10 @@ public class InheritanceDialogManager : DialogManagerParent {
     public void OnDataUpload() {
         UpdateGraphicRaycaster(true);
 
-        SingletonMonoBehaviour<GameManager>.Instance.SaveData(false);
+        // タイトルから開いたときは GameManager が無いので, 読み込んだままのデータを預ける
+        if (SingletonMonoBehaviour<GameManager>.ExistsInstance) {
+            SingletonMonoBehaviour<GameManager>.Instance.SaveData(false);
+        }
 
         string data = $"{GameDataManager.GetGameDataString()},{GameMoneyWalletManager.GetWalletDataString()},{GameMoneyWalletManager.GetWalletLogDataString()}";
 

@@ -104,7 +104,6 @@ public class Player : SingletonMonoBehaviour<Player>
 			upgradeAldafen.UpdateUI();
 		};
 		AddUpgrade(upgradeAldafen);
-		GameLogic.OnUpdatePlayerUpgradeCost += () => UpdateUpgrade(upgradeAldafen);
 		// 案内を終えるまでは, 強化できるポイントが貯まったらアルダフェン強化の案内を始める
 		pointManager.OnUpdatePoint.AddListener(point =>
 		{
@@ -229,14 +228,7 @@ public class Player : SingletonMonoBehaviour<Player>
 		var skill = GetSkill(id);
 		skillUpgradeDictionary[id] = upgrade;
 		upgrade.SetUpgradeNode(nodeArray);
-		upgrade.Initialize(id, level, statusFunc, costFunc, (isInitialize, fromLevel, toLevel, status) =>
-		{
-			// 覚えたら使えるようにする
-			if (!isInitialize && fromLevel == 0 && toLevel > 0)
-			{
-				skill.SetInteractable(IsActionable);
-			}
-		});
+		upgrade.Initialize(id, level, statusFunc, costFunc, (isInitialize, fromLevel, toLevel, status) => { });
 		upgrade.SetLevelLock(lockLevel);
 		AddUpgrade(upgrade);
 
@@ -247,7 +239,7 @@ public class Player : SingletonMonoBehaviour<Player>
 		}
 		UnityEngine.Events.UnityAction onClick = () =>
 		{
-			if (!IsActionable || upgrade.Level == 0)
+			if (!IsActionable || !upgrade.IsUnlocked)
 			{
 				return;
 			}
@@ -270,7 +262,8 @@ public class Player : SingletonMonoBehaviour<Player>
 		{
 			skill.Initialize(gameData.skillPlayDataDictionary[id], onClick);
 		}
-		skill.SetInteractable(level > 0, true);
+		// 解放されるまでは使えない
+		skill.SetInteractable(false, true);
 	}
 
 	private Skill GetSkill(int id)
@@ -322,9 +315,11 @@ public class Player : SingletonMonoBehaviour<Player>
 			}
 			// スキルの id は段階の値と同じ
 			state = (AldafenState)(i + 1);
-			if (skillUpgradeDictionary.ContainsKey(i + 1))
+			// 解放したら使えるようにする
+			if (skillUpgradeDictionary.ContainsKey(i + 1) && !skillUpgradeDictionary[i + 1].IsUnlocked)
 			{
 				skillUpgradeDictionary[i + 1].Unlock();
+				GetSkill(i + 1).SetInteractable(true);
 			}
 		}
 		SingletonMonoBehaviour<Aldafen>.Instance.Upgrade(state, isShowEvolution);

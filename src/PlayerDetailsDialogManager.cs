@@ -61,7 +61,7 @@ public class PlayerDetailsDialogManager : DialogManagerParent
             ownReincarnationPointTextArray[i].text = SingletonMonoBehaviour<LanguageManager>.Instance.ToLocalizeInt(SingletonMonoBehaviour<ReincarnationPointManager>.Instance.OwnPoint);
             ownGameMoneyTextArray[i].text = GameMoneyWalletManager.OwnGameMoney.ToString();
             ownTagCountTextArray[i].text = gameData.bombItemCount.ToString();
-            ownCostumeTicketCountTextArray[i].text = gameData.costumeTicketCount.ToString();
+            ownCostumeTicketCountTextArray[i].text = SingletonMonoBehaviour<CostumeTicketManager>.Instance.OwnCount.ToString();
             // Character rows rely on sheet order: entry 0 and entry 1.
             jkNameText[i].text = SingletonMonoBehaviour<LanguageManager>.Instance.getWord(characterDataArray[0].nameId);
             aldafenNameText[i].text = SingletonMonoBehaviour<LanguageManager>.Instance.getWord(characterDataArray[1].nameId);

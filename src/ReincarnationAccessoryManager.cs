@@ -101,7 +101,7 @@ public class ReincarnationAccessoryManager : SingletonMonoBehaviour<Reincarnatio
     void UpdateBonus(int ownCount)
     {
         // The bonus is a multiplier: 1.25 shows as 25. With no accessories the text is cleared and
-        // no overwrite is applied here.
+        // the bonus is removed.
         float ownReincarnationAccessoryBonus = GameLogic.OwnReincarnationAccessoryBonus(ownCount);
         if (ownCount > 0)
         {
@@ -113,6 +113,7 @@ public class ReincarnationAccessoryManager : SingletonMonoBehaviour<Reincarnatio
         }
         else
         {
+            GameLogic.PowerDown(PowerUpExecutor.ReincarnationAccessoryBonus, 1, PowerUpCategory.AllPower);
             foreach (Text bonusText in bonusTextArray)
             {
                 bonusText.text = string.Empty;

@@ -15,6 +15,7 @@ public class UpgradeSkill : UpgradeParent
 
     private static readonly int LockTextFormatId = 22001;
     private bool isUnlocked;
+    public bool IsUnlocked => isUnlocked;
 
     /// <summary>
     /// Runs after base Awake so these UI words replace any set earlier by the base.

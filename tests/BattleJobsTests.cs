@@ -170,12 +170,12 @@ public class BattleJobsTests
 	[Fact]
 	public void BombOfferedAtTimeOutYesUsesOneAndBeatsTheBoss()
 	{
-		var stage = BootMain(phase: 98, bombs: 2);
+		var stage = BootMain(phase: 98, bombs: 1);
 		var boss = BringBoss(stage);
 		var dialog = TimeOutWithLowHP(boss);
 		dialog.OnYes();
 		dialog.OnClosed();
-		Assert.True(TestGame.RunUntil(() => GameDataManager.GameData.bombItemCount == 1, 120));
+		Assert.True(TestGame.RunUntil(() => GameDataManager.GameData.bombItemCount == 0, 120));
 		var hp = Field<InfiniteFloat>(boss, "hpCounter");
 		// 爆発のクリップのイベント: ダメージ, 終わり
 		BombManager.Instance.OnBombDamage();
@@ -183,6 +183,9 @@ public class BattleJobsTests
 		BombManager.Instance.OnUsedBomb();
 		Assert.True(boss.IsDead);
 		Assert.True(TestGame.RunUntil(() => Time.timeScale == 1f, 300));
+		// 爆弾が消えるクリップの終わり: もう持っていないので使うボタンは戻らない
+		BombManager.Instance.OnDisabledBombCallback();
+		Assert.False(Field<ButtonWithText[]>(BombManager.Instance, "useButtonArray")[0].interactable);
 	}
 
 	[Fact]

@@ -22,6 +22,8 @@ public class GrowthJobsTests
 		var node = Field<UpgradeNode[]>(Player, "aldafenNodeArray")[0];
 		Field<Toggle[]>(Field<UpCountToggleGroup>(Player, "upCountToggleGroup"), "toggleArray")[(int)UpCountType.Ten].isOn = true;
 		var cost = GameLogic.PlayerAttackCost(245, 10);
+		var criticalSkill = Field<Button[]>(Field<Skill[]>(Player, "skillArray")[3], "buttonArray")[0];
+		Assert.False(criticalSkill.interactable);
 
 		Points.ChangePoint(cost - InfiniteFloat.One);
 		Assert.False(node.UpgradeButton.interactable);
@@ -35,6 +37,7 @@ public class GrowthJobsTests
 		var critical = Field<UpgradeSkill>(Player, "upgradeCritical");
 		var criticalNode = Field<UpgradeNode[]>(Player, "criticalNodeArray")[0];
 		Assert.False(criticalNode.LockObject.activeSelf);
+		Assert.True(criticalSkill.interactable);
 		Assert.True(Field<UpgradeNode[]>(Player, "pointUpNodeArray")[0].LockObject.activeSelf);
 
 		// 上限 20 の手前では 1 つだけ上がり, ボタンが消える
@@ -158,8 +161,16 @@ public class GrowthJobsTests
 		data.costumeTicketCount = 2;
 		data.reincarnationAccessoryLevelDictionary[2] = 1;
 		TestGame.Boot("Main");
+		// チケットで 1 枚引いてから開く
+		var game = SingletonMonoBehaviour<GameManager>.Instance;
+		game.OnOpenCostumeGacha();
+		var gacha = Wait<CostumeGachaDialogManager>(10);
+		Field<Button[]>(gacha, "gachaButtonWithCostumeTicketArray")[0].onClick.Invoke();
+		gacha.OnClosed();
+		Wait<CostumeGachaResultManager>().OnClosed();
+		Assert.True(TestGame.RunUntil(() => Find<CostumeGachaResultManager>() == null));
 
-		SingletonMonoBehaviour<GameManager>.Instance.OnOpenPlayerDetails();
+		game.OnOpenPlayerDetails();
 		var dialog = Wait<PlayerDetailsDialogManager>(10);
 		var language = SingletonMonoBehaviour<LanguageManager>.Instance;
 		string Text(string name) => Field<Text[]>(dialog, name)[1].text;
@@ -169,7 +180,7 @@ public class GrowthJobsTests
 		Assert.Equal(language.ToLocalizeInt(InfiniteFloat.CreateInstance(1234)), Text("ownReincarnationPointTextArray"));
 		Assert.Equal(GameMoneyWalletManager.OwnGameMoney.ToString(), Text("ownGameMoneyTextArray"));
 		Assert.Equal("3", Text("ownTagCountTextArray"));
-		Assert.Equal("2", Text("ownCostumeTicketCountTextArray"));
+		Assert.Equal("1", Text("ownCostumeTicketCountTextArray"));
 		var icons = Field<RectTransform[]>(dialog, "contentArray")[1].gameObject.GetComponentsInChildren<ReincarnationAccessoryIconNode>(true);
 		Assert.Equal(new[] { false, true, false, false, false, false }, Array.ConvertAll(icons, n => !Field<Image>(n, "icon").color.Equals(Color.black)));
 	}

@@ -135,6 +135,18 @@ public class ReincarnationJobsTests
 		Assert.Equal((before + refund).ToString(), points.OwnPoint.ToString());
 		Assert.Equal(100 - GameLogic.SellReincarnationAccessoryCost(refund), GameMoneyWalletManager.OwnGameMoney);
 		Assert.Equal(attack, Attack(), attack * 1e-4f);
+
+		// 残りも売り切ると, 持っていることのボーナスも外れる
+		GameMoneyManager.Instance.Charge(400);
+		foreach (var left in manager.UpgradeList.ToArray())
+		{
+			details.OnClosed();
+			Assert.True(TestGame.RunUntil(() => Find<ReincarnationAccessoryDetailsDialogManager>() == null));
+			Field<UpgradeNode[]>(left, "upgradeNodeArray")[0].Button.onClick.Invoke();
+			details = Wait<ReincarnationAccessoryDetailsDialogManager>();
+			Field<Button[]>(details, "sellButtonArray")[0].onClick.Invoke();
+		}
+		Assert.Equal(attack / GameLogic.OwnReincarnationAccessoryBonus(4), Attack(), attack * 1e-4f);
 	}
 
 	static ReincarnationAccessoryData ReincarnationAccessoryData(int id) =>
@@ -160,12 +172,16 @@ public class ReincarnationJobsTests
 		result.OnClosed();
 		Assert.True(TestGame.RunUntil(() => Find<CostumeGachaResultManager>() == null));
 
-		// 無料のチャージの 400 で引く: チケットはない. 持っているのでレベルが上がる
+		// 無料のチャージの 400 で引く: チケットはない. 持っているのでレベルが上がり, 所持ボーナスも上がる
+		var attack = Attack();
+		var owned = SpreadsheetDataManager.Instance.GetBaseDataList<CostumeData>(Const.CostumeDataSheet).FindAll(d => GameDataManager.GameData.costumeLevelDictionary.ContainsKey(d.id));
+		var bonus = GameLogic.OwnCostumeBonus(owned, GameDataManager.GameData.costumeLevelDictionary);
 		GameMoneyManager.Instance.Charge(Const.CostumeGachaCost);
 		result = Draw(game, "gachaButtonWithGameMoneyArray", "gachaButtonWithCostumeTicketArray");
 		Assert.Equal(2, GameDataManager.GameData.costumeLevelDictionary[2]);
 		Assert.Equal(0, GameMoneyWalletManager.OwnGameMoney);
 		Assert.Equal(string.Format(LanguageManager.Instance.GetWordUI(5002), name, 2), Field<Text[]>(result, "levelUpTextArray")[0].text);
+		Assert.Equal(attack * GameLogic.OwnCostumeBonus(owned, GameDataManager.GameData.costumeLevelDictionary) / bonus, Attack(), attack * 1e-4f);
 	}
 
 	// ガチャを開き, 払えない方のボタンが押せないことを見て, 払える方で引き, 結果を待つ

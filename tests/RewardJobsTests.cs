@@ -159,6 +159,16 @@ public class RewardJobsTests
 		Assert.Equal(4, gameData.dailyBonusCount);
 		Assert.False(gameData.IsReceivableDailyBonus);
 		Assert.True(TestGame.RunUntil(() => Find<DailyBonusDialogManager>() == null, 10));
+
+		// 29 日目: 払いと同じく数は表の行数で巡り, レベル 1 の表に戻る
+		gameData.dailyBonusCount = 28;
+		gameData.lastDailyBonusTime = DateTime.UtcNow.AddDays(-1).ToBinary();
+		GameDataManager.SaveGameData();
+		TestGame.Restart();
+		TestGame.Boot("Main");
+		dialog = Wait<DailyBonusDialogManager>(300);
+		Assert.Equal(string.Format(LanguageManager.Instance.GetWordUI(6001), 1), Field<Text[]>(dialog, "levelTextArray")[0].text);
+		Assert.Equal(0, ReceivedMarks());
 	}
 
 	// J31: クリアしたステージに合うミッションが 3 つ引かれ, 倒した数, ボス, プレイ時間で進み, 達成で払って, 間隔の後に次が入る

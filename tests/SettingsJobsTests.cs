@@ -52,20 +52,25 @@ public class SettingsJobsTests
 		SingletonMonoBehaviour<LocalNotificationManager>.Instance.Enable();
 		Assert.DoesNotContain("LocalNotification:", Logged(() => Host.Pause(true)));
 
-		// 音量と音のオンオフは閉じたときに保存され, 次の起動でも同じ
+		// 音量と音のオンオフは閉じたときに保存され, 次の起動でも同じ. 6 面なのでコンパニオン 1 (レベル 60: クリティカル率 +0.02) がいる
 		TestGame.Restart();
+		GameDataManager.GameData.stageCount = 6;
+		GameDataManager.GameData.companionLevelDictionary[1] = 60;
 		game = BootMain();
 		var sound = SingletonMonoBehaviour<SoundManager>.Instance;
 		Assert.False(sound.IsEnabled(SoundType.BGM));
 		Assert.Equal(0.5f, sound.GetVolume(SoundType.SE));
 		Assert.Equal((int)ScreenRotateState.LandscapeOnly, DataManager.Load<int>(Const.ScreenRotateStateTag));
 
-		// 別の言語を選ぶと保存して, その言語で Main を読み直す
+		// 別の言語を選ぶと保存して, その言語で Main を読み直す. 強化は一度だけ掛かる
+		var critical = GameLogic.CriticalPercentage();
 		settings = OpenSettings(game);
 		Field<Button[]>(settings, "languageButtonArray")[0].onClick.Invoke();
 		Field<RectTransform[]>(settings, "languageContentArray")[0].GetChild((int)LanguageDataType.EN).GetComponent<Button>().onClick.Invoke();
 		game = Reloaded(game);
 		Assert.Equal(LanguageDataType.EN, SingletonMonoBehaviour<LanguageManager>.Instance.GetDeviceLanguageDataType());
+		TestGame.RunUntil(() => false, 10);
+		Assert.Equal(critical, GameLogic.CriticalPercentage());
 
 		// 省電力: 半分の解像度と 24 fps で Main を読み直す
 		OpenSettings(game).OnLowPower(true);

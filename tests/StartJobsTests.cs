@@ -44,7 +44,11 @@ public class StartJobsTests
 		TestGame.Boot("Title");
 		var title = Find<TitleManager>();
 		title.OnShowInheritance();
-		Wait<InheritanceDialogManager>(10);
+		// GameManager の無いタイトルからも預けられる
+		var inheritance = Wait<InheritanceDialogManager>(10);
+		inheritance.OnDataUpload();
+		Assert.Matches("^[0-9]{6}$", Field<Text[]>(inheritance, "codeTextArray")[0].text);
+		Assert.False(SingletonMonoBehaviour<GameManager>.ExistsInstance);
 
 		Host.Tap(new Vector2(Screen.width / 2f, Screen.height / 2f));
 		Host.Step(TestGame.Frame);
@@ -166,6 +170,16 @@ public class StartJobsTests
 		var imageData = Field<ImageLocalizeData[]>(image, "localizeDataArray")[0];
 		Assert.NotNull(Field<Image>(imageData, "image").sprite);
 		Assert.Same(Field<Sprite[]>(imageData, "localizeSpriteArray")[1], Field<Image>(imageData, "image").sprite);
+
+		// 日本語はシーンに置かれた画像のまま
+		DataManager.Save(Const.LanguageDataTypeTag, (int)LanguageDataType.JP);
+		LanguageManager.Instance.UpdateLang();
+		go = new GameObject("Japanese");
+		go.SetActive(false);
+		imageData = Field<ImageLocalizeData[]>(go.AddComponent<ImageLocalizer>(), "localizeDataArray")[0];
+		var sprite = Field<Image>(imageData, "image").sprite;
+		Assert.DoesNotContain("Exception", Logged(() => go.SetActive(true)));
+		Assert.Same(sprite, Field<Image>(imageData, "image").sprite);
 	}
 
 	[Fact]
