@@ -170,18 +170,18 @@ public class BattleJobsTests
 	[Fact]
 	public void BombOfferedAtTimeOutYesUsesOneAndBeatsTheBoss()
 	{
-		var stage = BootMain(phase: 98, bombs: 2);
+		var stage = BootMain(phase: 98, bombs: 1);
 		// 使うボタンはボス戦の間だけ出るパネルの中. 数はパネルに出る
 		var button = Field<ButtonWithText[]>(BombManager.Instance, "useButtonArray")[0];
 		Assert.False(button.gameObject.activeInHierarchy);
 		var boss = BringBoss(stage);
 		Assert.True(button.gameObject.activeInHierarchy);
-		Assert.Equal("2", Text(BombManager.Instance, "bombCountTextArray"));
+		Assert.Equal("1", Text(BombManager.Instance, "bombCountTextArray"));
 		var dialog = TimeOutWithLowHP(boss);
 		dialog.OnYes();
 		dialog.OnClosed();
-		Assert.True(TestGame.RunUntil(() => GameDataManager.GameData.bombItemCount == 1, 120));
-		Assert.Equal("1", Text(BombManager.Instance, "bombCountTextArray"));
+		Assert.True(TestGame.RunUntil(() => GameDataManager.GameData.bombItemCount == 0, 120));
+		Assert.Equal("0", Text(BombManager.Instance, "bombCountTextArray"));
 		var hp = Field<InfiniteFloat>(boss, "hpCounter");
 		// 爆発のクリップのイベント: ダメージ, 終わり
 		BombManager.Instance.OnBombDamage();
@@ -189,6 +189,9 @@ public class BattleJobsTests
 		BombManager.Instance.OnUsedBomb();
 		Assert.True(boss.IsDead);
 		Assert.True(TestGame.RunUntil(() => Time.timeScale == 1f, 300));
+		// 爆弾が消えるクリップの終わり: もう持っていないので使うボタンは戻らない
+		BombManager.Instance.OnDisabledBombCallback();
+		Assert.False(button.interactable);
 	}
 
 	[Fact]

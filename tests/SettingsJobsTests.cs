@@ -52,15 +52,18 @@ public class SettingsJobsTests
 		SingletonMonoBehaviour<LocalNotificationManager>.Instance.Enable();
 		Assert.DoesNotContain("LocalNotification:", Logged(() => Host.Pause(true)));
 
-		// 音量と音のオンオフは閉じたときに保存され, 次の起動でも同じ
+		// 音量と音のオンオフは閉じたときに保存され, 次の起動でも同じ. 6 面なのでコンパニオン 1 (レベル 60: クリティカル率 +0.02) がいる
 		TestGame.Restart();
+		GameDataManager.GameData.stageCount = 6;
+		GameDataManager.GameData.companionLevelDictionary[1] = 60;
 		game = BootMain();
 		var sound = SingletonMonoBehaviour<SoundManager>.Instance;
 		Assert.False(sound.IsEnabled(SoundType.BGM));
 		Assert.Equal(0.5f, sound.GetVolume(SoundType.SE));
 		Assert.Equal((int)ScreenRotateState.LandscapeOnly, DataManager.Load<int>(Const.ScreenRotateStateTag));
 
-		// 別の言語を選ぶと保存して, その言語で Main を読み直す
+		// 別の言語を選ぶと保存して, その言語で Main を読み直す. 強化は一度だけ掛かる
+		var critical = GameLogic.CriticalPercentage();
 		settings = OpenSettings(game);
 		var language = Field<Button[]>(settings, "languageButtonArray")[0];
 		Assert.Equal("日本語", language.gameObject.GetComponentsInChildren<Text>()[0].text);
@@ -70,6 +73,8 @@ public class SettingsJobsTests
 		english.onClick.Invoke();
 		game = Reloaded(game);
 		Assert.Equal(LanguageDataType.EN, SingletonMonoBehaviour<LanguageManager>.Instance.GetDeviceLanguageDataType());
+		TestGame.RunUntil(() => false, 10);
+		Assert.Equal(critical, GameLogic.CriticalPercentage());
 
 		// 省電力: 半分の解像度と 24 fps で Main を読み直す
 		OpenSettings(game).OnLowPower(true);
