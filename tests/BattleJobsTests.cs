@@ -30,9 +30,6 @@ public class BattleJobsTests
 		return StageManager.Instance;
 	}
 
-	// 弾が敵の当たり判定に重なる (物理)
-	internal static void Hit(EnemyParent enemy, BulletParent bullet) => Message(enemy.gameObject.GetComponentsInChildren<DamageTrigger>()[0], "OnTriggerStay2D", bullet.GetComponent<Collider2D>());
-
 	// 段階 100 でボス: 近づく演出の終わりで出て, 登場の演出の終わりで戦いが始まる
 	static Boss BringBoss(StageManager stage)
 	{
@@ -44,9 +41,6 @@ public class BattleJobsTests
 		boss.OnEndAppear();
 		return boss;
 	}
-
-	// 飛んでいる弾
-	internal static T[] Bullets<T>() => Field<Transform>(BulletManager.Instance, "bulletParentTransform").gameObject.GetComponentsInChildren<T>();
 
 	[Fact]
 	public void WavesPayPointsAndFillThePhaseToTheBoss()
@@ -112,7 +106,7 @@ public class BattleJobsTests
 	{
 		var stage = BootMain(phase: 98);
 		var enemy = EnemyManager.Instance.Enemy;
-		enemy.AddDamage(new InfiniteFloat(1, 100), (dead, companion) => { });
+		Shoot(enemy);
 		Host.Tap(new Vector2(100, 100));
 		Host.Step(TestGame.Frame);
 		var bullet = Bullets<Bullet>().Single();
@@ -160,7 +154,7 @@ public class BattleJobsTests
 	// 時間切れ: ボスが攻撃する. ボムを持ち HP が少なければ, その前に使うか聞く
 	static DetonatingTagConfirmDialogManager TimeOutWithLowHP(Boss boss)
 	{
-		boss.AddDamage(Field<InfiniteFloat>(boss, "maxHp") * 0.9f, (dead, companion) => { });
+		Shoot(boss, () => Field<InfiniteFloat>(boss, "hpCounter") < Field<InfiniteFloat>(boss, "maxHp") * 0.1f);
 		Host.Step(31, 1f);
 		Assert.True(StageManager.Instance.IsBossAttacking);
 		Assert.True(Player.Instance.IsDead);

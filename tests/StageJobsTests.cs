@@ -8,12 +8,13 @@ using static TestGame;
 // ステージクリア, コンパニオン加入, サブエネミーの強化, 背景と BGM, カットイン, ガイドのチュートリアル
 public class StageJobsTests
 {
-	// 保存データを置いてメインを起動し, ステージが始まるまで進める
+	// 保存データを置いてメインを起動し, ステージが始まるまで進める. そこまで来たプレイヤーのアルダフェンは強化済み
 	static StageManager BootAt(int stage, int cleared, int phase, Action before = null)
 	{
 		TestGame.NewRun();
 		TestGame.BootMain(data =>
 		{
+			data.aldafenLevel = stage * 10;
 			data.stageCount = stage;
 			data.clearedStageCount = cleared;
 			data.phaseCount = phase;
@@ -23,12 +24,16 @@ public class StageJobsTests
 		return StageManager.Instance;
 	}
 
-	// ボスを出して倒す. 初めてのボスは登場演出の終わりに出る. 登場中の無敵はボムのように越える
-	static void BeatBoss(StageManager stage)
+	// ボスを出して倒す. 初めてのボスは登場演出の終わりに出て, 自分の登場演出とカットイン (飛ばす) の終わりから弾が効く
+	static EnemyParent BeatBoss(StageManager stage)
 	{
 		if (stage.IsNewBoss) stage.OnEndBossAppear();
 		Assert.True(TestGame.RunUntil(() => EnemyManager.Instance.Enemy is Boss, 300));
-		Kill(EnemyManager.Instance.Enemy, bomb: true);
+		var boss = EnemyManager.Instance.Enemy;
+		boss.OnEndAppear();
+		Assert.True(TestGame.RunUntil(() => { SkipCutIn(); return Time.timeScale == 1f; }, 300));
+		Kill(boss);
+		return boss;
 	}
 
 	[Fact]
@@ -65,19 +70,8 @@ public class StageJobsTests
 	[Fact]
 	public void CompanionBossJoinsAndClearsTheStage()
 	{
-		// ステージ 5 まで来たプレイヤーのアルダフェンは強化済み
-		var stage = BootAt(5, 4, 100, () => GameDataManager.GameData.aldafenLevel = 10);
-		// 初めてのボスは登場演出の終わりに出て, 自分の登場演出の終わりから弾が効く
-		stage.OnEndBossAppear();
-		var boss = Assert.IsType<EnemyCompanion>(EnemyManager.Instance.Enemy);
-		boss.OnEndAppear();
-		// タップの弾をボスの当たり判定へ (物理)
-		Assert.True(TestGame.RunUntil(() =>
-		{
-			foreach (var bullet in BattleJobsTests.Bullets<Bullet>()) BattleJobsTests.Hit(boss, bullet);
-			Host.Tap(new Vector2(100, 100));
-			return boss.IsDead;
-		}, 60 * 30));
+		var stage = BootAt(5, 4, 100);
+		var boss = Assert.IsType<EnemyCompanion>(BeatBoss(stage));
 		// 捕まえる演出のクリップのイベント
 		var events = boss.GetComponent<AnimationEventReceiver>();
 		events.OnEvent1();

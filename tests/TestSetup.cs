@@ -98,10 +98,29 @@ static class TestGame
 		}
 	}
 
-	/// <summary>倒し (bomb なら無敵も越える), 倒れる演出の始めのイベントを送る.</summary>
-	public static void Kill(EnemyParent enemy, bool bomb = false)
+	/// <summary>弾が敵の当たり判定に重なる (物理).</summary>
+	public static void Hit(EnemyParent enemy, BulletParent bullet) =>
+		typeof(DamageTrigger).GetMethod("OnTriggerStay2D", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(enemy.gameObject.GetComponentsInChildren<DamageTrigger>()[0], new object[] { bullet.GetComponent<Collider2D>() });
+
+	/// <summary>飛んでいる弾.</summary>
+	public static T[] Bullets<T>() => Field<Transform>(BulletManager.Instance, "bulletParentTransform").gameObject.GetComponentsInChildren<T>();
+
+	/// <summary>until (既定は倒れる) までタップし, 飛んでいる弾を敵の当たり判定へ送る.</summary>
+	public static void Shoot(EnemyParent enemy, Func<bool> until = null)
 	{
-		enemy.AddDamage(new InfiniteFloat(1, 100), (dead, companion) => { }, bomb);
+		Assert.True(RunUntil(() =>
+		{
+			foreach (var bullet in Bullets<Bullet>()) Hit(enemy, bullet);
+			if ((until ?? (() => enemy.IsDead))()) return true;
+			Host.Tap(new Vector2(100, 100));
+			return false;
+		}, 60 * 30));
+	}
+
+	/// <summary>撃ち倒し, 倒れる演出の始めのイベントを送る.</summary>
+	public static void Kill(EnemyParent enemy)
+	{
+		Shoot(enemy);
 		enemy.OnBeginDeadEffect();
 	}
 
