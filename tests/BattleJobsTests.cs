@@ -151,10 +151,10 @@ public class BattleJobsTests
 		Assert.True(TestGame.RunUntil(() => EnemyManager.Instance.Enemy is Enemy e && !(e is Boss)));
 	}
 
-	// 時間切れ: ボスが攻撃する. ボムを持ち HP が少なければ, その前に使うか聞く
+	// 時間切れ: ボスが攻撃する. ボムを持ち HP がボムの威力より少なければ, その前に使うか聞く
 	static DetonatingTagConfirmDialogManager TimeOutWithLowHP(Boss boss)
 	{
-		Shoot(boss, () => Field<InfiniteFloat>(boss, "hpCounter") < Field<InfiniteFloat>(boss, "maxHp") * 0.1f);
+		Shoot(boss, () => Field<InfiniteFloat>(boss, "hpCounter") < GameLogic.BombAttack(Field<InfiniteFloat>(boss, "maxHp")));
 		Host.Step(31, 1f);
 		Assert.True(StageManager.Instance.IsBossAttacking);
 		Assert.True(Player.Instance.IsDead);

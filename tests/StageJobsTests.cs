@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -87,14 +88,16 @@ public class StageJobsTests
 	{
 		// ステージ 3 から強化のサブエネミー. 出る率を上げておく
 		BootAt(3, 2, 0, () => GameLogic.PowerUp(PowerUpExecutor.ReincarnationAccessory, 1, PowerUpState.Overwrite, PowerUpCategory.EnhancementSubEnemy, 50f));
+		// 他の強化のサブエネミーは倒して場所を空ける
+		var enemies = Field<Dictionary<int, EnemyParent>>(EnemyManager.Instance, "enemies");
 		SubEnemy sub;
-		for (var i = 0; (sub = Find<SubEnemy>())?.SubEnemyType != SubEnemyType.PlayerPower; i++)
+		for (var i = 0; (sub = enemies.Values.OfType<SubEnemy>().FirstOrDefault(s => s.SubEnemyType == SubEnemyType.PlayerPower)) == null; i++)
 		{
 			Assert.True(i < 3000);
-			if (sub != null && sub.SubEnemyType != SubEnemyType.Normal)
+			foreach (var other in enemies.Values.OfType<SubEnemy>().Where(s => s.SubEnemyType != SubEnemyType.Normal && !s.IsDead).ToList())
 			{
-				Kill(sub);
-				UnityEngine.Object.Destroy(sub.gameObject);
+				Kill(other);
+				UnityEngine.Object.Destroy(other.gameObject);
 			}
 			Host.Step(TestGame.Frame);
 		}
