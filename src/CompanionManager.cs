@@ -279,9 +279,10 @@ public class CompanionManager : SingletonMonoBehaviour<CompanionManager> {
                       GameLogic.OnUpdateCompanionsAttackSpeedMagnification -= companion.ChangeShotIntervalMagnification;
                       Destroy(companion.gameObject);
 
-                      // 名前の変更
+                      // 名前の変更 (行はこの前に描かれているので描き直す)
                       upgrade.ChangeName(
                         SingletonMonoBehaviour<LanguageManager>.Instance.getWord(evolutionData.nameId));
+                      upgrade.UpdateUI();
 
                       // 新しいコンパニオンを生成
                       companion = InstantiateCompanion(companionData, evolutionData, upgrade.GetStatus(), parent);

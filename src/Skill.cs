@@ -211,11 +211,11 @@ public class Skill : MonoBehaviour
 			return;
 		}
 
-		onUseOrRecovery.Invoke();
 		// Now I record it on the skill timer.
 
 		//現在をスキルのタイマーに記録する
 		skillPlayData.SetNow(effectiveTime);
+		onUseOrRecovery.Invoke();
 
 		// Hide the light.
 		//光を隠す

@@ -84,7 +84,7 @@ public class GrowthJobsTests
 		Assert.True(button.interactable);
 	}
 
-	// J20: 解放したコンパニオンに行ができ, x10 で 24 -> 34: ポイントを払い, 攻撃力が上がり, 30 のスキル (全ポイント x1.1) がかかり, 25 で進化演出の後に姿が替わる. 詳細ダイアログ
+	// J20: 解放したコンパニオンに行ができ, x10 で 24 -> 34: ポイントを払い, 攻撃力が上がり, 30 のスキル (全ポイント x1.1) がかかり, 25 で進化演出の後に姿と行の名前が替わる. 詳細ダイアログ
 	[Fact]
 	public void Companion()
 	{
@@ -117,10 +117,12 @@ public class GrowthJobsTests
 		Assert.True(TestGame.RunUntil(() => Find<EvolutionSceneManager>() == null, 10));
 		Assert.Equal(2, slot.gameObject.GetComponentsInChildren<Companion>(true)[0].ID);
 		Assert.Equal(34, GameDataManager.GameData.companionMaxLevelDictionary[1]);
+		var name = SingletonMonoBehaviour<LanguageManager>.Instance.getWord(302);
+		Assert.Equal(name, node.NameText.text);
 
 		node.Button.onClick.Invoke();
 		var details = Wait<CompanionDetailsDialogManager>(10);
-		Assert.Equal(SingletonMonoBehaviour<LanguageManager>.Instance.getWord(302), Field<Text[]>(details, "nameTextArray")[0].text);
+		Assert.Equal(name, Field<Text[]>(details, "nameTextArray")[0].text);
 		Assert.Contains("34", Field<Text[]>(details, "levelTextArray")[0].text);
 		Assert.Contains(SingletonMonoBehaviour<LanguageManager>.Instance.ToLocalizeInt(upgrade.GetStatus()), Field<Text[]>(details, "statusTextArray")[0].text);
 		Assert.Equal(3, Field<RectTransform[]>(details, "contentArray")[0].gameObject.GetComponentsInChildren<CompanionSkillNode>(true).Length);

@@ -40,12 +40,20 @@ public class SettingsJobsTests
 		var settings = OpenSettings(game);
 		Field<Slider[]>(settings, "sliderArrayBGM")[0].value = 0f;
 		Field<Slider[]>(settings, "sliderArraySE")[0].value = 0.5f;
-		settings.ChangeScreenRotateStateLandscape();
+		// 横画面で縦固定を選ぶと画面とレイアウトが縦になり, 端末を横にしても縦のまま
+		var canvases = Field<Canvas[]>(Find<CanvasManager>(), "canvasArray");
+		settings.ChangeScreenRotateStatePortrait();
+		Assert.True(Screen.height > Screen.width);
+		Assert.Same(canvases[1], CanvasManager.Instance.ActiveCanvas);
+		TestGame.RunUntil(() => false, 2);
+		Host.Rotate(DeviceOrientation.LandscapeLeft);
+		Assert.True(Screen.height > Screen.width);
+		Assert.False(canvases[0].gameObject.activeSelf);
+		Assert.False(Screen.autorotateToLandscapeLeft);
 		settings.OnChangeLocalNotification(false);
 		var mail = Logged(settings.OnOpenMailer);
 		Assert.Contains("OpenURL: mailto:" + Const.MailAdress + "?subject=", mail);
 		Assert.Contains(Uri.EscapeDataString(SystemInfo.deviceModel), mail);
-		Assert.False(Screen.autorotateToPortrait);
 		settings.OnClose();
 		settings.OnClosed();
 		// 通知を切ったので, 裏に回っても予約しない
@@ -60,7 +68,7 @@ public class SettingsJobsTests
 		var sound = SingletonMonoBehaviour<SoundManager>.Instance;
 		Assert.False(sound.IsEnabled(SoundType.BGM));
 		Assert.Equal(0.5f, sound.GetVolume(SoundType.SE));
-		Assert.Equal((int)ScreenRotateState.LandscapeOnly, DataManager.Load<int>(Const.ScreenRotateStateTag));
+		Assert.Equal((int)ScreenRotateState.PortraitOnly, DataManager.Load<int>(Const.ScreenRotateStateTag));
 
 		// 別の言語を選ぶと保存して, その言語で Main を読み直す. 強化は一度だけ掛かる
 		var critical = GameLogic.CriticalPercentage();

@@ -70,6 +70,7 @@ public class SpecialItemJobsTests
 	public void SpecialItemsDoTheirWorkAndTakeTheirCost()
 	{
 		TestGame.NewRun();
+		GameDataManager.GameData.aldafenLevel = Const.SkillLockLevelLaser;
 		TestGame.Boot("Main");
 		Host.Step(60, TestGame.Frame);
 		Assert.False(ItemButton("specialItemBomb").interactable);
@@ -85,12 +86,18 @@ public class SpecialItemJobsTests
 		ItemButton("specialItemDoublePoint").onClick.Invoke();
 		Assert.True(GameDataManager.GameData.isEnableSpecialItemDoublePoint);
 
-		var skill = Find<Skill>();
-		skill.OnUseSkill();
+		// 解放されたスキルがレーザーだけでも, それが冷める間は回復アイテムが使える
+		var skill = Field<Skill[]>(Player.Instance, "skillArray")[0];
+		var laser = Field<Button[]>(skill, "buttonArray")[0];
+		laser.onClick.Invoke();
 		Assert.True(skill.IsCooldowning);
 		Assert.True(ItemButton("specialItemSkillRecovery").interactable);
 		ItemButton("specialItemSkillRecovery").onClick.Invoke();
 		Assert.False(skill.IsCooldowning);
+		Assert.True(laser.interactable);
+		laser.onClick.Invoke();
+		Assert.True(skill.IsCooldowning);
+		Assert.True(ItemButton("specialItemSkillRecovery").interactable);
 
 		ItemButton("specialItemAutoTap").onClick.Invoke();
 		Assert.Equal(1000 - 60 - 150 - 100 - 30 - 30, GameMoneyWalletManager.OwnGameMoney);

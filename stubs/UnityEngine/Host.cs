@@ -105,6 +105,8 @@ namespace UnityEngine
 			Time.timeScale = 1f; Time.frameCount = 0;
 			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, true);
+			Screen.orientation = ScreenOrientation.AutoRotation;
+			Screen.autorotateToPortrait = Screen.autorotateToPortraitUpsideDown = Screen.autorotateToLandscapeLeft = Screen.autorotateToLandscapeRight = true;
 			Input.Reset();
 			// 使われずに残った支払いは次の起動に持ち越さない
 			Purchasing.UnityPurchasing.TakePayment();
@@ -113,8 +115,14 @@ namespace UnityEngine
 		public static void Tap(Vector2 screenPosition) => Input.tap = screenPosition;
 		public static void PressKey(KeyCode key) => Input.pressed.Add(key);
 		public static void Pause(bool paused) => SendAll("OnApplicationPause", paused);
-		// 端末の回転: 画面の縦横を合わせ, シーンの向きのイベントとして今の向きのレイアウトを有効にし, 聞き手の OnChangeDeviceOrientation を呼ぶ (その結線はシーンファイルにあり src には無い)
+		// 端末の回転: Screen.orientation が AutoRotation で, その向きの Screen.autorotateTo* が立っているときだけ画面が回る
 		public static void Rotate(DeviceOrientation orientation)
+		{
+			if (Screen.AutorotatesTo(orientation)) Turn(orientation);
+		}
+
+		// 画面の回転: 画面の縦横を合わせ, シーンの向きのイベントとして今の向きのレイアウトを有効にし, 聞き手の OnChangeDeviceOrientation を呼ぶ (その結線はシーンファイルにあり src には無い)
+		internal static void Turn(DeviceOrientation orientation)
 		{
 			var portrait = orientation == DeviceOrientation.Portrait || orientation == DeviceOrientation.PortraitUpsideDown;
 			if (portrait != Screen.height > Screen.width) Screen.SetResolution(Screen.height, Screen.width, true);
