@@ -15,13 +15,13 @@ namespace UnityEngine
 		public static int width { get; private set; } = 1920;
 		public static int height { get; private set; } = 1080;
 		public static Resolution currentResolution => new Resolution { width = 1920, height = 1080 };
-		static ScreenOrientation fixedOrientation = ScreenOrientation.AutoRotation;
+		static ScreenOrientation screenOrientation = ScreenOrientation.AutoRotation;
 		public static ScreenOrientation orientation
 		{
-			get => fixedOrientation;
+			get => screenOrientation;
 			set
 			{
-				fixedOrientation = value;
+				screenOrientation = value;
 				if (value != ScreenOrientation.AutoRotation) Host.Turn(value == ScreenOrientation.Portrait ? DeviceOrientation.Portrait : DeviceOrientation.LandscapeLeft);
 			}
 		}
@@ -33,7 +33,7 @@ namespace UnityEngine
 		// AutoRotation の間に端末がこの向きになったら画面が回るか
 		internal static bool AutorotatesTo(DeviceOrientation device)
 		{
-			if (fixedOrientation != ScreenOrientation.AutoRotation) return false;
+			if (screenOrientation != ScreenOrientation.AutoRotation) return false;
 			switch (device)
 			{
 				case DeviceOrientation.Portrait: return autorotateToPortrait;
