@@ -166,7 +166,7 @@ public class InheritanceDialogManager : DialogManagerParent {
             SingletonMonoBehaviour<NCMBRequestManager>.Instance.NCMBDataOverwrite(
                 id,
                 data,
-                (result, code) => {
+                (result, code, pass) => {
                     if (result == NCMBRequestResult.Success) {
                         Debug.Log("Upload COMPLEATE!");
 
@@ -174,7 +174,6 @@ public class InheritanceDialogManager : DialogManagerParent {
                             text.text = code;
                         }
 
-                        string pass = CodeToPass(code);
                         foreach (Text text in passTextArray) {
                             text.text = pass;
                         }
@@ -186,7 +185,7 @@ public class InheritanceDialogManager : DialogManagerParent {
                 });
         } else {
             Debug.Log("Begin Test Upload");
-            SingletonMonoBehaviour<NCMBRequestManager>.Instance.NCMBDataUpload(data, (result, objectId, code) => {
+            SingletonMonoBehaviour<NCMBRequestManager>.Instance.NCMBDataUpload(data, (result, objectId, code, pass) => {
                 if (result == NCMBRequestResult.Success) {
                     Debug.Log("Upload COMPLEATE!");
 
@@ -196,7 +195,6 @@ public class InheritanceDialogManager : DialogManagerParent {
                         text.text = code;
                     }
 
-                    string pass = CodeToPass(code);
                     foreach (Text text in passTextArray) {
                         text.text = pass;
                     }
@@ -220,14 +218,9 @@ public class InheritanceDialogManager : DialogManagerParent {
             return;
         }
 
-        if (CodeToPass(code) != pass) {
-            ShowFailedWindow();
-            return;
-        }
-
         UpdateGraphicRaycaster(true);
         Debug.Log("Begin Test Download");
-        SingletonMonoBehaviour<NCMBRequestManager>.Instance.NCMBDataDownload(code, 5, (result1, data, objId) => {
+        SingletonMonoBehaviour<NCMBRequestManager>.Instance.NCMBDataDownload(code, pass, 5, (result1, data, objId) => {
             string originObjectId = DataManager.LoadOrDefault(Const.NCMBDataObjectIdTag, string.Empty);
             if (originObjectId == objId) {
                 UpdateGraphicRaycaster(false);
@@ -280,15 +273,6 @@ public class InheritanceDialogManager : DialogManagerParent {
                 Debug.LogWarning("Download Failed...");
             }
         });
-    }
-
-    /// <summary>
-    /// コードからパスを作成
-    /// </summary>
-    /// <param name="code">コード</param>
-    private string CodeToPass(string code) {
-        // string.GetHashCode は起動ごとに変わるので, 決まった計算 (h * 31 + 文字) にする
-        return System.Linq.Enumerable.Aggregate(code, 0, (hash, c) => unchecked(hash * 31 + c)).ToString().Substring(0, CodeLength);
     }
 
     /// <summary>

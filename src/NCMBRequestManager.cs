@@ -14,6 +14,8 @@ public class NCMBRequestManager : SingletonMonoBehaviour<NCMBRequestManager>
 	private static readonly string NCMB_STORE_CLASS = "SaveData";
 	private static readonly string NCMB_STORE_KEY_PLAY_DATA = "playData";
 	private static readonly string NCMB_STORE_KEY_PASS = "pass";
+	// 引継ぎコードとは別に乱数で作り, コードと一緒に保存して照合するパス
+	private static readonly string NCMB_STORE_KEY_VERIFY = "verify";
 	private static readonly string NCMB_STORE_KEY_DOWNLOADFLAG = "downloadFlag";
 
 	/// <summary>
@@ -44,13 +46,15 @@ public class NCMBRequestManager : SingletonMonoBehaviour<NCMBRequestManager>
 	/// </summary>
 	/// <param name="value"></param>
 	/// <param name="callback"></param>
-	public void NCMBDataUpload(string value, UnityAction<NCMBRequestResult, string, string> callback)
+	public void NCMBDataUpload(string value, UnityAction<NCMBRequestResult, string, string, string> callback)
 	{
 		// パス作成
 		string pass = CreatePass();
+		string verify = CreatePass();
 		NCMBObject saveData = new NCMBObject(NCMB_STORE_CLASS);
 		saveData.Add(NCMB_STORE_KEY_PLAY_DATA, value);
 		saveData.Add(NCMB_STORE_KEY_PASS, pass);
+		saveData.Add(NCMB_STORE_KEY_VERIFY, verify);
 		// A flag of 0 marks the record as not yet restored; the download query only matches 0, and
 		// NCMBDataComplete raises it.
 		saveData.Add(NCMB_STORE_KEY_DOWNLOADFLAG, 0);
@@ -60,13 +64,13 @@ public class NCMBRequestManager : SingletonMonoBehaviour<NCMBRequestManager>
 			if (error != null)
 			{
 				// エラー
-				callback(NCMBRequestResult.Unknown, string.Empty, string.Empty);
+				callback(NCMBRequestResult.Unknown, string.Empty, string.Empty, string.Empty);
 			}
 			else
 			{
-				// The caller gets the ObjectId to overwrite this record later, and the code to
-				// show the player.
-				callback(NCMBRequestResult.Success, saveData.ObjectId, pass);
+				// The caller gets the ObjectId to overwrite this record later, and the code and its
+				// pass to show the player.
+				callback(NCMBRequestResult.Success, saveData.ObjectId, pass, verify);
 			}
 		});
 	}
@@ -77,16 +81,18 @@ public class NCMBRequestManager : SingletonMonoBehaviour<NCMBRequestManager>
 	/// <param name="objectId"></param>
 	/// <param name="value"></param>
 	/// <param name="callback"></param>
-	public void NCMBDataOverwrite(string objectId, string value, UnityAction<NCMBRequestResult, string> callback)
+	public void NCMBDataOverwrite(string objectId, string value, UnityAction<NCMBRequestResult, string, string> callback)
 	{
 		// パス作成
 		string pass = CreatePass();
+		string verify = CreatePass();
 		NCMBObject updateData = new NCMBObject(NCMB_STORE_CLASS);
 		// With ObjectId set, the save goes to that existing record; a new code and a flag reset to
 		// 0 make it restorable again.
 		updateData.ObjectId = objectId;
 		updateData.Add(NCMB_STORE_KEY_PLAY_DATA, value);
 		updateData.Add(NCMB_STORE_KEY_PASS, pass);
+		updateData.Add(NCMB_STORE_KEY_VERIFY, verify);
 		updateData.Add(NCMB_STORE_KEY_DOWNLOADFLAG, 0);
 
 		updateData.SaveAsync((NCMBException error) =>
@@ -94,11 +100,11 @@ public class NCMBRequestManager : SingletonMonoBehaviour<NCMBRequestManager>
 			if (error != null)
 			{
 				// エラー
-				callback(NCMBRequestResult.Unknown, string.Empty);
+				callback(NCMBRequestResult.Unknown, string.Empty, string.Empty);
 			}
 			else
 			{
-				callback(NCMBRequestResult.Success, pass);
+				callback(NCMBRequestResult.Success, pass, verify);
 			}
 		});
 	}
@@ -107,13 +113,15 @@ public class NCMBRequestManager : SingletonMonoBehaviour<NCMBRequestManager>
 	/// データのダウンロード
 	/// </summary>
 	/// <param name="pass"></param>
+	/// <param name="verify">コードと一緒に保存したパス</param>
 	/// <param name="filterMinutes">何分前のものまで検索に含めるか？</param>
 	/// <param name="callback"></param>
-	public void NCMBDataDownload(string pass, int filterMinutes, UnityAction<NCMBRequestResult, string, string> callback)
+	public void NCMBDataDownload(string pass, string verify, int filterMinutes, UnityAction<NCMBRequestResult, string, string> callback)
 	{
 		var query = new NCMBQuery<NCMBObject>(NCMB_STORE_CLASS);
-		// Only records with this code that have not been restored yet are fetched.
+		// Only records with this code and its pass that have not been restored yet are fetched.
 		query.WhereEqualTo(NCMB_STORE_KEY_PASS, pass);
+		query.WhereEqualTo(NCMB_STORE_KEY_VERIFY, verify);
 		query.WhereEqualTo(NCMB_STORE_KEY_DOWNLOADFLAG, 0);
 		query.FindAsync((List<NCMBObject> objList, NCMBException error) =>
 		{

@@ -196,9 +196,8 @@ public class SettingsJobsTests
 		var dialog = OpenInheritance();
 		var (code, pass) = Upload(dialog);
 		var unknown = code == "123456" ? "654321" : "123456";
-		var unknownPass = (string)typeof(InheritanceDialogManager).GetMethod("CodeToPass", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { unknown });
 		var failedWindow = Field<Image[]>(dialog, "failedWindowArray")[0].gameObject;
-		foreach (var (c, p) in new[] { (code, "x" + pass.Substring(1)), (unknown, unknownPass), (code, pass) })
+		foreach (var (c, p) in new[] { (code, "x" + pass.Substring(1)), (unknown, pass), (code, pass) })
 		{
 			failedWindow.SetActive(false);
 			Download(dialog, c, p);
