@@ -83,9 +83,14 @@ public class Purchaser : MonoBehaviour, IStoreListener
 	ShopManager shopManager;
 
 	/// <summary>
-	/// 実行中のレシート確認
+	/// 実行中のレシート確認 (ストアと同じく開き直したショップでも同じ一覧)
 	/// </summary>
-	Dictionary<string, Product> pendingProductDictionary;
+	static Dictionary<string, Product> pendingProductDictionary;
+
+	/// <summary>
+	/// 今のショップの Purchaser (ストアは最初に初期化した Purchaser に知らせてくる)
+	/// </summary>
+	static Purchaser current;
 
 	/// <summary>
 	/// 初期化のコルーチン
@@ -98,6 +103,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
 	/// </summary>
 	private void Awake()
 	{
+		current = this;
 		if (shopManager.StoreController == null)
 		{
 			InitializePurchasing();
@@ -250,8 +256,8 @@ public class Purchaser : MonoBehaviour, IStoreListener
 	/// <param name="productId"></param>
 	public void BuyProductID(string productId)
 	{
-		// Any exception from the store lookup or purchase start is swallowed, so a failed start
-		// shows no message.
+		// An exception from the store lookup or purchase start is reported as an unknown failure,
+		// which shows the message and unlocks the shop.
 		try
 		{
 			if (!IsInitialized())
@@ -261,16 +267,21 @@ public class Purchaser : MonoBehaviour, IStoreListener
 
 			//課金商品を取得
 			Product product = shopManager.StoreController.products.WithID(productId);
-			// An unknown id or an unavailable product does nothing, and the begin-purchase event
-			// is not raised.
+			// An unknown id or an unavailable product is reported as unavailable, and the
+			// begin-purchase event is not raised.
 			if (product != null && product.availableToPurchase)
 			{
 				shopManager.StoreController.InitiatePurchase(product);
 				shopManager.onBeginPurchaseEvent.Invoke();
 			}
+			else
+			{
+				OnPurchaseFailed(product, PurchaseFailureReason.ProductUnavailable);
+			}
 		}
 		catch (Exception)
 		{
+			OnPurchaseFailed(null, PurchaseFailureReason.Unknown);
 		}
 	}
 
@@ -423,6 +434,12 @@ public class Purchaser : MonoBehaviour, IStoreListener
 	/// <param name="args"></param>
 	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
 	{
+		// ショップを開き直した後は, 今のショップの Purchaser が処理する
+		if (current != this)
+		{
+			return current.ProcessPurchase(args);
+		}
+
 		// The purchase is recorded as pending before anything else, so an interrupted run still
 		// has it listed.
 		var product = args.purchasedProduct;
@@ -462,6 +479,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
 			if (validPurchase)
 			{
 				PurchaseSuccess(product);
+				UpdatePendingProduct(product.transactionID, product, PurchaseProcessingResult.Complete);
 				return PurchaseProcessingResult.Complete;
 			}
 

@@ -59,6 +59,33 @@ public class ShopJobsTests
 		TestGame.Restart();
 		Assert.Equal(30, GameMoneyWalletManager.OwnGameMoney);
 	}
+
+	[Fact]
+	public void ReopenedShopTakesPurchasesAndAProductItCannotSellUnlocksIt()
+	{
+		TestGame.NewRun();
+		var shop = OpenShop();
+		shop.OnClose();
+		shop.OnClosed();
+		Assert.True(TestGame.RunUntil(() => Find<ShopManager>() == null, 10));
+		Find<GameManager>().OnOpenShop();
+		shop = Wait<ShopManager>();
+		Assert.Null(Find<Purchaser>().GetPendingProducts());
+
+		// 開き直した店で払われた購入: この店の所持数が増える
+		UnityPurchasing.PayNextPurchaseForTest();
+		shop.productUISets.First(s => s.itemId == AldafenPurchasing.ProductType.Gem1).button.onClick.Invoke();
+		Assert.True(TestGame.RunUntil(() => shop.OwnGameMoneyCountArray[0].text == PurchaseConst.Gem1Count.ToString(), 120));
+		Assert.Null(Find<Purchaser>().GetPendingProducts());
+
+		// 店が売れない商品: お知らせが出て, 店はまた押せる
+		var canvasGroup = Field<CanvasGroup[]>(shop, "canvasGroupArray")[0];
+		Assert.True(TestGame.RunUntil(() => canvasGroup.interactable, 10));
+		ShopManager.storeController.products.WithID("Gem3").availableToPurchase = false;
+		shop.productUISets.First(s => s.itemId == AldafenPurchasing.ProductType.Gem3).button.onClick.Invoke();
+		Assert.True(TestGame.RunUntil(() => canvasGroup.interactable, 10));
+		Assert.Contains(LanguageManager.Instance.GetWordUI(30013), Texts(Find<PurchaseInformation>()));
+	}
 }
 
 public class SpecialItemJobsTests
