@@ -14,13 +14,15 @@ public class Gs2MatchmakingTests
 	class Handler : IMatchmakingHandler
 	{
 		public string created, joined;
+		public int creates;
+		public bool cancelled;
 		public Gathering completed;
-		public void Create(string id) { created = id; }
+		public void Create(string id) { created = id; creates++; }
 		public void Join(string gatheringId) { joined = gatheringId; }
 		public void UpdateStatus(string[] joinedUserIds) { }
 		public void Complete(Gathering gathering) { completed = gathering; }
 		public void Failed(ErrorReason reason) { }
-		public void CancelAccept() { }
+		public void CancelAccept() { cancelled = true; }
 	}
 
 	readonly Profile profile = new Profile().ClientId("id").ClientSecret("secret");
@@ -42,6 +44,17 @@ public class Gs2MatchmakingTests
 			if (!stack.Peek().MoveNext()) stack.Pop();
 			else if (stack.Peek().Current is IEnumerator inner) stack.Push(inner);
 		}
+	}
+
+	// 別のパスが通信を待っている間に, もう二つのパスが来る
+	static void OverlappingPasses(Func<IEnumerator> dispatch)
+	{
+		var first = dispatch();
+		first.MoveNext();
+		Run(dispatch());
+		Run(dispatch());
+		Run((IEnumerator)first.Current);
+		Run(first);
 	}
 
 	GameSession Login()
@@ -81,13 +94,57 @@ public class Gs2MatchmakingTests
 	}
 
 	[Fact]
+	public void RoomSessionKeepsItsCancelItsOwnFlagsAndOnePassAtATime()
+	{
+		GameSession owner = Login(), guest = Login();
+		Handler ownerHandler = new Handler(), guestHandler = new Handler();
+		var config = new RoomMatchmakingConfig { matchmakingName = "room", handler = ownerHandler };
+		var ownerClient = new RoomClient(profile, client);
+		// 作成の返事を待つ間の取り消しは, 部屋ができてから行われる
+		ownerClient.Create(owner, config, "meta");
+		ownerClient.Cancel(owner);
+		Run(ownerClient.Dispatch(r => { }, owner));
+		Run(ownerClient.Dispatch(r => { }, owner));
+		Assert.True(ownerHandler.cancelled);
+
+		ownerClient.Create(owner, config, "meta");
+		OverlappingPasses(() => ownerClient.Dispatch(r => { }, owner));
+		Assert.Equal(2, ownerHandler.creates);
+
+		// 参加者の問い合わせが NotFound 以外で失敗したら, エラーとして返り, 次のパスも走る
+		Gs2Exception error = null;
+		Run(ownerClient.Dispatch(r => error = r.Error, new GameSession { accessToken = "expired", gs2Token = owner.gs2Token }));
+		Assert.NotNull(error);
+		ownerClient.Complete(owner);
+		Run(ownerClient.Dispatch(r => { }, owner));
+		Assert.Equal(ownerHandler.created, ownerHandler.completed.Id);
+
+		// 早期終了で終えた後に入った部屋は, 早期終了されずに揃う
+		var guestClient = new RoomClient(profile, client);
+		guestClient.Create(guest, new RoomMatchmakingConfig { matchmakingName = "room", handler = guestHandler }, "meta");
+		Run(guestClient.Dispatch(r => { }, guest));
+		RoomList list = null;
+		Run(ownerClient.List(r => list = r.Result, owner, config, 10));
+		ownerClient.Join(owner, config, Assert.Single(list.Rooms));
+		error = null;
+		Run(ownerClient.Dispatch(r => error = r.Error ?? error, owner));
+		Run(ownerClient.Dispatch(r => error = r.Error ?? error, owner));
+		Assert.Null(error);
+		Assert.Equal(guestHandler.created, ownerHandler.completed.Id);
+	}
+
+	[Fact]
 	public void PasscodeJoinNeedsTheCreatorsPasscode()
 	{
 		GameSession owner = Login(), guest = Login();
 		Handler ownerHandler = new Handler(), guestHandler = new Handler();
 		var ownerClient = new PasscodeClient(profile, client);
 		ownerClient.Create(owner, new PasscodeMatchmakingConfig { matchmakingName = "passcode", handler = ownerHandler });
-		Run(ownerClient.Dispatch(r => { }, owner));
+		OverlappingPasses(() => ownerClient.Dispatch(r => { }, owner));
+		Assert.Equal(1, ownerHandler.creates);
+		Gs2Exception pollError = null;
+		Run(ownerClient.Dispatch(r => pollError = r.Error, new GameSession { accessToken = "expired", gs2Token = owner.gs2Token }));
+		Assert.NotNull(pollError);
 
 		var guestConfig = new PasscodeMatchmakingConfig { matchmakingName = "passcode", handler = guestHandler };
 		var wrongClient = new PasscodeClient(profile, client);

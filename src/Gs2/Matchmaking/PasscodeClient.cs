@@ -127,6 +127,7 @@ namespace Gs2.Matchmaking
             // The timestamp is taken before the running check, so a pass skipped because another
             // pass is still running also uses up the interval.
             lastPollingTime = DateTime.Now;
+            var entered = false;
             try
             {
                 // Guards against overlapping passes. While one pass waits on a request, a second
@@ -138,6 +139,7 @@ namespace Gs2.Matchmaking
                         yield break;
                     }
                     running = true;
+                    entered = true;
                 }
                 if (status == PasscodeStatus.CREATE)
                 {
@@ -259,9 +261,11 @@ namespace Gs2.Matchmaking
                                 }
                                 else
                                 {
-                                    // Any other error is thrown out of the response handler rather
-                                    // than passed to the callback as an error result.
-                                    throw r.Error;
+                                    // Any other error is passed to the callback as an error result.
+                                    callback.Invoke(new AsyncResult<PasscodeEvent>(
+                                        null,
+                                        r.Error
+                                    ));
                                 }
                             }
                             else
@@ -471,8 +475,12 @@ namespace Gs2.Matchmaking
             }
             finally
             {
+                // 印を立てたパスだけが外す (弾かれたパスは外さない)
                 lock (this) {
-                    running = false;
+                    if (entered)
+                    {
+                        running = false;
+                    }
                 }
             }
         }

@@ -41,8 +41,9 @@ namespace Gs2.Matchmaking
 
         /// <summary>
         /// Only allowed from NONE. The meta string is sent with the create request and is stored by
-        /// the server with the room. Per-session state is reset only once the server confirms
-        /// creation.
+        /// the server with the room. The cancel flag is reset here, so a cancel made while the
+        /// request is pending is kept; the rest of the per-session state is reset once the server
+        /// confirms creation.
         /// </summary>
         public void Create(GameSession session, RoomMatchmakingConfig config, string meta)
         {
@@ -51,6 +52,7 @@ namespace Gs2.Matchmaking
                 throw new AlreadyStartMatchmakingException();
             }
             this.config = config;
+            this.cancel = false;
             status = RoomStatus.CREATE;
             this.meta = meta;
         }
@@ -99,7 +101,8 @@ namespace Gs2.Matchmaking
         }
 
         /// <summary>
-        /// Only allowed from NONE. The chosen room's Id is sent on the next Dispatch pass.
+        /// Only allowed from NONE. The chosen room's Id is sent on the next Dispatch pass. The flags
+        /// left from an earlier session are reset here.
         /// </summary>
         public void Join(GameSession session, RoomMatchmakingConfig config, Room gathering)
         {
@@ -109,6 +112,9 @@ namespace Gs2.Matchmaking
             }
             this.config = config;
             this.gathering = gathering;
+            this.cancel = false;
+            this.earlyComplete = false;
+            this.breakingUp = false;
             status = RoomStatus.JOIN;
         }
 
@@ -159,6 +165,7 @@ namespace Gs2.Matchmaking
             // Updated before the running check, so a pass skipped by the guard still uses up the
             // interval.
             lastPollingTime = DateTime.Now;
+            var entered = false;
             try
             {
                 // Stops a second concurrent Dispatch from sending duplicate requests while this
@@ -169,6 +176,7 @@ namespace Gs2.Matchmaking
                         yield break;
                     }
                     running = true;
+                    entered = true;
                 }
                 if (status == RoomStatus.CREATE)
                 {
@@ -195,16 +203,15 @@ namespace Gs2.Matchmaking
                             }
                             else
                             {
-                                // Per-session state is reset only after the server confirms the
-                                // room, so flags and counters left from an earlier session are
-                                // cleared at this point.
+                                // The rest of the per-session state is reset only after the server
+                                // confirms the room, so flags and counters left from an earlier
+                                // session are cleared at this point.
                                 gatheringId = r.Result.item.gatheringId;
                                 joinedUserIdsCache = new String[0];
                                 // Restarting the poll timer here makes the first member poll wait
                                 // a full interval after creation.
                                 lastPollingTime = DateTime.Now;
                                 retryCount = 0;
-                                cancel = false;
                                 earlyComplete = false;
                                 breakingUp = false;
                                 status = RoomStatus.MATCHMAKING;
@@ -250,7 +257,6 @@ namespace Gs2.Matchmaking
                                 joinedUserIdsCache = new String[0];
                                 lastPollingTime = DateTime.Now;
                                 retryCount = 0;
-                                cancel = false;
                                 status = RoomStatus.MATCHMAKING;
                                 callback.Invoke(JoinEvent(
                                     r.Result.item.gatheringId
@@ -290,9 +296,11 @@ namespace Gs2.Matchmaking
                                 }
                                 else
                                 {
-                                    // Other errors are thrown from the response handler, not
-                                    // delivered as an error result.
-                                    throw r.Error;
+                                    // Other errors are delivered as an error result.
+                                    callback.Invoke(new AsyncResult<RoomEvent>(
+                                        null,
+                                        r.Error
+                                    ));
                                 }
                             }
                             else
@@ -495,10 +503,13 @@ namespace Gs2.Matchmaking
             }
             finally
             {
-                // Always clears the guard, including after an early yield break, so later Dispatch
-                // calls are not blocked.
+                // Clears the guard only in the pass that set it, including after an early yield
+                // break, so later Dispatch calls are not blocked and a rejected pass frees nothing.
                 lock (this) {
-                    running = false;
+                    if (entered)
+                    {
+                        running = false;
+                    }
                 }
             }
         }
