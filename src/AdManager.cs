@@ -169,7 +169,7 @@ public class AdManager : SingletonMonoBehaviour<AdManager>
     {
         if (viewId == 0)
 		{
-            viewId = IMobileSdkAdsUnityPlugin.getNativeAdData (spotId, adParams, callBack);
+            _iMobileNatieAdViewId = IMobileSdkAdsUnityPlugin.getNativeAdData (spotId, adParams, callBack);
         } else {
 			IMobileSdkAdsUnityPlugin.replaceCallBack (viewId, callBack);
 		}

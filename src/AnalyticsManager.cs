@@ -222,7 +222,7 @@ public static class AnalyticsManager {
 
 		int i = 0;
 
-		for( ; i < mapping.Length && mapping[i++] <= count; );
+		for( ; i < mapping.Length && mapping[i] <= count; i++ );
 
 		return i;
 	}
@@ -257,7 +257,7 @@ public static class AnalyticsManager {
 
 		int i = 0;
 
-		for( ; i < mapping.Length && mapping[i++] <= days; );
+		for( ; i < mapping.Length && mapping[i] <= days; i++ );
 
 		return i;
 	}

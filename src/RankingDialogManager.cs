@@ -78,11 +78,11 @@ public class RankingDialogManager : DialogManagerParent {
         // base関数を実行
         base.OnChangeDeviceOrientation(deviceOrientation);
 
-        // Copies the name typed in one layout's field into the other layout's field. FaceUp and
-        // FaceDown copy field 0 into field 1; landscape copies field 1 into field 0.
+        // Copies the name typed in one layout's field into the other layout's field. Portrait
+        // copies field 0 into field 1; landscape copies field 1 into field 0.
         switch (deviceOrientation) {
-            case DeviceOrientation.FaceUp:
-            case DeviceOrientation.FaceDown:
+            case DeviceOrientation.Portrait:
+            case DeviceOrientation.PortraitUpsideDown:
                 nameInputFieldArray[1].text = nameInputFieldArray[0].textComponent.text;
                 break;
             case DeviceOrientation.LandscapeLeft:
