@@ -88,6 +88,8 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 	#endregion
 	
 	bool isReincarnationing = false;
+	// 転生のリセットをセーブに掛けたか (一時停止のセーブで掛けたら破棄のセーブでは掛けない)
+	bool isReincarnationSaved = false;
 	
 	public bool IsReincarnationing => isReincarnationing;
 	
@@ -654,8 +656,9 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 	}
 	
 	/// <summary>
-	/// Periodic saves skip the statistics update; tutorial and no-save modes never write. A save
-	/// while resetting applies the reset and wipes state instead of storing current levels.
+	/// Periodic saves skip the statistics update; tutorial and no-save modes never write. The first
+	/// save while resetting applies the reset and wipes state instead of storing current levels;
+	/// later ones do neither.
 	/// </summary>
 	public void SaveData (bool isPeriodicSave = false) {
 		if (isTutorial || isNoSave) {
@@ -668,11 +671,12 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 		UpdatePlayTimer();
 		specialItemManager.Interruption();
 		GameData gameData = GameDataManager.GameData;
-		if (isReincarnationing) {
+		if (isReincarnationing && !isReincarnationSaved) {
+			isReincarnationSaved = true;
 			gameData.Reincarnation(GameLogic.ReincarnationPoint(stageManager.StageCount, gameData.dailyBonusCount));
 			AnalyticsManager.Reincarnation(GameDataManager.GameData);
 			GameLogic.AllReset();
-		} else {
+		} else if (!isReincarnationing) {
 			gameData.lastPlayTime = DateTime.UtcNow.ToBinary();
 			// Marks the start of absence for the next return bonus.
 			gameData.comebackBonusTime = DateTime.UtcNow.ToBinary();

@@ -43,12 +43,14 @@ public class ReincarnationJobsTests
 		Assert.True(TestGame.RunUntil(() => Find<ReincarnationConfirmDialogManager>() == null));
 		Assert.False(game.IsReincarnationing);
 
-		// はい: 演出の後でメインを読み直し, ポイントを足してやり直す
+		// はい: 演出の後でメインを読み直し, ポイントを足してやり直す. 演出中の一時停止のセーブと破棄のセーブで二度掛けない
 		game.OnReincarnation();
 		dialog = Wait<ReincarnationConfirmDialogManager>();
 		dialog.OnReincarnation();
 		dialog.OnClosed();
 		Assert.True(TestGame.RunUntil(() => game.IsReincarnationing));
+		Host.Pause(true);
+		Host.Pause(false);
 		game.OnEndReincarnation();
 		Assert.True(TestGame.RunUntil(() => Find<GameManager>() is GameManager g && g != game));
 		Host.Step(TestGame.Frame);
