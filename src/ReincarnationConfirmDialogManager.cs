@@ -14,7 +14,7 @@ public class ReincarnationConfirmDialogManager : DialogManagerParent {
 
     /// <summary>
     /// Subscribes to stage updates so the shown points follow the current stage; Yes and No
-    /// unsubscribe.
+    /// unsubscribe, and so does the close (the back button closes with neither).
     /// </summary>
     void Awake() {
         UpdateUI(SingletonMonoBehaviour<StageManager>.Instance.StageCount);
@@ -53,6 +53,7 @@ public class ReincarnationConfirmDialogManager : DialogManagerParent {
     }
 
     public void OnClosed() {
+        SingletonMonoBehaviour<StageManager>.Instance.OnUpdateStage.RemoveListener(UpdateUI);
         this.CallWaitForOneFrame(() => {
             if(isReincarnation) {
                 LocalCacheManager.Load<System.Action>(ReincarnationCallbackTag).Invoke();

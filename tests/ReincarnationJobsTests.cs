@@ -27,8 +27,8 @@ public class ReincarnationJobsTests
 	[Fact]
 	public void ReincarnationResetsTheRunForPoints()
 	{
-		var game = BootMain(data => { data.stageCount = 41; data.reincarnationPoint = InfiniteFloat.CreateInstance(5); data.aldafenLevel = 30; });
-		var points = GameLogic.ReincarnationPoint(41, 0);
+		var game = BootMain(data => { data.stageCount = 40; data.clearedStageCount = 50; data.phaseCount = 99; data.reincarnationPoint = InfiniteFloat.CreateInstance(5); data.aldafenLevel = 400; });
+		var points = GameLogic.ReincarnationPoint(40, 0);
 		var text = string.Format(LanguageManager.Instance.GetWordUI(28001), LanguageManager.Instance.ToLocalizeInt(points));
 
 		Func<bool> button = () => Field<Button[]>(StageManager.Instance, "reincarnationButtonArray")[0].gameObject.activeInHierarchy;
@@ -42,6 +42,24 @@ public class ReincarnationJobsTests
 		dialog.OnClosed();
 		Assert.True(TestGame.RunUntil(() => Find<ReincarnationConfirmDialogManager>() == null));
 		Assert.False(game.IsReincarnationing);
+
+		// 戻るキーで閉じても, 次のステージ (魂が増える 41) の表示は閉じた窓に行かず, ステージが始まる
+		game.OnReincarnation();
+		dialog = Wait<ReincarnationConfirmDialogManager>();
+		Host.PressKey(KeyCode.Escape);
+		Host.Step(TestGame.Frame);
+		dialog.OnClosed();
+		Assert.True(TestGame.RunUntil(() => Find<ReincarnationConfirmDialogManager>() == null));
+		var enemies = Find<EnemyManager>();
+		Kill(enemies.Enemy);
+		Assert.True(TestGame.RunUntil(() => enemies.Enemy is Boss, 300));
+		var boss = enemies.Enemy;
+		boss.OnEndAppear();
+		Assert.True(TestGame.RunUntil(() => { SkipCutIn(); return Time.timeScale == 1f; }, 300));
+		Kill(boss);
+		Assert.True(TestGame.RunUntil(() => enemies.Enemy != null && enemies.Enemy != boss));
+		Assert.Equal(41, StageManager.Instance.StageCount);
+		points = GameLogic.ReincarnationPoint(41, 0);
 
 		// はい: 演出の後でメインを読み直し, ポイントを足してやり直す. 演出中の一時停止のセーブと破棄のセーブで二度掛けない
 		game.OnReincarnation();

@@ -1,4 +1,4 @@
-// UnityEngine.Object の代役: 名前, 破棄済みを null と等しく扱う比較, 複製と破棄.
+// UnityEngine.Object の代役: 名前, 破棄済みを null と等しく扱う比較, 複製と破棄. 破棄したものに触れたときの MissingReferenceException.
 using System;
 
 namespace UnityEngine
@@ -32,5 +32,10 @@ namespace UnityEngine
 
 		public static T Instantiate<T>(T original) where T : Object => (T)SerializedFill.Clone(original, null);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)SerializedFill.Clone(original, parent);
+	}
+
+	public class MissingReferenceException : SystemException
+	{
+		public MissingReferenceException(string message) : base(message) { }
 	}
 }
