@@ -110,7 +110,9 @@ public class MissionManager : SingletonMonoBehaviour<MissionManager>
 																														&& data.clearStageMin <= gameData.clearedStageCount
 																														&& (data.clearStageMax == 0 || data.clearStageMax > gameData.clearedStageCount));
 
-		// An empty candidate list reaches this choice unchecked.
+		// 追加できるミッションが無ければ何もしない (次の時刻にまた試す)
+		if (missionDataList.Count == 0)
+			return;
 		var addMissionData = missionDataList.RandomChooseRatio(random);
 		gameData.missionDictionary.Add(addMissionData.id, 0);
 

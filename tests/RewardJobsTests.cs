@@ -341,5 +341,13 @@ public class RewardJobsTests
 		Assert.Equal(money, GameMoneyWalletManager.OwnGameMoney);
 		Find<GameManager>().OnEndReincarnation();
 		Assert.True(TestGame.RunUntil(() => gameData.missionDictionary[8] == 1, 120));
+
+		// 引けるミッションが全部受けていれば, 時刻が来ても足さずに次の時刻を待つ
+		SpreadsheetDataManager.Instance.GetBaseDataList<MissionData>(Const.MissionDataSheet).ForEach(r => r.clearStageMin = r.id == 8 ? 0 : 100);
+		gameData.nextMissionAddTime = DateTime.UtcNow.AddSeconds(-1).ToBinary();
+		Host.Pause(true);
+		Host.Pause(false);
+		Assert.Equal(1, gameData.MissionCount);
+		Assert.True(DateTime.FromBinary(gameData.nextMissionAddTime) > DateTime.UtcNow);
 	}
 }
