@@ -243,6 +243,8 @@ public abstract class UpgradeParent : MonoBehaviour
         // Points are spent after the callback, so the callback still sees the pre-purchase
         // balance.
         _Upgrade(level - upCount, level);
+        // 上限の手前では次の段を残りのレベルまでに縮める
+        SetUpCount(upCount);
         ConsumePoint(upgradeCost);
         UpdateUI();
         foreach (var node in upgradeNodeArray)

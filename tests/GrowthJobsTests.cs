@@ -10,13 +10,13 @@ public class GrowthJobsTests
 	static PointManager Points => SingletonMonoBehaviour<PointManager>.Instance;
 	static Player Player => SingletonMonoBehaviour<Player>.Instance;
 
-	// J18: x10 を選び, 足りないポイントでは何も起きず, 足りれば 10 レベル上がってコストが引かれ, 解放レベルでスキルが解放される. 上限でボタンが消える
+	// J18: x10 を選び, 足りないポイントでは何も起きず, 足りれば 10 レベル上がってコストが引かれ, 解放レベルでスキルが解放される. 上限を越えず, 上限でボタンが消える
 	[Fact]
 	public void PointPaidUpgrade()
 	{
 		TestGame.NewRun();
 		GameDataManager.GameData.aldafenLevel = 245;
-		GameDataManager.GameData.buffSkillCriticalLevel = 19;
+		GameDataManager.GameData.buffSkillCriticalLevel = 9;
 		TestGame.Boot("Main");
 		var aldafen = Field<Upgrade>(Player, "upgradeAldafen");
 		var node = Field<UpgradeNode[]>(Player, "aldafenNodeArray")[0];
@@ -41,6 +41,9 @@ public class GrowthJobsTests
 		Assert.True(Field<UpgradeNode[]>(Player, "pointUpNodeArray")[0].LockObject.activeSelf);
 
 		// 上限 20 の手前では 1 つだけ上がり, ボタンが消える
+		Points.ChangePoint(GameLogic.PlayerBuffSkillCriticalCost(9, 10));
+		criticalNode.UpgradeButton.onClick.Invoke();
+		Assert.Equal(19, critical.Level);
 		Points.ChangePoint(GameLogic.PlayerBuffSkillCriticalCost(19, 1));
 		criticalNode.UpgradeButton.onClick.Invoke();
 		Assert.Equal(Const.UpgradeCriticalLevelLimit, critical.Level);
