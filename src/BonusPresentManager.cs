@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 public static class BonusPresentCategoryExtension {
@@ -32,6 +33,9 @@ public static class BonusPresentCategoryExtension {
 
 public class BonusPresentManager : SingletonMonoBehaviour<BonusPresentManager> {
 
+    // 効果時間のタイマー (同じボーナスを受け直したら前のタイマーは止める)
+    private readonly Dictionary<BonusPresentCategory, Coroutine> timerDictionary = new Dictionary<BonusPresentCategory, Coroutine>();
+
     private void Awake() {
         if (CheckInstance()) {
             return;
@@ -42,6 +46,9 @@ public class BonusPresentManager : SingletonMonoBehaviour<BonusPresentManager> {
     /// 受け取る
     /// </summary>
     public void BonusPresent(BonusData bonusData) {
+        if (timerDictionary.TryGetValue(bonusData.BonusPresentCategory, out var timer)) {
+            this.SafeStopCoroutine(timer);
+        }
         switch (bonusData.BonusPresentCategory) {
             case BonusPresentCategory.ImmediatelyEarnPoints: {
                 var point = GameLogic.BonusImmediatelyEarnPoints(SingletonMonoBehaviour<StageManager>.Instance.StageCount, bonusData.value);
@@ -57,26 +64,24 @@ public class BonusPresentManager : SingletonMonoBehaviour<BonusPresentManager> {
                 // Doubles all point gain with the bonus source in slot 1 using Overwrite, so
                 // repeating the bonus replaces the boost rather than stacking it.
                 GameLogic.PowerUp(PowerUpExecutor.BonusPresent, 1, PowerUpState.Overwrite, PowerUpCategory.AllPoint, 2);
-                // An earlier timer is not cancelled, so the first timer to expire ends a repeated
-                // boost.
-                this.CallWaitForSeconds(GameLogic.BonusEffectiveTime(bonusData.value), () => GameLogic.PowerDown(PowerUpExecutor.BonusPresent, 1, PowerUpCategory.AllPoint));
+                timerDictionary[bonusData.BonusPresentCategory] = this.CallWaitForSeconds(GameLogic.BonusEffectiveTime(bonusData.value), () => GameLogic.PowerDown(PowerUpExecutor.BonusPresent, 1, PowerUpCategory.AllPoint));
                 break;
             }
             case BonusPresentCategory.PlayerPower: {
                 GameLogic.PowerUp(PowerUpExecutor.BonusPresent, 1, PowerUpState.Overwrite, PowerUpCategory.PlayerPower, 2);
-                this.CallWaitForSeconds(GameLogic.BonusEffectiveTime(bonusData.value), () => GameLogic.PowerDown(PowerUpExecutor.BonusPresent, 1, PowerUpCategory.PlayerPower));
+                timerDictionary[bonusData.BonusPresentCategory] = this.CallWaitForSeconds(GameLogic.BonusEffectiveTime(bonusData.value), () => GameLogic.PowerDown(PowerUpExecutor.BonusPresent, 1, PowerUpCategory.PlayerPower));
                 break;
             }
             case BonusPresentCategory.Critical: {
                 // Critical adds 0.1 rather than a multiplier.
                 GameLogic.PowerUp(PowerUpExecutor.BonusPresent, 1, PowerUpState.Overwrite, PowerUpCategory.Critical, 0.1f);
-                this.CallWaitForSeconds(GameLogic.BonusEffectiveTime(bonusData.value), () => GameLogic.PowerDown(PowerUpExecutor.BonusPresent, 1, PowerUpCategory.Critical));
+                timerDictionary[bonusData.BonusPresentCategory] = this.CallWaitForSeconds(GameLogic.BonusEffectiveTime(bonusData.value), () => GameLogic.PowerDown(PowerUpExecutor.BonusPresent, 1, PowerUpCategory.Critical));
                 break;
             }
             case BonusPresentCategory.CompanionAttackSpeed: {
                 // -0.5 is applied to the attack-speed category for companions.
                 GameLogic.PowerUp(PowerUpExecutor.BonusPresent, 1, PowerUpState.Overwrite, PowerUpCategory.CompanionsAttackSpeed, -0.5f);
-                this.CallWaitForSeconds(GameLogic.BonusEffectiveTime(bonusData.value), () => GameLogic.PowerDown(PowerUpExecutor.BonusPresent, 1, PowerUpCategory.CompanionsAttackSpeed));
+                timerDictionary[bonusData.BonusPresentCategory] = this.CallWaitForSeconds(GameLogic.BonusEffectiveTime(bonusData.value), () => GameLogic.PowerDown(PowerUpExecutor.BonusPresent, 1, PowerUpCategory.CompanionsAttackSpeed));
                 break;
             }
             case BonusPresentCategory.GameMoney: {

@@ -35,7 +35,7 @@ public class RewardJobsTests
 
 	static BonusData Bonus(BonusPresentCategory category, float value) => new BonusData { category = (int)category, value = value };
 
-	// J27: 各種ボーナスの付与. 時間付きの強化は時間が経つと切れる
+	// J27: 各種ボーナスの付与. 時間付きの強化は時間が経つと切れ, 受け直せば受け直しから数える
 	[Fact]
 	public void BonusPresentGrantsEachCategory()
 	{
@@ -52,7 +52,13 @@ public class RewardJobsTests
 		present.BonusPresent(Bonus(BonusPresentCategory.Critical, 2));
 		Assert.Equal(enemyPoint.ToFloat() * 2, GameLogic.EnemyPoint(stage).ToFloat(), 3);
 		Assert.Equal(critical + 0.1f, GameLogic.CriticalPercentage(), 4);
-		Host.Step(3 * 60, TestGame.Frame);
+		Host.Step(60, TestGame.Frame);
+		present.BonusPresent(Bonus(BonusPresentCategory.PointUp, 2));
+		present.BonusPresent(Bonus(BonusPresentCategory.Critical, 2));
+		Host.Step(90, TestGame.Frame);
+		Assert.Equal(enemyPoint.ToFloat() * 2, GameLogic.EnemyPoint(stage).ToFloat(), 3);
+		Assert.Equal(critical + 0.1f, GameLogic.CriticalPercentage(), 4);
+		Host.Step(60, TestGame.Frame);
 		Assert.Equal(enemyPoint.ToFloat(), GameLogic.EnemyPoint(stage).ToFloat(), 3);
 		Assert.Equal(critical, GameLogic.CriticalPercentage(), 4);
 
