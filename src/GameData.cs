@@ -447,7 +447,7 @@ public class GameData
 		{
 			// The default of DateTime.MinValue puts the last date before any real date, so a new
 			// player can receive the bonus at once.
-			return DateTime.UtcNow.Date > DateTime.FromBinary(this.lastDailyBonusTime).ToLocalTime().Date;
+			return DateTime.Now.Date > DateTime.FromBinary(this.lastDailyBonusTime).ToLocalTime().Date;
 		}
 	}
 

@@ -315,13 +315,32 @@ public class RewardJobsTests
 		Assert.False(ComebackButtonShown());
 	}
 
-	// J30 の決まり: 同じ日には何も出ず, 時計が前に確かめた時刻より戻っていれば払わない
+	// J30 の決まり: 同じ日には何も出ず (日付は端末の時刻帯で), 時計が前に確かめた時刻より戻っていれば払わない
 	[Fact]
 	public void DailyBonusNeedsANewDayAndAnAcceptedClock()
 	{
 		BootMain(g => { });
 		Host.Step(300, TestGame.Frame);
 		Assert.Null(Find<DailyBonusDialogManager>());
+
+		// 今の日付が UTC と違う時刻帯: 今受けたなら出ず, 24 時間前に受けたなら出る
+		var tz = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", DateTime.UtcNow.Hour < 11 ? "Etc/GMT+12" : "Etc/GMT-14");
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			Assert.NotEqual(DateTime.UtcNow.Date, DateTime.Now.Date);
+			BootMain(g => { });
+			Host.Step(300, TestGame.Frame);
+			Assert.Null(Find<DailyBonusDialogManager>());
+			BootMain(g => g.lastDailyBonusTime = DateTime.UtcNow.AddDays(-1).ToBinary());
+			Wait<DailyBonusDialogManager>(300);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", tz);
+			TimeZoneInfo.ClearCachedData();
+		}
 
 		TestGame.NewRun();
 		// TimeValidator が前に正しいと確かめた時刻は明日
