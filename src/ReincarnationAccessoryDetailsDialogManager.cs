@@ -49,9 +49,9 @@ public class ReincarnationAccessoryDetailsDialogManager : DialogManagerParent {
         int level = LocalCacheManager.Load<int>(LevelTag);
         var sp = data.LoadIcon();
         string status;
-        // Below the level limit, the text shows the current and next-level values. At the limit,
-        // only the current value is shown.
-        if(level < data.levelLimit) {
+        // Below the level limit, or with no limit (-1), the text shows the current and next-level
+        // values. At the limit, only the current value is shown.
+        if(data.levelLimit < 0 || level < data.levelLimit) {
             status = string.Format(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(StatusTextFormatId), data.powerUpCategory.ToStatusName(), GameLogic.ToStatusString(GameLogic.ReincarnationAccessory(data, level), data.powerUpCategory), data.powerUpCategory.ToStatusName(), GameLogic.ToStatusString(GameLogic.ReincarnationAccessory(data, level + 1), data.powerUpCategory));
         } else {
             status = string.Format(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(MaxStatusTextFormatId), data.powerUpCategory.ToStatusName(), GameLogic.ToStatusString(GameLogic.ReincarnationAccessory(data, level), data.powerUpCategory));

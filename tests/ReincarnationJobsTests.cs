@@ -142,11 +142,13 @@ public class ReincarnationJobsTests
 		Assert.Equal((before - GameLogic.ReincarnationAccessoryCost(data.id, data.lvUpRate, 1, 1)).ToString(), points.OwnPoint.ToString());
 		Assert.Equal(attack * bonus * GameLogic.ReincarnationAccessory(data, 2).ToFloat(), Attack(), attack * 1e-4f);
 
-		// 売却: 詳細から, ゲームマネーの手数料を払って魂を戻す
+		// 売却: 詳細から, ゲームマネーの手数料を払って魂を戻す. 上限の無い (-1) 行の詳細は次のレベルの値も出す
 		GameMoneyManager.Instance.Charge(100);
 		before = points.OwnPoint;
+		data.levelLimit = -1;
 		node.Button.onClick.Invoke();
 		var details = Wait<ReincarnationAccessoryDetailsDialogManager>();
+		Assert.Contains(GameLogic.ToStatusString(GameLogic.ReincarnationAccessory(data, 3), data.powerUpCategory), Field<Text[]>(details, "statusTextArray")[0].text);
 		var sell = Field<Button[]>(details, "sellButtonArray")[0];
 		Assert.True(sell.interactable);
 		sell.onClick.Invoke();
