@@ -262,6 +262,7 @@ public class ReincarnationAccessoryManager : SingletonMonoBehaviour<Reincarnatio
         SingletonMonoBehaviour<ReincarnationPointManager>.Instance.AddPoint(ownPoint, false);
         gameData.reincarnationAccessoryLevelDictionary.Remove(id);
         upgradeList.Remove(upgrade);
+        SingletonMonoBehaviour<ReincarnationPointManager>.Instance.OnUpdatePoint.RemoveListener(upgrade.CheckUpgrade);
         GameLogic.PowerDown(PowerUpExecutor.ReincarnationAccessory, data.id, data.powerUpCategory);
         SingletonMonoBehaviour<GameManager>.Instance.SaveData(false);
         // Selling also costs game money, based on the refund amount.
