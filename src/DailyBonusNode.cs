@@ -108,6 +108,7 @@ public class DailyBonusNode : MonoBehaviour {
     /// 報酬を受け取った
     /// </summary>
     public void Receive() {
+        isReceived = true;
         receivedAnimator.gameObject.SetActive(true);
     }
 }

@@ -221,6 +221,9 @@ public class EvolutionSceneManager : MonoBehaviour {
 
             Time.timeScale = 1f;
 
+            // OnEvolution の前に閉じたときのコンパニオンの進化データを次の進化に残さない
+            LocalCacheManager.Remove(NextCompanionEvolutionDataTag);
+
             if (LocalCacheManager.Exists(CallbackTag)) {
                 LocalCacheManager.Load<System.Action>(CallbackTag).Invoke();
                 LocalCacheManager.Remove(CallbackTag);

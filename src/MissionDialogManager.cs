@@ -30,6 +30,8 @@ public class MissionDialogManager : DialogManagerParent
     {
         var gameData = GameDataManager.GameData;
         var missionDataArray = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<MissionData>(Const.MissionDataSheet);
+        // 作り直す前に前の残り時間のタイマーを止める (作り直した後に待ち枠が無いこともある)
+        this.SafeStopCoroutine(timerCoroutine);
         // Both content roots are emptied at once so a rebuild never shows duplicates;
         // DestroyImmediate keeps childCount dropping inside the loop.
         for (int i = 0; i < 2; i++)

@@ -59,7 +59,7 @@ public class ReincarnationAccessoryTradeDialogManager : DialogManagerParent {
                     }));
                 });
             } else {
-                for(int i = 0; i < currentList.Count - Const.ReincarnationAccessoryGachaPoolCount; i++) {
+                for(int i = 0, removeCount = currentList.Count - Const.ReincarnationAccessoryGachaPoolCount; i < removeCount; i++) {
                     bool flag = false;
                     do {
                         int removeId = gameData.reincarnationAccessoryGachaResultIdList.RandomChoose();
