@@ -35,7 +35,7 @@ public class RewardJobsTests
 
 	static BonusData Bonus(BonusPresentCategory category, float value) => new BonusData { category = (int)category, value = value };
 
-	// J27: 各種ボーナスの付与. 時間付きの強化は時間が経つと切れる
+	// J27: 各種ボーナスの付与. 時間付きの強化は時間が経つと切れ, 受け直せば受け直しから数える
 	[Fact]
 	public void BonusPresentGrantsEachCategory()
 	{
@@ -52,7 +52,13 @@ public class RewardJobsTests
 		present.BonusPresent(Bonus(BonusPresentCategory.Critical, 2));
 		Assert.Equal(enemyPoint.ToFloat() * 2, GameLogic.EnemyPoint(stage).ToFloat(), 3);
 		Assert.Equal(critical + 0.1f, GameLogic.CriticalPercentage(), 4);
-		Host.Step(3 * 60, TestGame.Frame);
+		Host.Step(60, TestGame.Frame);
+		present.BonusPresent(Bonus(BonusPresentCategory.PointUp, 2));
+		present.BonusPresent(Bonus(BonusPresentCategory.Critical, 2));
+		Host.Step(90, TestGame.Frame);
+		Assert.Equal(enemyPoint.ToFloat() * 2, GameLogic.EnemyPoint(stage).ToFloat(), 3);
+		Assert.Equal(critical + 0.1f, GameLogic.CriticalPercentage(), 4);
+		Host.Step(60, TestGame.Frame);
 		Assert.Equal(enemyPoint.ToFloat(), GameLogic.EnemyPoint(stage).ToFloat(), 3);
 		Assert.Equal(critical, GameLogic.CriticalPercentage(), 4);
 
@@ -309,13 +315,32 @@ public class RewardJobsTests
 		Assert.False(ComebackButtonShown());
 	}
 
-	// J30 の決まり: 同じ日には何も出ず, 時計が前に確かめた時刻より戻っていれば払わない
+	// J30 の決まり: 同じ日には何も出ず (日付は端末の時刻帯で), 時計が前に確かめた時刻より戻っていれば払わない
 	[Fact]
 	public void DailyBonusNeedsANewDayAndAnAcceptedClock()
 	{
 		BootMain(g => { });
 		Host.Step(300, TestGame.Frame);
 		Assert.Null(Find<DailyBonusDialogManager>());
+
+		// 今の日付が UTC と違う時刻帯: 今受けたなら出ず, 24 時間前に受けたなら出る
+		var tz = Environment.GetEnvironmentVariable("TZ");
+		Environment.SetEnvironmentVariable("TZ", DateTime.UtcNow.Hour < 11 ? "Etc/GMT+12" : "Etc/GMT-14");
+		TimeZoneInfo.ClearCachedData();
+		try
+		{
+			Assert.NotEqual(DateTime.UtcNow.Date, DateTime.Now.Date);
+			BootMain(g => { });
+			Host.Step(300, TestGame.Frame);
+			Assert.Null(Find<DailyBonusDialogManager>());
+			BootMain(g => g.lastDailyBonusTime = DateTime.UtcNow.AddDays(-1).ToBinary());
+			Wait<DailyBonusDialogManager>(300);
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("TZ", tz);
+			TimeZoneInfo.ClearCachedData();
+		}
 
 		TestGame.NewRun();
 		// TimeValidator が前に正しいと確かめた時刻は明日
@@ -341,5 +366,13 @@ public class RewardJobsTests
 		Assert.Equal(money, GameMoneyWalletManager.OwnGameMoney);
 		Find<GameManager>().OnEndReincarnation();
 		Assert.True(TestGame.RunUntil(() => gameData.missionDictionary[8] == 1, 120));
+
+		// 引けるミッションが全部受けていれば, 時刻が来ても足さずに次の時刻を待つ
+		SpreadsheetDataManager.Instance.GetBaseDataList<MissionData>(Const.MissionDataSheet).ForEach(r => r.clearStageMin = r.id == 8 ? 0 : 100);
+		gameData.nextMissionAddTime = DateTime.UtcNow.AddSeconds(-1).ToBinary();
+		Host.Pause(true);
+		Host.Pause(false);
+		Assert.Equal(1, gameData.MissionCount);
+		Assert.True(DateTime.FromBinary(gameData.nextMissionAddTime) > DateTime.UtcNow);
 	}
 }
