@@ -185,6 +185,9 @@ public static class Scenes
 		// 弾のプレハブ
 		foreach (var name in new[] { "bulletPrefab", "criticalBulletPrefab", "laserBulletPrefab", "machineGunBulletPrefab", "cutterBulletPrefab" })
 			Set(player, name, Prefab<Bullet>("Bullets/" + name, typeof(Rigidbody2D), typeof(Collider2D), typeof(Animator)));
+		// カッターは敵を貫き, 当たると敵の時間を止める
+		Set(Get(player, "cutterBulletPrefab"), "isPenetrate", true);
+		Set(Get(player, "cutterBulletPrefab"), "timeGroup", TimeGroup.CutterBullet);
 
 		// チュートリアルのガイドは TutorialType の値で引く
 		var tutorial = Of<TutorialManager>(root);

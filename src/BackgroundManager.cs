@@ -56,6 +56,7 @@ public class BackgroundManager : MonoBehaviour {
 
     Coroutine dashCoroutine;
     Coroutine fadeCoroutine;
+    Coroutine rainCoroutine;
 
     public void OnUpdateBackground(int stage) {
         StageData stageData = SingletonMonoBehaviour<StageManager>.Instance.GetStageData();
@@ -100,6 +101,7 @@ public class BackgroundManager : MonoBehaviour {
 
             if (isNewThunderstorms) {
                 SingletonMonoBehaviour<SoundManager>.Instance.ChangeFadeBGM("Sounds/BGM/Boss", duration, 1, true);
+                this.SafeStopCoroutine(rainCoroutine);
                 rain.gameObject.SetActive(true);
                 var rainMain = rain.main;
                 rainMain.loop = true;
@@ -109,7 +111,7 @@ public class BackgroundManager : MonoBehaviour {
                 // can finish before the object goes away.
                 var rainMain = rain.main;
                 rainMain.loop = false;
-                this.CallWaitForSeconds(2, () => {
+                rainCoroutine = this.CallWaitForSeconds(2, () => {
                     rain.gameObject.SetActive(false);
                 });
             }

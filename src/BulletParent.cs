@@ -68,6 +68,7 @@ public class BulletParent : MonoBehaviour
 	private void OnEnable()
 	{
 		isHittable = true;
+		isHaveHit = false;
 	}
 
 	private void FixedUpdate()

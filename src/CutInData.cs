@@ -95,8 +95,7 @@ public class CutInData
 
 	public bool Check(CutInCategory category, int stage, int reincarnation)
 	{
-		// stage must match exactly, so a stored -1 only matches when -1 is passed; a reincarnation
-		// below 0 matches any count.
-		return this.category == (int)category && this.stage == stage && (this.reincarnation < 0 || this.reincarnation == reincarnation);
+		// ステージ, 転生回数とも -1 (0 未満) の行はどの値にも合う
+		return this.category == (int)category && (this.stage < 0 || this.stage == stage) && (this.reincarnation < 0 || this.reincarnation == reincarnation);
 	}
 }

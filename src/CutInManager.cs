@@ -314,7 +314,7 @@ public class CutInManager : MonoBehaviour {
         characterLeft = (scenarioData.getCharcterIdLeft() >= 0) ? GetCharacterData(scenarioData.getCharcterIdLeft()) : null;
         isFadeIn = SetCharacter(scenarioData.getCharcterIdLeft(), characterLeft, scenarioData.characterAnimationLeft, characterPivotLeftArray[currentDeviceOrientation], ref characterLeftTransform, -1.0f, true);
         characterRight = (scenarioData.getCharacterIdRight() >= 0) ? GetCharacterData(scenarioData.getCharacterIdRight()) : null;
-        isFadeIn = isFadeIn || SetCharacter(scenarioData.getCharacterIdRight(), characterRight, scenarioData.characterAnimationRight, characterPivotRightArray[currentDeviceOrientation], ref characterRightTransform, 1.0f, false);
+        isFadeIn = SetCharacter(scenarioData.getCharacterIdRight(), characterRight, scenarioData.characterAnimationRight, characterPivotRightArray[currentDeviceOrientation], ref characterRightTransform, 1.0f, false) || isFadeIn;
         return isFadeIn;
     }
 
@@ -625,6 +625,7 @@ public class CutInManager : MonoBehaviour {
     }
 
     public void OnChangeDeviceOrientation(DeviceOrientation deviceOrientation) {
+        var beforeIndex = currentDeviceOrientation;
         switch(deviceOrientation)
         {
             case DeviceOrientation.LandscapeLeft:
@@ -637,25 +638,25 @@ public class CutInManager : MonoBehaviour {
                 break;
         }
         
-        // With two orientations, the other index is the pivot that held the previous portrait,
-        // e.g. current 1 gives 0.
-        var beforeIndex = (currentDeviceOrientation + 1) % 2;
-        if(characterPrefabLeft != null) {
+        // 肖像は前の向きの親から今の向きの親へ移す. 横から逆の横へのように縦横が変わらなければ, 肖像も台詞もそのまま
+        if(characterPrefabLeft != null && beforeIndex != currentDeviceOrientation) {
             // Only the first child of the old pivot is destroyed, so each pivot is expected to
             // hold a single portrait.
             GameObject.Destroy(characterPivotLeftArray[beforeIndex].GetChild(0).gameObject);
             characterLeftTransform = GameObject.Instantiate(characterPrefabLeft, characterPivotLeftArray[currentDeviceOrientation]);
         }
 
-        if(characterPrefabRight != null) {
+        if(characterPrefabRight != null && beforeIndex != currentDeviceOrientation) {
             GameObject.Destroy(characterPivotRightArray[beforeIndex].GetChild(0).gameObject);
             characterRightTransform = GameObject.Instantiate(characterPrefabRight, characterPivotRightArray[currentDeviceOrientation]);
         }
 
         // Runs any pending rotation handler once, then clears it so it cannot fire on the next
         // rotation.
-        changeDeviceOrientationAction();
-        changeDeviceOrientationAction = ActionExtensions.EmptyAction;
+        if(beforeIndex != currentDeviceOrientation) {
+            changeDeviceOrientationAction();
+            changeDeviceOrientationAction = ActionExtensions.EmptyAction;
+        }
         SingletonMonoBehaviour<GameManager>.Instance.CutInHidableUIAnimatorArray[currentDeviceOrientation].SetTrigger("ImmediateHide");
     }
 

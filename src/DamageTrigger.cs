@@ -56,16 +56,16 @@ public class DamageTrigger : MonoBehaviour {
 					Vector3 end = transform.position;
 					float min = float.MaxValue;
 					var positionList = new List<Vector3>();
-					FindPositionOnABLine(start, collider.transform.position + collider.bounds.min, collider.transform.position + collider.bounds.min.SetX(collider.bounds.max.x), (p) => {
+					FindPositionOnABLine(start, collider.bounds.min, collider.bounds.min.SetX(collider.bounds.max.x), (p) => {
 						positionList.Add(p);
 					});
-					FindPositionOnABLine(start, collider.transform.position + collider.bounds.min, collider.transform.position + collider.bounds.min.SetY(collider.bounds.max.y), (p) => {
+					FindPositionOnABLine(start, collider.bounds.min, collider.bounds.min.SetY(collider.bounds.max.y), (p) => {
 						positionList.Add(p);
 					});
-					FindPositionOnABLine(start, collider.transform.position + collider.bounds.min.SetY(collider.bounds.max.y), collider.transform.position + collider.bounds.max, (p) => {
+					FindPositionOnABLine(start, collider.bounds.min.SetY(collider.bounds.max.y), collider.bounds.max, (p) => {
 						positionList.Add(p);
 					});
-					FindPositionOnABLine(start, collider.transform.position + collider.bounds.min.SetX(collider.bounds.max.x), collider.transform.position + collider.bounds.max, (p) => {
+					FindPositionOnABLine(start, collider.bounds.min.SetX(collider.bounds.max.x), collider.bounds.max, (p) => {
 						positionList.Add(p);
 					});
 					foreach(var pos in positionList) {

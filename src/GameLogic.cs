@@ -243,6 +243,7 @@ public static class GameLogic
         updateCompanionPowerActionDictionary.Clear();
         randomShotPowerUpMagnificationDictionary.Clear();
         criticalDamageMagnificationDictionary.Clear();
+        criticalDamageMagnification = 1.0f;
     }
 
     private static void AllResetCompanion()

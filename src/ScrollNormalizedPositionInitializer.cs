@@ -26,13 +26,13 @@ public class ScrollNormalizedPositionInitializer : MonoBehaviour
 
         if (initializeHorizontal)
         {
-            // Example: 5 active children and firstIndex 1 give (1 + 1) / (5 - 1) = 0.5.
-            scrollRect.horizontalNormalizedPosition = (firstIndex + 1) / (float)(activeChildCount - 1);
+            // Example: 5 active children and firstIndex 1 give 1 / (5 - 1) = 0.25.
+            scrollRect.horizontalNormalizedPosition = firstIndex / (float)(activeChildCount - 1);
         }
         if (initializeVertical)
         {
             // Inverted because a vertical position of 1 is the top of the ScrollRect.
-            scrollRect.verticalNormalizedPosition = 1 - (firstIndex + 1) / (float)(activeChildCount - 1);
+            scrollRect.verticalNormalizedPosition = 1 - firstIndex / (float)(activeChildCount - 1);
         }
     }
 }

@@ -214,7 +214,7 @@ public class Skill : MonoBehaviour
 		// Now I record it on the skill timer.
 
 		//現在をスキルのタイマーに記録する
-		skillPlayData.SetNow(effectiveTime);
+		skillPlayData.SetNow(Mathf.Max(effectiveTime, 0));
 		onUseOrRecovery.Invoke();
 
 		// Hide the light.

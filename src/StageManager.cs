@@ -232,11 +232,6 @@ public class StageManager : SingletonMonoBehaviour<StageManager> {
 		CompanionManager.Instance.ReleaseCompanions(conpanionReleaseList);
 
 
-		// During a boss the stage event and stage UI update are skipped; UpdateStage handles them
-		// when the fight begins.
-		if (this.IsBoss) {
-			return;
-		}
 		this.onUpdateStage.Invoke(GameDataManager.GameData.stageCount);
 		this.UpdateStageUI();
 	}

@@ -36,6 +36,7 @@ public class TextWithCountUpFloat : Text
         }
         else
         {
+            value = toValue;
             text = string.Format(format, toValue);
             return null;
         }

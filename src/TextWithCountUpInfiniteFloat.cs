@@ -83,6 +83,7 @@ public class TextWithCountUpInfiniteFloat : Text
                 }
                 else
                 {
+                    value = toValue;
                     text = string.Format(format, toValue.ToChineseNumerals());
                     return null;
                 }
@@ -99,6 +100,7 @@ public class TextWithCountUpInfiniteFloat : Text
                 }
                 else
                 {
+                    value = toValue;
                     text = string.Format(format, toValue);
                     return null;
                 }
@@ -118,6 +120,7 @@ public class TextWithCountUpInfiniteFloat : Text
                 }
                 else
                 {
+                    value = toValue;
                     text = string.Format(format, toValue.ToChineseNumeralsInt());
                     return null;
                 }
@@ -134,6 +137,7 @@ public class TextWithCountUpInfiniteFloat : Text
                 }
                 else
                 {
+                    value = toValue;
                     text = string.Format(format, toValue.ToStringInt());
                     return null;
                 }

@@ -92,6 +92,7 @@ public class TextWithCountUpInfiniteFloatLocalize : Text
 				}
 				else
 				{
+					value = toValue;
 					this.text = string.Format(format, toValue.ToChineseNumerals());
 					return null;
 				}
@@ -108,6 +109,7 @@ public class TextWithCountUpInfiniteFloatLocalize : Text
 				}
 				else
 				{
+					value = toValue;
 					this.text = string.Format(format, toValue);
 					return null;
 				}
@@ -127,6 +129,7 @@ public class TextWithCountUpInfiniteFloatLocalize : Text
 				}
 				else
 				{
+					value = toValue;
 					this.text = string.Format(format, SingletonMonoBehaviour<LanguageManager>.Instance.ToLocalizeInt(toValue));
 					return null;
 				}
@@ -143,6 +146,7 @@ public class TextWithCountUpInfiniteFloatLocalize : Text
 				}
 				else
 				{
+					value = toValue;
 					this.text = string.Format(format, toValue.ToStringInt());
 					return null;
 				}

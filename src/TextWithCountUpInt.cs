@@ -33,6 +33,7 @@ public class TextWithCountUpInt : Text
         }
         else
         {
+            value = toValue;
             text = string.Format(format, toValue);
             return null;
         }

@@ -16,7 +16,7 @@ public class TimeManagedParticleSystem : MonoBehaviour
 		SingletonMonoBehaviour<TimeManager>.Instance.Add(group, particle);
 	}
 
-	private void OnDestroy()
+	private void OnDisable()
 	{
 		// During teardown the TimeManager may already be gone; removal is skipped then.
 		if (!SingletonMonoBehaviour<TimeManager>.ExistsInstance)

@@ -326,7 +326,8 @@ public class TimeManager : SingletonMonoBehaviour<TimeManager>
 
 	private void Update()
 	{
-		foreach (var it in groupDictionary)
+		// 待ちや補間のコールバックが新しいグループを足しても回せるように写しを回す
+		foreach (var it in new Dictionary<int, GroupData>(groupDictionary))
 		{
 			// Time.deltaTime already includes Time.timeScale, so a group's scale multiplies with
 			// the global one.

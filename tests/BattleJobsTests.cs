@@ -102,6 +102,24 @@ public class BattleJobsTests
 	}
 
 	[Fact]
+	public void PiercingCutterShowsItsHitOnItsOwnEdge()
+	{
+		GameDataManager.GameData.aldafenLevel = Const.SkillLockLevelCutter;
+		BootMain();
+		var enemy = EnemyManager.Instance.Enemy;
+		Field<Button[]>(Field<Skill[]>(Player.Instance, "skillArray")[5], "buttonArray")[0].onClick.Invoke();
+		var cutter = Bullets<Bullet>().Single();
+		Assert.True(cutter.IsPenetrate);
+		// 敵の当たり判定まで飛んで重なる
+		cutter.transform.position = enemy.transform.position + new Vector3(1f, 0.25f, 0f);
+		Hit(enemy, cutter);
+		var effect = Field<Transform>(HitEffectManager.Instance, "effectParentTransform").gameObject.GetComponentsInChildren<ParticleEventReceiver>().Last().transform.position;
+		var bounds = cutter.GetComponent<Collider2D>().bounds;
+		Assert.InRange(effect.x, bounds.min.x, bounds.max.x);
+		Assert.InRange(effect.y, bounds.min.y, bounds.max.y);
+	}
+
+	[Fact]
 	public void NoDamageWhileTheEnemyIsDeadOrTheBossInvincible()
 	{
 		var stage = BootMain(phase: 98);

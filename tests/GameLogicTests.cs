@@ -56,7 +56,11 @@ public class GameLogicTests
 		GameLogic.PowerUp(PowerUpExecutor.CompanionSkill, 1, PowerUpState.Add, PowerUpCategory.PlayerPower, 1.5f);
 		GameLogic.PowerDown(PowerUpExecutor.CompanionSkill, 1, PowerUpCategory.PlayerPower);
 		Assert.True(Near(attack * 2.25f, GameLogic.PlayerAttack(100)));
+		var critical = GameLogic.CriticalMagnification(attack);
+		GameLogic.PowerUp(PowerUpExecutor.CompanionSkill, 1, PowerUpState.Add, PowerUpCategory.CriticalDamage, 1.5f);
+		Assert.True(Near(critical * 1.5f, GameLogic.CriticalMagnification(attack)));
 		GameLogic.AllReset();
 		Assert.Equal(attack.ToString(), GameLogic.PlayerAttack(100).ToString());
+		Assert.Equal(critical.ToString(), GameLogic.CriticalMagnification(attack).ToString());
 	}
 }

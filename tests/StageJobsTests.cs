@@ -157,6 +157,29 @@ public class StageJobsTests
 	}
 
 	[Fact]
+	public void StageFreeBossCutInShowsBothPortraitsThroughRotations()
+	{
+		BootAt(3, 3, 100);
+		// どのステージでも出る (stage -1) ボスのカットイン: 1 行目で左右の二人が出る
+		var sheets = Field<Dictionary<string, object[]>>(SpreadsheetDataManager.Instance, "sheetDictionary");
+		sheets[Const.CutInDataSheet] = sheets[Const.CutInDataSheet].Append(new CutInData { id = 11, category = (int)CutInCategory.BeginBoss, stage = -1, characterIdLeft = 1, characterIdRight = 3, textId = 511 }).ToArray();
+		Assert.True(TestGame.RunUntil(() => EnemyManager.Instance.Enemy is Boss, 300));
+		EnemyManager.Instance.Enemy.OnEndAppear();
+		var cutIn = Wait<CutInManager>(60);
+		var pivots = new[] { Field<RectTransform[]>(cutIn, "characterPivotLeftArray"), Field<RectTransform[]>(cutIn, "characterPivotRightArray") };
+		Assert.True(TestGame.RunUntil(() => pivots[0][0].childCount == 1, 60));
+		Assert.All(pivots, pivot => Assert.Equal((1, 0), (pivot[0].childCount, pivot[1].childCount)));
+		// 横から逆の横へ回っても肖像はそのまま. 縦にすると縦の親へ移る
+		Assert.DoesNotContain("Exception", Logged(() => { Host.Rotate(DeviceOrientation.LandscapeRight); Host.Step(TestGame.Frame); }));
+		Assert.All(pivots, pivot => Assert.Equal((1, 0), (pivot[0].childCount, pivot[1].childCount)));
+		Host.Rotate(DeviceOrientation.Portrait);
+		Host.Step(TestGame.Frame);
+		Assert.All(pivots, pivot => Assert.Equal((0, 1), (pivot[0].childCount, pivot[1].childCount)));
+		Assert.True(TestGame.RunUntil(() => { SkipCutIn(); return Time.timeScale == 1f; }, 300));
+		Assert.Contains("2_-1_-1", GameDataManager.GameData.showedCutInList);
+	}
+
+	[Fact]
 	public void GuidesAdvanceStepByStepAndNeverGoBack()
 	{
 		BootAt(1, 0, 0);
