@@ -232,6 +232,11 @@ public class StageManager : SingletonMonoBehaviour<StageManager> {
 		CompanionManager.Instance.ReleaseCompanions(conpanionReleaseList);
 
 
+		// During a boss the stage event and stage UI update are skipped; nothing sends them until
+		// the boss fight ends.
+		if (this.IsBoss) {
+			return;
+		}
 		this.onUpdateStage.Invoke(GameDataManager.GameData.stageCount);
 		this.UpdateStageUI();
 	}
