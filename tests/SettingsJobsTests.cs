@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestGame;
 
-// 設定, Web ページ, データ引き継ぎ, 共有, レビュー依頼, 終了確認 (J39-J43, J45).
+// 設定, Web ページ, データ引き継ぎ, 共有, レビュー依頼, 終了確認.
 // ダイアログは閉じるボタン (または戻るキー) で Hide のクリップが始まり, テストがクリップの終わりのイベント OnClosed を呼ぶ.
 // 読み込まれたシーンは今の向きを知らされる (端末は横: レイアウト 0).
 public class SettingsJobsTests

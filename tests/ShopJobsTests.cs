@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestGame;
 
-// 課金, ゲームマネー, 特別アイテム, 広告, オンラインサービスの仕事 (issue 10)
+// 課金, ゲームマネー, 特別アイテム, 広告, オンラインサービスの仕事
 public class ShopJobsTests
 {
 	internal static ShopManager OpenShop()
