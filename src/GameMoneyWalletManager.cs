@@ -196,12 +196,12 @@ public static class GameMoneyWalletManager
 
 		log.logType = WalletLogType.Charge;
 		if (price > 0) {
-			UserWallet.payd += (int)count;
+			UserWallet.payd += count;
 			log.payd = count;
 			log.price = price;
 			log.transactionId = transactionId;	
 		} else {
-			UserWallet.free += (int)count;
+			UserWallet.free += count;
 			log.free = count;
 		}
 
