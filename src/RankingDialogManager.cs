@@ -24,9 +24,8 @@ public class RankingDialogManager : DialogManagerParent {
 
         // Both name fields start empty. There is one field per layout, and they are kept in step
         // on orientation change.
-        string text = string.Empty;
         foreach (var inputField in nameInputFieldArray) {
-            inputField.text = text;
+            inputField.text = string.Empty;
         }
     }
 

@@ -290,7 +290,6 @@ public class SettingsManager : DialogManagerParent {
                 Screen.SetResolution(NativeUtils.getWidth() / 2, NativeUtils.getHeight() / 2, false);
                 Application.targetFrameRate = 24;
             } else {
-                var resolution = Screen.currentResolution;
                 Screen.SetResolution(NativeUtils.getWidth(), NativeUtils.getHeight(), false);
                 Application.targetFrameRate = 60;
             }
