@@ -41,15 +41,15 @@ public static class AnalyticsManager {
 	/// </summary>
 	public static void SpecificNewStage(GameData gameData, int stage)
 	{
-		bool f = false;
+		bool isSpecificStage = false;
 
-		foreach (int s in specificNewStageArray) {
-			if (s == stage) {
-				f = true;
+		foreach (int specificStage in specificNewStageArray) {
+			if (specificStage == stage) {
+				isSpecificStage = true;
 			}
 		}
 
-		if (!f) {
+		if (!isSpecificStage) {
 			return;
 		}
 
