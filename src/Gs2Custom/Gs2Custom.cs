@@ -44,8 +44,8 @@ namespace Gs2Custom.Money
             int count,
             double price,
             string transactionId, 
-            string cid,
-            string cs
+            string clientId,
+            string clientSecret
         ) {
             yield return OnetimeTokenRequestHelper<Gs2.Money.Control.ChargeWalletResult>.Run(
                 session,
@@ -54,8 +54,8 @@ namespace Gs2Custom.Money
                     {
                         var client = new Gs2.Money.Gs2MoneyClient(
                             new BasicGs2Credential(
-                                cid,
-                                cs
+                                clientId,
+                                clientSecret
                             )
                         );
                         return client.ChargeWallet(
