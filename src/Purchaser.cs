@@ -667,13 +667,13 @@ public class Purchaser : MonoBehaviour, IStoreListener
 		{
 			// The ShopManager is looked up again because the store callback can arrive after the
 			// shop scene has been reloaded.
-			var ShopAppliManager = UnityEngine.Object.FindObjectOfType<ShopManager>();
+			var currentShopManager = UnityEngine.Object.FindObjectOfType<ShopManager>();
 			// 購入成功
-			ShopAppliManager.onPurchaseSucceedEvent.Invoke();
-			InitializeUI(ShopAppliManager);
+			currentShopManager.onPurchaseSucceedEvent.Invoke();
+			InitializeUI(currentShopManager);
 
 			// スペシャルパック購入済みならスペシャルパックボタンを非表示に
-			foreach (var specialPack in ShopAppliManager.SpecialPackArray)
+			foreach (var specialPack in currentShopManager.SpecialPackArray)
 			{
 				// The special pack button is hidden once the pack has been bought.
 				specialPack.SetActive(!gameData.isPurchasedSpecialPack);
@@ -770,9 +770,9 @@ public class Purchaser : MonoBehaviour, IStoreListener
 		//UI表示のためUIスレッドで行う必要がある為コルーチンを使用
 		WaitOneFrame(() =>
 		{
-			var generalListDialogManager = UnityEngine.Object.FindObjectOfType<ShopManager>();
-			generalListDialogManager.onPurchaseFailedEvent.Invoke(failedTitle, failedExplanation);
-			generalListDialogManager.SetCanvasGroupInteractable(true);
+			var currentShopManager = UnityEngine.Object.FindObjectOfType<ShopManager>();
+			currentShopManager.onPurchaseFailedEvent.Invoke(failedTitle, failedExplanation);
+			currentShopManager.SetCanvasGroupInteractable(true);
 		});
 	}
 
