@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestGame;
 
-// 戦闘: 敵の波と段階, 当たりとダメージ, ボス戦, ボム, 敗北・撤退・再戦 (issue 7).
+// 戦闘: 敵の波と段階, 当たりとダメージ, ボス戦, ボム, 敗北・撤退・再戦.
 // 物理の当たりと演出のクリップのイベントは, エンジンの代わりにここから送る.
 public class BattleJobsTests
 {
