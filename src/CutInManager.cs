@@ -208,10 +208,10 @@ public class CutInManager : MonoBehaviour {
             {
                 switch(character.id)
                 {
-                    case 1:
+                    case Const.CharacterIdKonasu:
                     SingletonMonoBehaviour<Player>.Instance.SpriteAnimator.SetBool("Talking", true);
                     break;
-                    case 2:
+                    case Const.CharacterIdNasukami:
                     SingletonMonoBehaviour<Player>.Instance.AldafenTransform.FindChildComponent<Animator>(animator => {animator.SetBool("Talking", true);});
                     break;
                 }

@@ -67,7 +67,7 @@ public class TelopManager : MonoBehaviour
 		string str = "";
 		// Category 1 shows the points earned right away, computed from the stage count and bonus
 		// value, inside the explanation text.
-		if (bonusData.category == 1)
+		if (bonusData.BonusPresentCategory == BonusPresentCategory.ImmediatelyEarnPointsExcludingMagnification)
 		{
 			// 即時獲得ポイントの場合加算されたポイントを表示する
 			str = string.Format(infoTextFormat, SingletonMonoBehaviour<LanguageManager>.Instance.getWord(regularlyBonusData.nameId), 
