@@ -125,7 +125,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager> {
 
         index = randomList.RandomChoose();
       }
-      var enemy = Instantiate(Resources.Load<SubEnemy>(string.Format("SubEnemies/{0}", stageSubEnemyData.prefabName))) as SubEnemy;
+      var enemy = Instantiate(Resources.Load<SubEnemy>(string.Format("SubEnemies/{0}", stageSubEnemyData.prefabName)));
       var hp = GameLogic.SubEnemyHP(stageCount);
       // Toggling the object off and on restarts it before the animator parameters below are set.
       enemy.gameObject.SetActive(false);enemy.gameObject.SetActive(true);

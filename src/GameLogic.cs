@@ -2392,7 +2392,7 @@ public static class GameLogic
         // truncates. A dayBonus of 5 adds 2, not 2.5. The result is multiplied by the rebirth
         // point boosts.
         var third = InfiniteFloat.CreateInstance(REINCARNATION_POINT_MAGNIFICATION)
-            .Pow((int)((extra / Const.ReincarnableStageBlockSize) + 1 + (float)dayBonus * REINCARNATION_POINT_DAY_BONUS_MAGNIFICATION)) * ReincarnationPointMagnification();
+            .Pow((int)((extra / Const.ReincarnableStageBlockSize) + 1 + dayBonus * REINCARNATION_POINT_DAY_BONUS_MAGNIFICATION)) * ReincarnationPointMagnification();
         // The block bonus first is added after second × third, so it grows the reward by only 0.1
         // per block before flooring.
         return (first + second * (third)).Floor();

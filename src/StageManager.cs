@@ -183,7 +183,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager> {
 		foreach (var enemyCountText in this.enemyCountTextArray) {
 			// Shows the kill ratio right away, e.g. 3 of 10 phase points shows 0.3; a negative
 			// saved phase is clamped to 0.
-			enemyCountText.ChangeValue(this.enemyCountTextFormat, (float)Mathf.Max(this.phaseCounter, 0) / (float)Const.PhaseCount);
+			enemyCountText.ChangeValue(this.enemyCountTextFormat, (float)Mathf.Max(this.phaseCounter, 0) / Const.PhaseCount);
 		}
 
 		foreach (var reincarnationButton in this.reincarnationButtonArray) {
@@ -803,12 +803,12 @@ public class StageManager : SingletonMonoBehaviour<StageManager> {
 		// A zero or negative value is set directly without the count-up animation.
 		if (phase <= 0) {
 			foreach (var enemyCountText in this.enemyCountTextArray) {
-				enemyCountText.ChangeValue(this.enemyCountTextFormat, (float)phase / (float)Const.PhaseCount);
+				enemyCountText.ChangeValue(this.enemyCountTextFormat, (float)phase / Const.PhaseCount);
 			}
 		}
 		else {
 			foreach (var enemyCountText in this.enemyCountTextArray) {
-				enemyCountText.CountUpAnimation(this.enemyCountTextFormat, (float)phase / (float)Const.PhaseCount, 0.3f);
+				enemyCountText.CountUpAnimation(this.enemyCountTextFormat, (float)phase / Const.PhaseCount, 0.3f);
 			}
 		}
 	}
