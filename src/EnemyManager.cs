@@ -213,8 +213,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager> {
     if (isCleared && stageEnemyData.clearedBossId > 0) {
       bossId = stageEnemyData.clearedBossId;
     }
-    var bossData2 = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<BossData>(Const.BossDataSheet).Find((data) => data.id == bossId);
-    bossData = bossData2;
+    bossData = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<BossData>(Const.BossDataSheet).Find((data) => data.id == bossId);
     var boss = Instantiate(Resources.Load<Boss>(string.Format("Bosses/{0}", bossData.prefabName)));
     boss.SetBossTimer(bossTimerGaugeArray, bossTimerTextArray);
     var hp = GameLogic.BossHP(stageCount, bossData.magnification);

@@ -1770,10 +1770,9 @@ public static class GameLogic
 
             // The id factor (1 - 0.1 × id)^id shrinks per id: 0.9 for id 1, 0.8^2 = 0.64 for id 2,
             // 0.5^5 ≈ 0.031 for id 5. Later companions rely on their larger base cost.
-            var result = InfiniteFloat.CreateInstance(1f - SUPPORTER_ATTACK_ID_RATE * supporterId).Pow(supporterId) * (InfiniteFloat.CreateInstance(SUPPORTER_ATTACK_MAGNIFICATION).Pow(level) - 1f) *
+            return InfiniteFloat.CreateInstance(1f - SUPPORTER_ATTACK_ID_RATE * supporterId).Pow(supporterId) * (InfiniteFloat.CreateInstance(SUPPORTER_ATTACK_MAGNIFICATION).Pow(level) - 1f) *
                 DefaultSupporterAttackCost(supporterId, level - 1, 1, list) *
                 InfiniteFloat.CreateInstance(SUPPORTER_ATTACK_LEVELDOWN_RATE).Pow(level - 1) * powEvo / SUPPORTER_ATTACK_DEFAULT_DIVISION;
-            return result;
         });
     }
 

@@ -287,8 +287,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager> {
 	public StageEnemyData GetStageEnemyData(int stage) {
 		var stageEnemyDataArray = SpreadsheetDataManager.Instance.GetBaseDataList<StageEnemyData>(Const.StageEnemyDataSheet);
 		// Returns null when the sheet has no row for the stage.
-		var stageEnemyData = stageEnemyDataArray.Find(data => data.stage == stage);
-		return stageEnemyData;
+		return stageEnemyDataArray.Find(data => data.stage == stage);
 	}
 
 
