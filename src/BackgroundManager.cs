@@ -72,24 +72,24 @@ public class BackgroundManager : MonoBehaviour {
 
         // Sprites, effects and music are reloaded only when one of the three names differs.
         if ((skyName != prevSkyName) || (groundName != prevGroundName) || (groundFarName != prevGroundFarName)) {
-            var skySprite1 = Resources.Load<Sprite>(string.Format("Backgrounds/Skys/{0}", skyName));
-            var groundSprite1 = Resources.Load<Sprite>(string.Format("Backgrounds/Grounds/{0}", groundName));
-            var groundSprite2 = Resources.Load<Sprite>(string.Format("Backgrounds/Grounds/{0}", groundFarName));
+            var skySprite = Resources.Load<Sprite>(string.Format("Backgrounds/Skys/{0}", skyName));
+            var groundSprite = Resources.Load<Sprite>(string.Format("Backgrounds/Grounds/{0}", groundName));
+            var groundFarSprite = Resources.Load<Sprite>(string.Format("Backgrounds/Grounds/{0}", groundFarName));
 
             if (prevId < 0) {
-                ImmidiateChangeBackground(skySprite1, groundSprite1, groundSprite2);
+                ImmidiateChangeBackground(skySprite, groundSprite, groundFarSprite);
             } else {
-                ChangeBackground(skySprite1, groundSprite1, groundSprite2);
+                ChangeBackground(skySprite, groundSprite, groundFarSprite);
             }
 
             // 夜
-            bool previousIsNight = skyName.Contains("sky_d");
+            bool isNight = skyName.Contains("sky_d");
             foreach (var nightUI in nightUIArray) {
-                nightUI.SetActive(previousIsNight);
+                nightUI.SetActive(isNight);
             }
 
             foreach (var nightEffects in nightEffectArray) {
-                nightEffects.SetActive(previousIsNight);
+                nightEffects.SetActive(isNight);
             }
 
             // Sky names containing "sky_c" turn on the storm effects, the boss music and looping
@@ -168,20 +168,20 @@ public class BackgroundManager : MonoBehaviour {
         this.SafeStopCoroutine(fadeCoroutine);
         fadeCoroutine = this.CallLerpSmooth(duration,
             t => {
-                var invisibleWhite1 = Color.Lerp(Color.white, ColorExtensions.invisibleWhite, t);
+                var fadeOutColor = Color.Lerp(Color.white, ColorExtensions.invisibleWhite, t);
                 foreach (var groundFade in groundFadeArray1) {
-                    groundFade.color = invisibleWhite1;
+                    groundFade.color = fadeOutColor;
                 }
                 foreach (var groundFarFade in groundFarFadeArray1) {
-                    groundFarFade.color = invisibleWhite1;
+                    groundFarFade.color = fadeOutColor;
                 }
 
-                var invisibleWhite2 = Color.Lerp(ColorExtensions.invisibleWhite, Color.white, t);
+                var fadeInColor = Color.Lerp(ColorExtensions.invisibleWhite, Color.white, t);
                 foreach (var groundFade in groundFadeArray2) {
-                    groundFade.color = invisibleWhite2;
+                    groundFade.color = fadeInColor;
                 }
                 foreach (var groundFarFade in groundFarFadeArray2) {
-                    groundFarFade.color = invisibleWhite2;
+                    groundFarFade.color = fadeInColor;
                 }
             },
             () => {
