@@ -1815,10 +1815,10 @@ public static class GameLogic
             int dLevel = 0;
             InfiniteFloat supporterAttackCostMagnification = InfiniteFloat.CreateInstance(SUPPORTER_ATTACK_COST_MAGNIFICATION);
             // supporterId must be 1..5 to index supporterAttackCostInit.
-            InfiniteFloat temp1 = InfiniteFloat.CreateInstance(supporterAttackCostInit[supporterId - 1]) * supporterAttackCostMagnification.Pow(level);
+            InfiniteFloat baseCost = InfiniteFloat.CreateInstance(supporterAttackCostInit[supporterId - 1]) * supporterAttackCostMagnification.Pow(level);
             // A small id discount: ×0.98 for id 1, ×0.90 for id 5. For id 1 at level 0 the first
             // step is floor(28 × 0.98) = 27.
-            temp1 *= 1f - SUPPORTER_ATTACK_COST_ID_RATE * supporterId;
+            baseCost *= 1f - SUPPORTER_ATTACK_COST_ID_RATE * supporterId;
             InfiniteFloat result = InfiniteFloat.Zero;
             float evolutionRate = 1.0f;
             do
@@ -1833,8 +1833,8 @@ public static class GameLogic
                     else
                         break;
                 }
-                result += (temp1 * evolutionRate).Floor();
-                temp1 *= supporterAttackCostMagnification;
+                result += (baseCost * evolutionRate).Floor();
+                baseCost *= supporterAttackCostMagnification;
             } while (++dLevel < upCount);
 
             return result;
