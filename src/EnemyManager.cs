@@ -196,9 +196,9 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager> {
     animator.SetInteger("Random", index);
     animator.SetBool("IsCleared", isCleared);
 
-    _InstantiateEnemy(enemyData, enemy, EnemyType.Normal, hp, ActionExtensions.EmptyAction, (Enemy type) => {
+    _InstantiateEnemy(enemyData, enemy, EnemyType.Normal, hp, ActionExtensions.EmptyAction, (Enemy destroyedEnemy) => {
       enemies.Remove(index);
-      callback(type);
+      callback(destroyedEnemy);
       });
     enemies.Add(index, enemy);
   }
