@@ -635,16 +635,16 @@ public class StageManager : SingletonMonoBehaviour<StageManager> {
 		this.backgroundManager.Retreat();
 		this.Defeat();
 		Player.Instance.BeginRetreat();
-		this.CallWaitForSeconds(2f, this.EndRetread);
+		this.CallWaitForSeconds(2f, this.EndRetreat);
 		this.retreatEffect.SetActive(this.isRetreating);
-		// The order matters: Defeat sets isDefeated before EndRetread uses it to show the rematch
+		// The order matters: Defeat sets isDefeated before EndRetreat uses it to show the rematch
 		// buttons.
 		this.onUpdateStage.Invoke(this.stageCounter);
 
 		AnalyticsManager.Retreat(GameDataManager.GameData, this.stageCounter);
 	}
 
-	private void EndRetread() {
+	private void EndRetreat() {
 		this.isRetreating = false;
 
 		Player.Instance.EndRetreat();
