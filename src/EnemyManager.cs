@@ -125,7 +125,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager> {
 
         index = randomList.RandomChoose();
       }
-      var enemy = Instantiate(Resources.Load<SubEnemy>(string.Format("SubEnemies/{0}", stageSubEnemyData.prefabName))) as SubEnemy;
+      var enemy = Instantiate(Resources.Load<SubEnemy>(string.Format("SubEnemies/{0}", stageSubEnemyData.prefabName)));
       var hp = GameLogic.SubEnemyHP(stageCount);
       // Toggling the object off and on restarts it before the animator parameters below are set.
       enemy.gameObject.SetActive(false);enemy.gameObject.SetActive(true);
@@ -196,9 +196,9 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager> {
     animator.SetInteger("Random", index);
     animator.SetBool("IsCleared", isCleared);
 
-    _InstantiateEnemy(enemyData, enemy, EnemyType.Normal, hp, ActionExtensions.EmptyAction, (Enemy type) => {
+    _InstantiateEnemy(enemyData, enemy, EnemyType.Normal, hp, ActionExtensions.EmptyAction, (Enemy destroyedEnemy) => {
       enemies.Remove(index);
-      callback(type);
+      callback(destroyedEnemy);
       });
     enemies.Add(index, enemy);
   }
@@ -213,8 +213,7 @@ public class EnemyManager : SingletonMonoBehaviour<EnemyManager> {
     if (isCleared && stageEnemyData.clearedBossId > 0) {
       bossId = stageEnemyData.clearedBossId;
     }
-    var bossData2 = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<BossData>(Const.BossDataSheet).Find((data) => data.id == bossId);
-    bossData = bossData2;
+    bossData = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<BossData>(Const.BossDataSheet).Find((data) => data.id == bossId);
     var boss = Instantiate(Resources.Load<Boss>(string.Format("Bosses/{0}", bossData.prefabName)));
     boss.SetBossTimer(bossTimerGaugeArray, bossTimerTextArray);
     var hp = GameLogic.BossHP(stageCount, bossData.magnification);

@@ -1770,10 +1770,9 @@ public static class GameLogic
 
             // The id factor (1 - 0.1 × id)^id shrinks per id: 0.9 for id 1, 0.8^2 = 0.64 for id 2,
             // 0.5^5 ≈ 0.031 for id 5. Later companions rely on their larger base cost.
-            var result = InfiniteFloat.CreateInstance(1f - SUPPORTER_ATTACK_ID_RATE * supporterId).Pow(supporterId) * (InfiniteFloat.CreateInstance(SUPPORTER_ATTACK_MAGNIFICATION).Pow(level) - 1f) *
+            return InfiniteFloat.CreateInstance(1f - SUPPORTER_ATTACK_ID_RATE * supporterId).Pow(supporterId) * (InfiniteFloat.CreateInstance(SUPPORTER_ATTACK_MAGNIFICATION).Pow(level) - 1f) *
                 DefaultSupporterAttackCost(supporterId, level - 1, 1, list) *
                 InfiniteFloat.CreateInstance(SUPPORTER_ATTACK_LEVELDOWN_RATE).Pow(level - 1) * powEvo / SUPPORTER_ATTACK_DEFAULT_DIVISION;
-            return result;
         });
     }
 
@@ -1816,10 +1815,10 @@ public static class GameLogic
             int dLevel = 0;
             InfiniteFloat supporterAttackCostMagnification = InfiniteFloat.CreateInstance(SUPPORTER_ATTACK_COST_MAGNIFICATION);
             // supporterId must be 1..5 to index supporterAttackCostInit.
-            InfiniteFloat temp1 = InfiniteFloat.CreateInstance(supporterAttackCostInit[supporterId - 1]) * supporterAttackCostMagnification.Pow(level);
+            InfiniteFloat baseCost = InfiniteFloat.CreateInstance(supporterAttackCostInit[supporterId - 1]) * supporterAttackCostMagnification.Pow(level);
             // A small id discount: ×0.98 for id 1, ×0.90 for id 5. For id 1 at level 0 the first
             // step is floor(28 × 0.98) = 27.
-            temp1 *= 1f - SUPPORTER_ATTACK_COST_ID_RATE * supporterId;
+            baseCost *= 1f - SUPPORTER_ATTACK_COST_ID_RATE * supporterId;
             InfiniteFloat result = InfiniteFloat.Zero;
             float evolutionRate = 1.0f;
             do
@@ -1834,8 +1833,8 @@ public static class GameLogic
                     else
                         break;
                 }
-                result += (temp1 * evolutionRate).Floor();
-                temp1 *= supporterAttackCostMagnification;
+                result += (baseCost * evolutionRate).Floor();
+                baseCost *= supporterAttackCostMagnification;
             } while (++dLevel < upCount);
 
             return result;
@@ -2392,7 +2391,7 @@ public static class GameLogic
         // truncates. A dayBonus of 5 adds 2, not 2.5. The result is multiplied by the rebirth
         // point boosts.
         var third = InfiniteFloat.CreateInstance(REINCARNATION_POINT_MAGNIFICATION)
-            .Pow((int)((extra / Const.ReincarnableStageBlockSize) + 1 + (float)dayBonus * REINCARNATION_POINT_DAY_BONUS_MAGNIFICATION)) * ReincarnationPointMagnification();
+            .Pow((int)((extra / Const.ReincarnableStageBlockSize) + 1 + dayBonus * REINCARNATION_POINT_DAY_BONUS_MAGNIFICATION)) * ReincarnationPointMagnification();
         // The block bonus first is added after second × third, so it grows the reward by only 0.1
         // per block before flooring.
         return (first + second * (third)).Floor();

@@ -183,7 +183,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager> {
 		foreach (var enemyCountText in this.enemyCountTextArray) {
 			// Shows the kill ratio right away, e.g. 3 of 10 phase points shows 0.3; a negative
 			// saved phase is clamped to 0.
-			enemyCountText.ChangeValue(this.enemyCountTextFormat, (float)Mathf.Max(this.phaseCounter, 0) / (float)Const.PhaseCount);
+			enemyCountText.ChangeValue(this.enemyCountTextFormat, (float)Mathf.Max(this.phaseCounter, 0) / Const.PhaseCount);
 		}
 
 		foreach (var reincarnationButton in this.reincarnationButtonArray) {
@@ -287,8 +287,7 @@ public class StageManager : SingletonMonoBehaviour<StageManager> {
 	public StageEnemyData GetStageEnemyData(int stage) {
 		var stageEnemyDataArray = SpreadsheetDataManager.Instance.GetBaseDataList<StageEnemyData>(Const.StageEnemyDataSheet);
 		// Returns null when the sheet has no row for the stage.
-		var stageEnemyData = stageEnemyDataArray.Find(data => data.stage == stage);
-		return stageEnemyData;
+		return stageEnemyDataArray.Find(data => data.stage == stage);
 	}
 
 
@@ -636,16 +635,16 @@ public class StageManager : SingletonMonoBehaviour<StageManager> {
 		this.backgroundManager.Retreat();
 		this.Defeat();
 		Player.Instance.BeginRetreat();
-		this.CallWaitForSeconds(2f, this.EndRetread);
+		this.CallWaitForSeconds(2f, this.EndRetreat);
 		this.retreatEffect.SetActive(this.isRetreating);
-		// The order matters: Defeat sets isDefeated before EndRetread uses it to show the rematch
+		// The order matters: Defeat sets isDefeated before EndRetreat uses it to show the rematch
 		// buttons.
 		this.onUpdateStage.Invoke(this.stageCounter);
 
 		AnalyticsManager.Retreat(GameDataManager.GameData, this.stageCounter);
 	}
 
-	private void EndRetread() {
+	private void EndRetreat() {
 		this.isRetreating = false;
 
 		Player.Instance.EndRetreat();
@@ -803,12 +802,12 @@ public class StageManager : SingletonMonoBehaviour<StageManager> {
 		// A zero or negative value is set directly without the count-up animation.
 		if (phase <= 0) {
 			foreach (var enemyCountText in this.enemyCountTextArray) {
-				enemyCountText.ChangeValue(this.enemyCountTextFormat, (float)phase / (float)Const.PhaseCount);
+				enemyCountText.ChangeValue(this.enemyCountTextFormat, (float)phase / Const.PhaseCount);
 			}
 		}
 		else {
 			foreach (var enemyCountText in this.enemyCountTextArray) {
-				enemyCountText.CountUpAnimation(this.enemyCountTextFormat, (float)phase / (float)Const.PhaseCount, 0.3f);
+				enemyCountText.CountUpAnimation(this.enemyCountTextFormat, (float)phase / Const.PhaseCount, 0.3f);
 			}
 		}
 	}
