@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestGame;
 
-// 起動から Main までと, Main の保存・メニュー・画面の向き・言語・時間グループ (issue 6)
+// 起動から Main までと, Main の保存・メニュー・画面の向き・言語・時間グループ
 public class StartJobsTests
 {
 	public StartJobsTests()
