@@ -433,7 +433,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 			gameData.lastShowedVipReward = DateTime.UtcNow.ToBinary();
             SingletonMonoBehaviour<AdManager>.Instance.ShowRewardVideo(result => {
                 if (result) {
-                    SingletonMonoBehaviour<GameMoneyManager>.Instance.Charge(Mathf.RoundToInt((float)GameLogic.VipReward(viplevel.Item1)));
+                    SingletonMonoBehaviour<GameMoneyManager>.Instance.Charge(Mathf.RoundToInt(GameLogic.VipReward(viplevel.Item1)));
                     statisticsManager.AddStatistics(StatisticsCategory.Ad);
                 }
             });

@@ -7,12 +7,12 @@ public class InitializeUnitySettings : MonoBehaviour
     {
 		AnalyticsManager.Initialize();
 
-		GameObject dontDestroyPrefab = Instantiate (Resources.Load<GameObject>("DontDestroyObject")) as GameObject;
+		GameObject dontDestroyPrefab = Instantiate (Resources.Load<GameObject>("DontDestroyObject"));
 		DontDestroyOnLoad (dontDestroyPrefab);
 
         if (ScreenExtensions.IsiPhoneX())
         {
-            var background = Instantiate(Resources.Load<GameObject>("SafeBackground")) as GameObject;
+            var background = Instantiate(Resources.Load<GameObject>("SafeBackground"));
             DontDestroyOnLoad(background);
         }
 
