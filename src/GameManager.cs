@@ -186,7 +186,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 					var cutInData = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<CutInData>(Const.CutInDataSheet).Find(data => data.id == gameData.watchingCutInFirstId);
 					// Only category 2 cut-ins are replayed before the stage begins; any other or
 					// missing entry starts the stage directly.
-					if (cutInData != null && cutInData.category == 2) {
+					if (cutInData != null && cutInData.category == (int)CutInCategory.BeginBoss) {
 						CutInManager.ShowScene((CutInCategory)cutInData.category, cutInData.stage, cutInData.reincarnation, () => {
 							OnBeginStage();
 						});
@@ -195,7 +195,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 					}
 				});
 				// Resets before tutorial step 13 still owe the accessory gacha tutorial.
-				if ((int)gameData.lastTutorialType < 13 && gameData.reincarnationCount > 0) {
+				if (gameData.lastTutorialType < TutorialType.EndReincarnationAccessoryGacha && gameData.reincarnationCount > 0) {
 					SingletonMonoBehaviour<TutorialManager>.Instance.BeginReincarnationAccessoryGacha();
 				}
 			}
@@ -204,7 +204,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 			player.SpeedUp();
 			reincarnationAnimator.gameObject.SetActive(true);
 			reincarnationAnimator.SetTrigger("EndReincarnation");
-			if ((int)GameDataManager.GameData.lastTutorialType < 13) {
+			if (GameDataManager.GameData.lastTutorialType < TutorialType.EndReincarnationAccessoryGacha) {
 				SingletonMonoBehaviour<TutorialManager>.Instance.BeginReincarnationAccessoryGacha();
 			}
 			LocalCacheManager.Remove(Const.ReincarnationTag);
@@ -421,7 +421,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
         var statistcsCount = 0;
         // Statistics key 14 is checked before reading the ad count, so players without ad views
         // are treated as level 0 input.
-        if (gameData.statisticsDictionary.ContainsKey(14)) {
+        if (gameData.statisticsDictionary.ContainsKey((int)StatisticsCategory.Ad)) {
             statistcsCount = SingletonMonoBehaviour<StatisticsManager>.Instance.GetStatisticsInt(StatisticsCategory.Ad);
         }
         var viplevel = GameLogic.VipLevel(statistcsCount);
