@@ -567,21 +567,19 @@ public class GameData
 	public void Reincarnation(InfiniteFloat addReincarnationPoint)
 	{
 		// Stage skips are applied on top of stage 1.
-		this.stageCount = 1 + GameLogic.StageSkipCount();
+		this.stageCount = DEFAULT_STAGE_COUNT + GameLogic.StageSkipCount();
 		this.phaseCount = 0;
 		this.isDefeated = false;
 		this.point = GameLogic.PointAfterReincarnationCount();
 		this.reincarnationPoint += addReincarnationPoint;
-		this.aldafenLevel = 1;
+		this.aldafenLevel = DEFAULT_ALDAFEN_LEVEL;
 
-		// These literal 1s match the DEFAULT_ constants used by the constructor; keep both in
-		// step.
-		this.buffSkillPowerUpLevel = 1;
-		this.buffSkillPointUpLevel = 1;
-		this.skillMachineGunLevel = 1;
-		this.skillLaserLevel = 1;
-		this.skillCutterLevel = 1;
-		this.buffSkillCriticalLevel = 1;
+		this.buffSkillPowerUpLevel = DEFAULT_BUFF_SKILL_POWERUP_LEVEL;
+		this.buffSkillPointUpLevel = DEFAULT_BUFF_SKILL_POINTUP_LEVEL;
+		this.skillMachineGunLevel = DEFAULT_SKILL_MACHINEGUN_LEVEL;
+		this.skillLaserLevel = DEFAULT_SKILL_LASER_LEVEL;
+		this.skillCutterLevel = DEFAULT_SKILL_CUTTER_LEVEL;
+		this.buffSkillCriticalLevel = DEFAULT_BUFF_SKILL_CRITICAL_LEVEL;
 		// The placeholder entry is put back after clearing, so the count properties and later
 		// lookups see the same shape as after loading.
 		this.companionLevelDictionary.Clear();
