@@ -513,7 +513,7 @@ public class GameData
 		// Keys are expected to run from 1 up to Count without gaps, and only keys above Count up
 		// to 20 are added; e.g. 15 saved entries get keys 16 to 20. A save with gaps would hit an
 		// existing key and make Add throw.
-		for (var i = this.statisticsDictionary.Count + 1; i < 21; i++)
+		for (var i = this.statisticsDictionary.Count + 1; i < (int)StatisticsCategory.TotalPlayTime; i++)
 		{
 			// Int-valued categories start from a different initial value than the others.
 			if (((StatisticsCategory)i).IsIntValue())
