@@ -516,21 +516,21 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 					var adResult = SingletonMonoBehaviour<AdManager>.Instance.IsLoadedRewardVideo();
 					// Ad-only entries are drawn only when a reward video is loaded, and only
 					// entries unlocked by the current stage count are eligible.
-					var bonusDataIsAdOnlyTuple = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<RegularlyBonusData>(Const.RegularlyBonusDataSheet).FindAll(data => data.stageCount <= gameData.stageCount && (adResult ? true : !data.isAdOnly)).RandomChooseRatio();
-					var bonusData = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<BonusData>(Const.BonusDataSheet).Find(data => data.id == bonusDataIsAdOnlyTuple.bonusDataId);
-					if (bonusDataIsAdOnlyTuple.isAdOnly) {
-						RegularlyBonusConfirmDialogManager.ShowDialog(bonusDataIsAdOnlyTuple, bonusData, () => {
+					var regularlyBonusData = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<RegularlyBonusData>(Const.RegularlyBonusDataSheet).FindAll(data => data.stageCount <= gameData.stageCount && (adResult ? true : !data.isAdOnly)).RandomChooseRatio();
+					var bonusData = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<BonusData>(Const.BonusDataSheet).Find(data => data.id == regularlyBonusData.bonusDataId);
+					if (regularlyBonusData.isAdOnly) {
+						RegularlyBonusConfirmDialogManager.ShowDialog(regularlyBonusData, bonusData, () => {
 							SingletonMonoBehaviour<AdManager>.Instance.ShowRewardVideo(result => {
 								if (result) {
 									SingletonMonoBehaviour<BonusPresentManager>.Instance.BonusPresent(bonusData);
-									telopManager.ShowRegularlyBonusInfo(bonusDataIsAdOnlyTuple, bonusData);
+									telopManager.ShowRegularlyBonusInfo(regularlyBonusData, bonusData);
 									statisticsManager.AddStatistics(StatisticsCategory.Ad);
 								}
 							});
 						}, ActionExtensions.EmptyAction);
 					} else {
 						SingletonMonoBehaviour<BonusPresentManager>.Instance.BonusPresent(bonusData);
-						telopManager.ShowRegularlyBonusInfo(bonusDataIsAdOnlyTuple, bonusData);
+						telopManager.ShowRegularlyBonusInfo(regularlyBonusData, bonusData);
 					}
 					// The timestamp is set on tap, so declining the ad-only bonus still consumes
 					// this bonus cycle.
