@@ -510,7 +510,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 		this.CallWaitForSeconds(waitTime, () => {
 			bonusCharacterAnimator.gameObject.SetActive(true);
 			updateAction = () => {
-				if (CheckTapComebackBonusCharacter()) {
+				if (CheckTapRegularlyBonusCharacter()) {
 					SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(voiceListRegularlyBonus.RandomChoose());
 					statisticsManager.AddStatistics(StatisticsCategory.Bonus);
 					var adResult = SingletonMonoBehaviour<AdManager>.Instance.IsLoadedRewardVideo();
@@ -643,7 +643,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 		}
 	}
 	
-	bool CheckTapComebackBonusCharacter () {
+	bool CheckTapRegularlyBonusCharacter () {
 		if (Input.GetMouseButtonDown(0)) {
 			// カメラからRayを飛ばす
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
