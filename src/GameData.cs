@@ -513,7 +513,7 @@ public class GameData
 		// Keys are expected to run from 1 up to Count without gaps, and only keys above Count up
 		// to 20 are added; e.g. 15 saved entries get keys 16 to 20. A save with gaps would hit an
 		// existing key and make Add throw.
-		for (var i = this.statisticsDictionary.Count + 1; i < 21; i++)
+		for (var i = this.statisticsDictionary.Count + 1; i < (int)StatisticsCategory.TotalPlayTime; i++)
 		{
 			// Int-valued categories start from a different initial value than the others.
 			if (((StatisticsCategory)i).IsIntValue())
@@ -567,21 +567,19 @@ public class GameData
 	public void Reincarnation(InfiniteFloat addReincarnationPoint)
 	{
 		// Stage skips are applied on top of stage 1.
-		this.stageCount = 1 + GameLogic.StageSkipCount();
+		this.stageCount = DEFAULT_STAGE_COUNT + GameLogic.StageSkipCount();
 		this.phaseCount = 0;
 		this.isDefeated = false;
 		this.point = GameLogic.PointAfterReincarnationCount();
 		this.reincarnationPoint += addReincarnationPoint;
-		this.aldafenLevel = 1;
+		this.aldafenLevel = DEFAULT_ALDAFEN_LEVEL;
 
-		// These literal 1s match the DEFAULT_ constants used by the constructor; keep both in
-		// step.
-		this.buffSkillPowerUpLevel = 1;
-		this.buffSkillPointUpLevel = 1;
-		this.skillMachineGunLevel = 1;
-		this.skillLaserLevel = 1;
-		this.skillCutterLevel = 1;
-		this.buffSkillCriticalLevel = 1;
+		this.buffSkillPowerUpLevel = DEFAULT_BUFF_SKILL_POWERUP_LEVEL;
+		this.buffSkillPointUpLevel = DEFAULT_BUFF_SKILL_POINTUP_LEVEL;
+		this.skillMachineGunLevel = DEFAULT_SKILL_MACHINEGUN_LEVEL;
+		this.skillLaserLevel = DEFAULT_SKILL_LASER_LEVEL;
+		this.skillCutterLevel = DEFAULT_SKILL_CUTTER_LEVEL;
+		this.buffSkillCriticalLevel = DEFAULT_BUFF_SKILL_CRITICAL_LEVEL;
 		// The placeholder entry is put back after clearing, so the count properties and later
 		// lookups see the same shape as after loading.
 		this.companionLevelDictionary.Clear();

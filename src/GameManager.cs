@@ -186,7 +186,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 					var cutInData = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<CutInData>(Const.CutInDataSheet).Find(data => data.id == gameData.watchingCutInFirstId);
 					// Only category 2 cut-ins are replayed before the stage begins; any other or
 					// missing entry starts the stage directly.
-					if (cutInData != null && cutInData.category == 2) {
+					if (cutInData != null && cutInData.category == (int)CutInCategory.BeginBoss) {
 						CutInManager.ShowScene((CutInCategory)cutInData.category, cutInData.stage, cutInData.reincarnation, () => {
 							OnBeginStage();
 						});
@@ -195,7 +195,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 					}
 				});
 				// Resets before tutorial step 13 still owe the accessory gacha tutorial.
-				if ((int)gameData.lastTutorialType < 13 && gameData.reincarnationCount > 0) {
+				if (gameData.lastTutorialType < TutorialType.EndReincarnationAccessoryGacha && gameData.reincarnationCount > 0) {
 					SingletonMonoBehaviour<TutorialManager>.Instance.BeginReincarnationAccessoryGacha();
 				}
 			}
@@ -204,7 +204,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 			player.SpeedUp();
 			reincarnationAnimator.gameObject.SetActive(true);
 			reincarnationAnimator.SetTrigger("EndReincarnation");
-			if ((int)GameDataManager.GameData.lastTutorialType < 13) {
+			if (GameDataManager.GameData.lastTutorialType < TutorialType.EndReincarnationAccessoryGacha) {
 				SingletonMonoBehaviour<TutorialManager>.Instance.BeginReincarnationAccessoryGacha();
 			}
 			LocalCacheManager.Remove(Const.ReincarnationTag);
@@ -421,7 +421,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
         var statistcsCount = 0;
         // Statistics key 14 is checked before reading the ad count, so players without ad views
         // are treated as level 0 input.
-        if (gameData.statisticsDictionary.ContainsKey(14)) {
+        if (gameData.statisticsDictionary.ContainsKey((int)StatisticsCategory.Ad)) {
             statistcsCount = SingletonMonoBehaviour<StatisticsManager>.Instance.GetStatisticsInt(StatisticsCategory.Ad);
         }
         var viplevel = GameLogic.VipLevel(statistcsCount);
@@ -433,7 +433,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 			gameData.lastShowedVipReward = DateTime.UtcNow.ToBinary();
             SingletonMonoBehaviour<AdManager>.Instance.ShowRewardVideo(result => {
                 if (result) {
-                    SingletonMonoBehaviour<GameMoneyManager>.Instance.Charge(Mathf.RoundToInt((float)GameLogic.VipReward(viplevel.Item1)));
+                    SingletonMonoBehaviour<GameMoneyManager>.Instance.Charge(Mathf.RoundToInt(GameLogic.VipReward(viplevel.Item1)));
                     statisticsManager.AddStatistics(StatisticsCategory.Ad);
                 }
             });
@@ -510,27 +510,27 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 		this.CallWaitForSeconds(waitTime, () => {
 			bonusCharacterAnimator.gameObject.SetActive(true);
 			updateAction = () => {
-				if (CheckTapComebackBonusCharacter()) {
+				if (CheckTapRegularlyBonusCharacter()) {
 					SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(voiceListRegularlyBonus.RandomChoose());
 					statisticsManager.AddStatistics(StatisticsCategory.Bonus);
 					var adResult = SingletonMonoBehaviour<AdManager>.Instance.IsLoadedRewardVideo();
 					// Ad-only entries are drawn only when a reward video is loaded, and only
 					// entries unlocked by the current stage count are eligible.
-					var bonusDataIsAdOnlyTuple = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<RegularlyBonusData>(Const.RegularlyBonusDataSheet).FindAll(data => data.stageCount <= gameData.stageCount && (adResult ? true : !data.isAdOnly)).RandomChooseRatio();
-					var bonusData = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<BonusData>(Const.BonusDataSheet).Find(data => data.id == bonusDataIsAdOnlyTuple.bonusDataId);
-					if (bonusDataIsAdOnlyTuple.isAdOnly) {
-						RegularlyBonusConfirmDialogManager.ShowDialog(bonusDataIsAdOnlyTuple, bonusData, () => {
+					var regularlyBonusData = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<RegularlyBonusData>(Const.RegularlyBonusDataSheet).FindAll(data => data.stageCount <= gameData.stageCount && (adResult ? true : !data.isAdOnly)).RandomChooseRatio();
+					var bonusData = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<BonusData>(Const.BonusDataSheet).Find(data => data.id == regularlyBonusData.bonusDataId);
+					if (regularlyBonusData.isAdOnly) {
+						RegularlyBonusConfirmDialogManager.ShowDialog(regularlyBonusData, bonusData, () => {
 							SingletonMonoBehaviour<AdManager>.Instance.ShowRewardVideo(result => {
 								if (result) {
 									SingletonMonoBehaviour<BonusPresentManager>.Instance.BonusPresent(bonusData);
-									telopManager.ShowRegularlyBonusInfo(bonusDataIsAdOnlyTuple, bonusData);
+									telopManager.ShowRegularlyBonusInfo(regularlyBonusData, bonusData);
 									statisticsManager.AddStatistics(StatisticsCategory.Ad);
 								}
 							});
 						}, ActionExtensions.EmptyAction);
 					} else {
 						SingletonMonoBehaviour<BonusPresentManager>.Instance.BonusPresent(bonusData);
-						telopManager.ShowRegularlyBonusInfo(bonusDataIsAdOnlyTuple, bonusData);
+						telopManager.ShowRegularlyBonusInfo(regularlyBonusData, bonusData);
 					}
 					// The timestamp is set on tap, so declining the ad-only bonus still consumes
 					// this bonus cycle.
@@ -643,7 +643,7 @@ public class GameManager : SingletonMonoBehaviour<GameManager> {
 		}
 	}
 	
-	bool CheckTapComebackBonusCharacter () {
+	bool CheckTapRegularlyBonusCharacter () {
 		if (Input.GetMouseButtonDown(0)) {
 			// カメラからRayを飛ばす
 			Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
