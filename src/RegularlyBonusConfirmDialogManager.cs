@@ -31,8 +31,8 @@ public class RegularlyBonusConfirmDialogManager : DialogManagerParent {
         // For category 1, the amount of points, worked out for the current stage count, is put
         // into the bonus text before the outer format wraps it.
         if(bonusData.category == 1) {
-            string imediatelyBonusText = string.Format(SingletonMonoBehaviour<LanguageManager>.Instance.getWord(regularlyBonusData.explanationId), SingletonMonoBehaviour<LanguageManager>.Instance.ToLocalizeInt(GameLogic.BonusImmediatelyEarnPoints(SingletonMonoBehaviour<StageManager>.Instance.StageCount, bonusData.value)));
-            explanationText = string.Format(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(ExplanationTextFormatId), imediatelyBonusText);
+            string immediatelyBonusText = string.Format(SingletonMonoBehaviour<LanguageManager>.Instance.getWord(regularlyBonusData.explanationId), SingletonMonoBehaviour<LanguageManager>.Instance.ToLocalizeInt(GameLogic.BonusImmediatelyEarnPoints(SingletonMonoBehaviour<StageManager>.Instance.StageCount, bonusData.value)));
+            explanationText = string.Format(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(ExplanationTextFormatId), immediatelyBonusText);
         } else {
             explanationText = string.Format(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(ExplanationTextFormatId), SingletonMonoBehaviour<LanguageManager>.Instance.getWord(regularlyBonusData.explanationId));
         }

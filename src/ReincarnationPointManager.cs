@@ -20,7 +20,7 @@ public class ReincarnationPointManager : SingletonMonoBehaviour<ReincarnationPoi
     /// Separate landscape and portrait text formats let each layout word the amount its own way.
     /// </summary>
     static readonly int PointTextLandscapeFormatId = 14001;
-    static readonly int PpointTextPortraitFormatId = 14002;
+    static readonly int PointTextPortraitFormatId = 14002;
 
     public UpdateReincarnationPointEvent OnUpdatePoint
     {
@@ -46,7 +46,7 @@ public class ReincarnationPointManager : SingletonMonoBehaviour<ReincarnationPoi
         }
 
         pointTextLandscapeFormat = SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(PointTextLandscapeFormatId);
-        pointTextPortraitFormat = SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(PpointTextPortraitFormatId);
+        pointTextPortraitFormat = SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(PointTextPortraitFormatId);
     }
 
     /// <summary>

@@ -345,7 +345,7 @@ public class Skill : MonoBehaviour
 	/// Activate the effect.
 	/// スキルの効果発動
 	/// </summary>
-	private void BeginBuff(float efffectiveTime, System.Action callback)
+	private void BeginBuff(float effectiveTime, System.Action callback)
 	{
 		isUsingBuff = true;
 
@@ -373,7 +373,7 @@ public class Skill : MonoBehaviour
 		// If it is already playing, stop.
 		// 既に再生中だったら、止める
 		this.SafeStopCoroutine(buffCoroutine);
-		buffCoroutine = this.CallLerpSmooth(efffectiveTime, (float t) =>
+		buffCoroutine = this.CallLerpSmooth(effectiveTime, (float t) =>
 		{
 			foreach (Image gauge in buffGaugeArray)
 			{
