@@ -28,15 +28,15 @@ public class AchievementManager : SingletonMonoBehaviour<AchievementManager> {
             }
 
             // This flag stays true only while the id is absent from the received list.
-            bool isContainReceivedData = true;
+            bool isNotReceived = true;
             foreach (int receivedAchievementId in gameData.receivedAchievementIdList) {
                 if (receivedAchievementId == data.id) {
-                    isContainReceivedData = false;
+                    isNotReceived = false;
                     break;
                 }
             }
 
-            if (isContainReceivedData && data.Norma <= value) {
+            if (isNotReceived && data.Norma <= value) {
                 SingletonMonoBehaviour<GameManager>.Instance.SetAchievementNotification();
                 // One notification is enough, so the loop stops here.
                 break;

@@ -373,8 +373,8 @@ public class CompanionManager : SingletonMonoBehaviour<CompanionManager> {
       cacheDictionary.Add(cacheKey, new List<Tuple<string, CompanionEvolutionData>>());
     }
 
-    var dataTuple = cacheDictionary[cacheKey];
-    var cache = dataTuple.Find(t => t.Item1 == cacheKey);
+    var cacheList = cacheDictionary[cacheKey];
+    var cache = cacheList.Find(t => t.Item1 == cacheKey);
 
     if (cache == null) {
       var companionEvolutionDataList = GetEvolutionDataList(companionId);
@@ -394,11 +394,11 @@ public class CompanionManager : SingletonMonoBehaviour<CompanionManager> {
       // A null result is cached too.
       cache = Tuple.Create(cacheKey, currentLevelData);
 
-      dataTuple.Add(cache);
+      cacheList.Add(cache);
 
       // 古いキャッシュを削除
-      if (dataTuple.Count > MaxCacheCount) {
-        dataTuple.RemoveAt(0);
+      if (cacheList.Count > MaxCacheCount) {
+        cacheList.RemoveAt(0);
       }
     }
 

@@ -174,14 +174,14 @@ public class CostumeManager : SingletonMonoBehaviour<CostumeManager>
   {
     var image = data.LoadImagePrefab();
     // The worn costume or headgear shows as in use. All others get a change callback.
-    bool isChanging = (data.id == GameDataManager.GameData.costumeId || data.id == GameDataManager.GameData.costumeHeadgearId);
+    bool isUsing = (data.id == GameDataManager.GameData.costumeId || data.id == GameDataManager.GameData.costumeHeadgearId);
 
     for (int i = 0; i < 2; i++)
     {
       var node = Instantiate<CostumeNode>(costumeNodePrefabArray[i], contentArray[i]);
       node.Initialize(data, level, image);
 
-      if (isChanging)
+      if (isUsing)
       {
         node.Use();
       }

@@ -42,24 +42,24 @@ public class RegularlyBonusConfirmDialogManager : DialogManagerParent {
 
         // Maps the present category to an icon index: GameMoney is 1, Bomb is 2, and anything
         // else, including ImmediatelyEarnPoints, is 0.
-        int category = 0;
+        int iconIndex = 0;
         switch (bonusData.BonusPresentCategory) {
             case BonusPresentCategory.GameMoney:
-                category = 1;
+                iconIndex = 1;
                 break;
             case BonusPresentCategory.Bomb:
-                category = 2;
+                iconIndex = 2;
                 break;
             case BonusPresentCategory.ImmediatelyEarnPoints:
             default:
-                category = 0;
+                iconIndex = 0;
                 break;
         }
         // The portrait array is indexed with the landscape length, so it must be at least as long.
         // Only the icon at the chosen index stays active.
         for(int i = 0; i < iconArrayLandscape.Length; i++) {
-            iconArrayLandscape[i].gameObject.SetActive(i == category);
-            iconArrayPortrait[i].gameObject.SetActive(i == category);
+            iconArrayLandscape[i].gameObject.SetActive(i == iconIndex);
+            iconArrayPortrait[i].gameObject.SetActive(i == iconIndex);
         }
 
         SingletonMonoBehaviour<BackButtonManager>.Instance.SetAction(Hide);

@@ -256,17 +256,17 @@ public class ReincarnationAccessoryManager : SingletonMonoBehaviour<Reincarnatio
 
         // The refund uses the current counter before it goes down, mirroring how cost rose with
         // each purchase.
-        InfiniteFloat ownPoint = GameLogic.SellReincarnationAccessory(id, data.lvUpRate, upgrade.Level, gachaCounter);
+        InfiniteFloat sellingPrice = GameLogic.SellReincarnationAccessory(id, data.lvUpRate, upgrade.Level, gachaCounter);
         gachaCounter--;
         // The refund is not counted as earned rebirth points in statistics.
-        SingletonMonoBehaviour<ReincarnationPointManager>.Instance.AddPoint(ownPoint, false);
+        SingletonMonoBehaviour<ReincarnationPointManager>.Instance.AddPoint(sellingPrice, false);
         gameData.reincarnationAccessoryLevelDictionary.Remove(id);
         upgradeList.Remove(upgrade);
         SingletonMonoBehaviour<ReincarnationPointManager>.Instance.OnUpdatePoint.RemoveListener(upgrade.CheckUpgrade);
         GameLogic.PowerDown(PowerUpExecutor.ReincarnationAccessory, data.id, data.powerUpCategory);
         SingletonMonoBehaviour<GameManager>.Instance.SaveData(false);
         // Selling also costs game money, based on the refund amount.
-        SingletonMonoBehaviour<GameMoneyManager>.Instance.SubCount(GameLogic.SellReincarnationAccessoryCost(ownPoint), ConsumeType.SellReincarnationAccessory);
+        SingletonMonoBehaviour<GameMoneyManager>.Instance.SubCount(GameLogic.SellReincarnationAccessoryCost(sellingPrice), ConsumeType.SellReincarnationAccessory);
         // The component is destroyed last, after its level has been read and it has left the list;
         // its node objects are not removed here.
         Destroy(upgrade);
@@ -278,7 +278,7 @@ public class ReincarnationAccessoryManager : SingletonMonoBehaviour<Reincarnatio
         }
         UpdateBonus(currentCount);
         UpdateUI();
-        return ownPoint;
+        return sellingPrice;
     }
 
     /// <summary>
