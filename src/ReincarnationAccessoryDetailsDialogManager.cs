@@ -47,7 +47,7 @@ public class ReincarnationAccessoryDetailsDialogManager : DialogManagerParent {
     private void Awake() {
         ReincarnationAccessoryData data = LocalCacheManager.Load<ReincarnationAccessoryData>(ReincarnationAccessoryDataTag);
         int level = LocalCacheManager.Load<int>(LevelTag);
-        var sp = data.LoadIcon();
+        var iconSprite = data.LoadIcon();
         string status;
         // Below the level limit, or with no limit (-1), the text shows the current and next-level
         // values. At the limit, only the current value is shown.
@@ -70,7 +70,7 @@ public class ReincarnationAccessoryDetailsDialogManager : DialogManagerParent {
             nameTextArray[i].text = SingletonMonoBehaviour<LanguageManager>.Instance.getWord(data.nameId);
             explanationTextArray[i].text = SingletonMonoBehaviour<LanguageManager>.Instance.getWord(data.explanationId);
             levelTextArray[i].text = levelText;
-            iconArray[i].sprite = sp;
+            iconArray[i].sprite = iconSprite;
             statusTextArray[i].text = status;
             sellCostTextArray[i].text = SingletonMonoBehaviour<LanguageManager>.Instance.ToLocalizeInt(InfiniteFloat.CreateInstance(GameLogic.SellReincarnationAccessoryCost(sellingPrice)));
 

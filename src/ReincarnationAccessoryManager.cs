@@ -138,15 +138,15 @@ public class ReincarnationAccessoryManager : SingletonMonoBehaviour<Reincarnatio
     public void CheckGacha(InfiniteFloat ownPoint)
     {
         InfiniteFloat gachaCost = GameLogic.ReincarnationAccessoryGachaCost(gachaCounter);
-        bool gachaFlag = gachaCost <= ownPoint;
-        if (gachaFlag)
+        bool isGachaEnabled = gachaCost <= ownPoint;
+        if (isGachaEnabled)
         {
             List<ReincarnationAccessoryData> dataList = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<ReincarnationAccessoryData>(Const.ReincarnationAccessoryDataSheet);
-            gachaFlag = GameDataManager.GameData.ReincarnationAccessoryCount < dataList.Count;
+            isGachaEnabled = GameDataManager.GameData.ReincarnationAccessoryCount < dataList.Count;
         }
         foreach (Button gachaButton in gachaButtonArray)
         {
-            gachaButton.interactable = gachaFlag;
+            gachaButton.interactable = isGachaEnabled;
         }
     }
 

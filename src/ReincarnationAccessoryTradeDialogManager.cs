@@ -60,13 +60,13 @@ public class ReincarnationAccessoryTradeDialogManager : DialogManagerParent {
                 });
             } else {
                 for(int i = 0, removeCount = currentList.Count - Const.ReincarnationAccessoryGachaPoolCount; i < removeCount; i++) {
-                    bool flag = false;
+                    bool isRemoved = false;
                     do {
                         int removeId = gameData.reincarnationAccessoryGachaResultIdList.RandomChoose();
                         if(removeId >= 0) {
-                            flag = currentList.Remove(currentList.Find(data => data.id == removeId));
+                            isRemoved = currentList.Remove(currentList.Find(data => data.id == removeId));
                         }
-                    } while(!flag);
+                    } while(!isRemoved);
                 }
             }
         }

@@ -59,7 +59,7 @@ public class StatisticsDialogManager : DialogManagerParent
 		string nameText = string.Empty;
 		string statusText = string.Empty;
 		
-		System.Action<string, string> action = (name, status) =>
+		System.Action<string, string> addRow = (name, status) =>
 		{
 			// The first row is set without a leading newline; later rows are appended after a
 			// newline.
@@ -78,23 +78,23 @@ public class StatisticsDialogManager : DialogManagerParent
 		//バトル情報
 		foreach (var category in categoryArray)
 		{
-			action(category.ToStatusName(),
+			addRow(category.ToStatusName(),
 				LanguageManager.Instance.ToLocalizeInt(
 					SingletonMonoBehaviour<StatisticsManager>.Instance.GetStatistics(category)));
 		}
 
 		//ゲーム時間情報
-		action(LanguageManager.Instance.GetWordUI(PlayTimeTextFormatId),
+		addRow(LanguageManager.Instance.GetWordUI(PlayTimeTextFormatId),
 			LanguageManager.Instance.ToLocalizedTimeString((float)(System.DateTime.UtcNow - System.DateTime.FromBinary(gameData.beginPlayTime)).TotalSeconds, true, true, true, true, false));
 
 		// The total play time is counted from beginPlayTime stored with DateTime.ToBinary, e.g. a
 		// start 90 seconds ago shows as 90 seconds.
-		action(StatisticsCategory.ActivePlayTime.ToStatusName(),
+		addRow(StatisticsCategory.ActivePlayTime.ToStatusName(),
 			LanguageManager.Instance.ToLocalizedTimeString( SingletonMonoBehaviour<StatisticsManager>.Instance.GetStatistics(StatisticsCategory.ActivePlayTime).ToFloat(), true, true, true, true, false));
 
 		// The start time is shown as a DateTime in its stored kind, using the default culture
 		// format.
-		action(LanguageManager.Instance.GetWordUI(BeginPlayTimeTextFormatId),
+		addRow(LanguageManager.Instance.GetWordUI(BeginPlayTimeTextFormatId),
 			System.DateTime.FromBinary(gameData.beginPlayTime).ToString());
 
 		// Both columns get the full text; the arrays must hold at least two entries or this

@@ -39,7 +39,7 @@ public class StatisticsManager : SingletonMonoBehaviour<StatisticsManager>
 		// Register data to statistics manager
 		// 統計量登録
 		int statisticsNumber = (int)category;
-		GameData GameData = GameDataManager.GameData;
+		GameData gameData = GameDataManager.GameData;
 		if (!statisticsDictionary.ContainsKey(statisticsNumber))
 		{
 			// The first increment for a category creates its buffer entry at zero, so the += below
@@ -51,7 +51,7 @@ public class StatisticsManager : SingletonMonoBehaviour<StatisticsManager>
 		statisticsDictionary[statisticsNumber] += value;
 		// Conveyance to the achievement manager.
 		// アチーブメントマネージャーに受け渡す。
-		achievementManager.CheckAchievement(category, GameData.statisticsDictionary[statisticsNumber] + statisticsDictionary[statisticsNumber]);
+		achievementManager.CheckAchievement(category, gameData.statisticsDictionary[statisticsNumber] + statisticsDictionary[statisticsNumber]);
 	}
 
 	/// <summary>
@@ -73,14 +73,14 @@ public class StatisticsManager : SingletonMonoBehaviour<StatisticsManager>
 	/// <param name="value">Value.</param>
 	public void ReplaceMaxStatistics(StatisticsCategory category, InfiniteFloat value)
 	{
-		GameData GameData = GameDataManager.GameData;
+		GameData gameData = GameDataManager.GameData;
 		int statisticsNumber = (int)category;
 		// Only a strictly larger value is written, and only then is the achievement checked. This
 		// writes to GameData directly, bypassing the buffer, and the category must already exist
 		// there because the indexer is used without a key check.
-		if (value > GameData.statisticsDictionary[statisticsNumber])
+		if (value > gameData.statisticsDictionary[statisticsNumber])
 		{
-			GameData.statisticsDictionary[statisticsNumber] = value;
+			gameData.statisticsDictionary[statisticsNumber] = value;
 			// アチーブメントマネージャーに受け渡す。
 			achievementManager.CheckAchievement(category, value);
 		}
