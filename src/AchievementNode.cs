@@ -80,7 +80,7 @@ public class AchievementNode : MonoBehaviour
         {
             // For integer categories the count is floored before dividing, so 2.9 of 3 shows as
             // 2/3. The ratio is capped at 1 so the gauge never overflows.
-            gauge.Initialize(Mathf.Min(1.0f, ((float)count.FloorToInt() / data.Norma).ToFloat()));
+            gauge.Initialize(Mathf.Min(1.0f, (count.FloorToInt() / data.Norma).ToFloat()));
         }else
         {
             gauge.Initialize(Mathf.Min(1.0f, (count / data.Norma).ToFloat()));

@@ -63,7 +63,7 @@ public class StatisticsManager : SingletonMonoBehaviour<StatisticsManager>
 	{
 		// The int is passed on with 0.4 added, so 7 becomes 7.4. That is strictly greater than a
 		// stored 7, so an equal whole value still replaces it.
-		ReplaceMaxStatistics(category, InfiniteFloat.CreateInstance((float)value) + InfiniteFloat.CreateInstance(0.4f));
+		ReplaceMaxStatistics(category, InfiniteFloat.CreateInstance(value) + InfiniteFloat.CreateInstance(0.4f));
 	}
 
 	/// <summary>

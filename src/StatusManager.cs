@@ -93,8 +93,8 @@ public class StatusManager : SingletonMonoBehaviour<StatusManager>
 			}
 			// This averages at most five one-second sets. For example, sets of 10, 20 and 30 show
 			// 20.
-			playerDps /= (float)dpsList.Count;
-			companionDPS /= (float)dpsList.Count;
+			playerDps /= dpsList.Count;
+			companionDPS /= dpsList.Count;
 
 			// UI.
 			string playerTextTmp = string.Format(playerDPSTextFormat, SingletonMonoBehaviour<LanguageManager>.Instance.ToLocalizeInt(playerDps));
