@@ -63,8 +63,7 @@ public class ComebackBonusConfirmDialogManager : DialogManagerParent {
         // Yes removes the back action and unloads the scene at once, without the close path, so
         // the no callback in OnClosed never runs.
         SingletonMonoBehaviour<BackButtonManager>.Instance.DestroyOneAction();
-        var callback = LocalCacheManager.Load<Action>(YesCallbackTag);
-        callback();
+        LocalCacheManager.Load<Action>(YesCallbackTag)();
         DialogManager.HideDialog();
         SceneManager.UnloadSceneAsync("ComebackBonusConfirmDialog");
     }
@@ -85,8 +84,7 @@ public class ComebackBonusConfirmDialogManager : DialogManagerParent {
     {
         this.CallWaitForOneFrame(() =>
         {
-            var noCallback = LocalCacheManager.Load<Action>(NoCallbackTag);
-            noCallback();
+            LocalCacheManager.Load<Action>(NoCallbackTag)();
             DialogManager.HideDialog();
             SceneManager.UnloadSceneAsync("ComebackBonusConfirmDialog");
         });

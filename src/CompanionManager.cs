@@ -406,11 +406,8 @@ public class CompanionManager : SingletonMonoBehaviour<CompanionManager> {
   }
 
   public List<CompanionEvolutionData> GetEvolutionDataList(int companionId) {
-    var companionEvolutionDataList
-      = SpreadsheetDataManager.Instance.GetBaseDataList<CompanionEvolutionData>(Const.CompanionEvolutionDataSheet)
+    return SpreadsheetDataManager.Instance.GetBaseDataList<CompanionEvolutionData>(Const.CompanionEvolutionDataSheet)
         .FindAll(data => data.companionId == companionId);
-
-    return companionEvolutionDataList;
   }
 
   /// <summary>

@@ -341,7 +341,7 @@ public class CostumeGachaDialogManager : DialogManagerParent
 	{
 		// 入手可能なコスチュームの絞り込み
 		var own = gameData.costumeLevelDictionary;
-		var choosableList = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance
+		return SingletonMonoBehaviour<SpreadsheetDataManager>.Instance
 			.GetBaseDataList<CostumeData>(Const.CostumeDataSheet)
 			.FindAll(data =>
 			{
@@ -356,7 +356,6 @@ public class CostumeGachaDialogManager : DialogManagerParent
 
 				return true;
 			});
-		return choosableList;
 	}
 
 	private void Gacha(Action consumeAction)
