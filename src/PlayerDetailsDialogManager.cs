@@ -82,7 +82,7 @@ public class PlayerDetailsDialogManager : DialogManagerParent
 
         // States below 6 have a next form; it is shown as a black silhouette beside the current
         // one.
-        if ((int)aldafenState < 6)
+        if (aldafenState < AldafenState.Cutter)
         {
             var nextPrefabTransform = Resources.Load<Transform>(SingletonMonoBehaviour<Aldafen>.Instance.GetPrefabName(aldafenState + 1));
 
