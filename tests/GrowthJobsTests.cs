@@ -10,7 +10,7 @@ public class GrowthJobsTests
 	static PointManager Points => SingletonMonoBehaviour<PointManager>.Instance;
 	static Player Player => SingletonMonoBehaviour<Player>.Instance;
 
-	// J18: x10 を選び, 足りないポイントでは何も起きず, 足りれば 10 レベル上がってコストが引かれ, 解放レベルでスキルが解放される. 上限を越えず, 上限でボタンが消える
+	// x10 を選び, 足りないポイントでは何も起きず, 足りれば 10 レベル上がってコストが引かれ, 解放レベルでスキルが解放される. 上限を越えず, 上限でボタンが消える
 	[Fact]
 	public void PointPaidUpgrade()
 	{
@@ -51,7 +51,7 @@ public class GrowthJobsTests
 		Assert.False(criticalNode.UpgradeButton.gameObject.activeSelf);
 	}
 
-	// J19: パワーアップは効果時間だけ攻撃力を上げ, 終わるとクールダウン. クールダウン中は押せず, 保存と再起動を越え, Recovery で終わる
+	// パワーアップは効果時間だけ攻撃力を上げ, 終わるとクールダウン. クールダウン中は押せず, 保存と再起動を越え, Recovery で終わる
 	[Fact]
 	public void ActiveSkill()
 	{
@@ -87,7 +87,7 @@ public class GrowthJobsTests
 		Assert.True(button.interactable);
 	}
 
-	// J20: 解放したコンパニオンに行ができ, x10 で 24 -> 34: ポイントを払い, 攻撃力が上がり, 30 のスキル (全ポイント x1.1) がかかり, 25 で進化演出の後に姿と行の名前が替わる. 詳細ダイアログ
+	// 解放したコンパニオンに行ができ, x10 で 24 -> 34: ポイントを払い, 攻撃力が上がり, 30 のスキル (全ポイント x1.1) がかかり, 25 で進化演出の後に姿と行の名前が替わる. 詳細ダイアログ
 	[Fact]
 	public void Companion()
 	{
@@ -131,7 +131,7 @@ public class GrowthJobsTests
 		Assert.Equal(3, Field<RectTransform[]>(details, "contentArray")[0].gameObject.GetComponentsInChildren<CompanionSkillNode>(true).Length);
 	}
 
-	// J21: レベル 50 で進化演出が開き, 閉じるとアルダフェンがレーザーの姿に替わる
+	// レベル 50 で進化演出が開き, 閉じるとアルダフェンがレーザーの姿に替わる
 	[Fact]
 	public void AldafenEvolution()
 	{
@@ -154,7 +154,7 @@ public class GrowthJobsTests
 		Assert.Equal(1f, Time.timeScale);
 	}
 
-	// J22: 詳細ダイアログにレベル, 攻撃力, 次の進化, 所持数と持っている転生アクセサリーが出る
+	// 詳細ダイアログにレベル, 攻撃力, 次の進化, 所持数と持っている転生アクセサリーが出る
 	[Fact]
 	public void PlayerDetails()
 	{

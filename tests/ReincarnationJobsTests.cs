@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestGame;
 
-// 転生, 転生アクセサリー, コスチュームガチャ, 衣装替え (J23-J26)
+// 転生, 転生アクセサリー, コスチュームガチャ, 衣装替え
 public class ReincarnationJobsTests
 {
 	// セーブを用意してメインを起動し, ステージが始まるまで進める (デイリーボーナスは受け取り済み)

@@ -7,7 +7,7 @@ using Xunit;
 using static TestGame;
 using Object = UnityEngine.Object;
 
-// 報酬: ボーナスの付与, 時々のボーナス, カムバック, デイリー, ミッション, アチーブメント, 統計, VIP (issue 9).
+// 報酬: ボーナスの付与, 時々のボーナス, カムバック, デイリー, ミッション, アチーブメント, 統計, VIP.
 // 時間の要る仕事はセーブの時刻をずらして確かめる. クリップのイベントと物理はエンジンの代わりにここから送る.
 public class RewardJobsTests
 {
@@ -35,7 +35,7 @@ public class RewardJobsTests
 
 	static BonusData Bonus(BonusPresentCategory category, float value) => new BonusData { category = (int)category, value = value };
 
-	// J27: 各種ボーナスの付与. 時間付きの強化は時間が経つと切れ, 受け直せば受け直しから数える
+	// 各種ボーナスの付与. 時間付きの強化は時間が経つと切れ, 受け直せば受け直しから数える
 	[Fact]
 	public void BonusPresentGrantsEachCategory()
 	{
@@ -73,7 +73,7 @@ public class RewardJobsTests
 		Assert.Equal(tickets + 1, Find<CostumeTicketManager>().OwnCount);
 	}
 
-	// J28: 間隔の後にボーナスキャラが出て, タップでステージに合うボーナスを払う. 広告専用は確かめてから広告の後に払う
+	// 間隔の後にボーナスキャラが出て, タップでステージに合うボーナスを払う. 広告専用は確かめてから広告の後に払う
 	[Fact]
 	public void TimedBonusCharacterPaysOnTap()
 	{
@@ -113,7 +113,7 @@ public class RewardJobsTests
 		Host.Step(TestGame.Frame);
 	}
 
-	// J29: 離れていた時間 (上限まで) とお供の力でポイント. 動画を見れば 2 倍
+	// 離れていた時間 (上限まで) とお供の力でポイント. 動画を見れば 2 倍
 	[Fact]
 	public void ComebackBonusPaysForTimeAwayDoubledByTheVideo()
 	{
@@ -141,7 +141,7 @@ public class RewardJobsTests
 	static int ReceivedMarks() => Find<DailyBonusDialogManager>().gameObject.GetComponentsInChildren<DailyBonusNode>(true)
 		.Count(n => n.gameObject.GetComponentsInChildren<Animator>(true).Any(a => a.name == "receivedAnimator" && a.gameObject.activeSelf));
 
-	// J30: 新しい日は時計の確認の後に 14 日の表を出し, 閉じるとその日のボーナスを払って数える
+	// 新しい日は時計の確認の後に 14 日の表を出し, 閉じるとその日のボーナスを払って数える
 	[Fact]
 	public void DailyBonusShowsTheTableAndPaysOnClose()
 	{
@@ -181,7 +181,7 @@ public class RewardJobsTests
 		Assert.Equal(0, ReceivedMarks());
 	}
 
-	// J31: クリアしたステージに合うミッションが 3 つ引かれ, 倒した数, ボス, プレイ時間で進み, 達成で払って, 間隔の後に次が入る
+	// クリアしたステージに合うミッションが 3 つ引かれ, 倒した数, ボス, プレイ時間で進み, 達成で払って, 間隔の後に次が入る
 	[Fact]
 	public void MissionsAreDrawnCountedPaidAndRefilled()
 	{
@@ -228,7 +228,7 @@ public class RewardJobsTests
 		Assert.Equal(3, gameData.MissionCount);
 	}
 
-	// J32: 統計が段階の目標に届くとバッジ. 受け取りで一度だけ払い, 受け取った段階は二度と受け取れない
+	// 統計が段階の目標に届くとバッジ. 受け取りで一度だけ払い, 受け取った段階は二度と受け取れない
 	[Fact]
 	public void AchievementTierIsMarkedAndPaidOnce()
 	{
@@ -251,7 +251,7 @@ public class RewardJobsTests
 		Assert.Single(gameData.receivedAchievementIdList, id => id == 1);
 	}
 
-	// J33: 遊ぶと統計が増え, セーブに残り, ダイアログに並ぶ
+	// 遊ぶと統計が増え, セーブに残り, ダイアログに並ぶ
 	[Fact]
 	public void StatisticsCountAreSavedAndListed()
 	{
@@ -275,7 +275,7 @@ public class RewardJobsTests
 
 	static GameObject VipNode() => Find<GameManager>().gameObject.GetComponentsInChildren<RectTransform>(true).First(t => t.name == "vipNodeArray[0]").gameObject;
 
-	// J34: 広告があり前から 1 時間経てば VIP の入口. 広告を見た数のレベルを見せ, Yes で広告の後にそのレベルの勾玉を払う
+	// 広告があり前から 1 時間経てば VIP の入口. 広告を見た数のレベルを見せ, Yes で広告の後にそのレベルの勾玉を払う
 	[Fact]
 	public void VipRewardPaysGameMoneyForTheLevelAfterTheAd()
 	{
@@ -303,7 +303,7 @@ public class RewardJobsTests
 
 	static bool ComebackButtonShown() => Find<GameManager>().gameObject.GetComponentsInChildren<Button>().Any(b => b.name.StartsWith("comebackBonusButton"));
 
-	// J29 の決まり: 離れていたのが 60 秒未満, またはお供がいなければ何も出ない
+	// 離れていたのが 60 秒未満, またはお供がいなければ何も出ない
 	[Fact]
 	public void ComebackBonusNeedsAMinuteAwayAndCompanions()
 	{
@@ -315,7 +315,7 @@ public class RewardJobsTests
 		Assert.False(ComebackButtonShown());
 	}
 
-	// J30 の決まり: 同じ日には何も出ず (日付は端末の時刻帯で), 時計が前に確かめた時刻より戻っていれば払わない
+	// 同じ日には何も出ず (日付は端末の時刻帯で), 時計が前に確かめた時刻より戻っていれば払わない
 	[Fact]
 	public void DailyBonusNeedsANewDayAndAnAcceptedClock()
 	{
@@ -356,7 +356,7 @@ public class RewardJobsTests
 		Assert.True(GameDataManager.GameData.IsReceivableDailyBonus);
 	}
 
-	// J31 の決まり: 転生の終わりで転生のミッションが進み, 受けていないミッションは受け取れない
+	// 転生の終わりで転生のミッションが進み, 受けていないミッションは受け取れない
 	[Fact]
 	public void MissionsCountReincarnationAndPayOnlyActiveOnes()
 	{
