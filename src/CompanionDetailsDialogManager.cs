@@ -46,13 +46,13 @@ public class CompanionDetailsDialogManager : DialogManagerParent {
         // Only the skills and evolution rows for this companion are kept from the full sheets.
         var skillDataList = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<CompanionSkillData>(Const.CompanionSkillDataSheet)
                             .FindAll((data) => data.companionId == companionData.id);
-        var dataList = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<CompanionEvolutionData>(Const.CompanionEvolutionDataSheet)
+        var evolutionDataList = SingletonMonoBehaviour<SpreadsheetDataManager>.Instance.GetBaseDataList<CompanionEvolutionData>(Const.CompanionEvolutionDataSheet)
                            .FindAll((data) => data.companionId == companionData.id);
         int level = LocalCacheManager.Load<int>(LevelTag);
 
         var levelText = string.Format(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(LevelTextFormatId), level);
         var statusText = string.Format(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(StatusTextFormatId)
-                                       , GameLogic.SupporterAttack(companionData.id, level, dataList) * companionData.shotInterval);
+                                       , GameLogic.SupporterAttack(companionData.id, level, evolutionDataList) * companionData.shotInterval);
         // Texts and skill nodes are filled into the first two of each array, so every array needs
         // at least two entries.
         for(int i = 0; i < 2; ++i) {
