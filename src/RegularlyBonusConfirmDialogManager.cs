@@ -30,7 +30,7 @@ public class RegularlyBonusConfirmDialogManager : DialogManagerParent {
         string explanationText;
         // For category 1, the amount of points, worked out for the current stage count, is put
         // into the bonus text before the outer format wraps it.
-        if(bonusData.category == 1) {
+        if(bonusData.BonusPresentCategory == BonusPresentCategory.ImmediatelyEarnPointsExcludingMagnification) {
             string immediatelyBonusText = string.Format(SingletonMonoBehaviour<LanguageManager>.Instance.getWord(regularlyBonusData.explanationId), SingletonMonoBehaviour<LanguageManager>.Instance.ToLocalizeInt(GameLogic.BonusImmediatelyEarnPoints(SingletonMonoBehaviour<StageManager>.Instance.StageCount, bonusData.value)));
             explanationText = string.Format(SingletonMonoBehaviour<LanguageManager>.Instance.GetWordUI(ExplanationTextFormatId), immediatelyBonusText);
         } else {
